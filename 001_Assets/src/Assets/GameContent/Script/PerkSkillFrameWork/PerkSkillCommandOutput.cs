@@ -1,0 +1,11 @@
+namespace GalriVo.PerkSkillFrameWork
+{
+    public class CommandOutput
+    {
+        public CommandOutput ()
+        {
+
+	    }
+
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GalriVo.PerkSkillFrameWork.Output
+{
+    public class ADD_TOUCH_TIME_OPT : CommandOutput
+    {
+        public int addTime;
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+namespace GalriVo.PerkSkillFrameWork.Output
+{
+    public class COMBO_TO_ADD_DOCTOR_CD_OPT : CommandOutput
+    {
+        public int addCombo;
+    }
+}

@@ -1,0 +1,187 @@
+using System;
+using System.Collections.Generic;
+using GalriVo.Loc;
+
+public class GemsConfigContent : BaseContent
+{
+    public class Gem
+    {
+        public List<int> attribute;
+
+        public uint id
+        {
+            get;
+            set;
+        }
+
+        public string name
+        {
+            get;
+            set;
+        }
+
+        public Gem()
+        {
+        }
+    }
+
+    public class MatchGrid
+    {
+        public int col
+        {
+            get;
+            set;
+        }
+
+        public int row
+        {
+            get;
+            set;
+        }
+
+        public int attribute
+        {
+            get;
+            set;
+        }
+    }
+
+    public class Match
+    {
+        public List<GemsConfigContent.MatchGrid> data;
+
+        public List<string> events;
+
+        public string name
+        {
+            get;
+            set;
+        }
+    }
+
+    public class MatchEvent
+    {
+        public List<string> arguments;
+
+        public string id
+        {
+            get;
+            set;
+        }
+
+        public string command
+        {
+            get;
+            set;
+        }
+    }
+
+    public class Skin
+    {
+        public uint gem_id
+        {
+            get;
+            set;
+        }
+
+        public List<uint> gems = new List<uint>();
+
+        public string title
+        {
+            get;
+            set;
+        }
+    }
+
+    public List<GemsConfigContent.Gem> gems;
+
+    public List<GemsConfigContent.Match> matchdata;
+
+    public List<GemsConfigContent.MatchEvent> events;
+
+    public List<GemsConfigContent.Skin> skins;
+
+    public GemsConfigContent()
+    {
+        this.gems = new List<GemsConfigContent.Gem>();
+        this.matchdata = new List<GemsConfigContent.Match>();
+        this.events = new List<GemsConfigContent.MatchEvent>();
+        this.skins = new List<GemsConfigContent.Skin>();
+    }
+
+    public GemsConfigContent.Gem getGemData(uint id)
+    {
+        using (List<GemsConfigContent.Gem>.Enumerator enumerator = this.gems.GetEnumerator())
+        {
+            while (enumerator.MoveNext())
+            {
+                GemsConfigContent.Gem current = enumerator.Current;
+                if (current.id == id)
+                {
+                    return current;
+                }
+            }
+        }
+        return null;
+    }
+
+    public bool isSameAttributeGem(uint gemId1, uint gemId2)
+    {
+        GemsConfigContent.Gem gemData = this.getGemData(gemId1);
+        GemsConfigContent.Gem gemData2 = this.getGemData(gemId2);
+        if (gemData != null && gemData2 != null)
+        {
+            List<int> list = new List<int>(gemData.attribute);
+            List<int> list2 = new List<int>(gemData2.attribute);
+            while (list.Count > 0)
+            {
+                int num = list[0];
+                int i = 0;
+                while (i < list.Count)
+                {
+                    if (list[i] == num)
+                    {
+                        list.RemoveAt(i);
+                    }
+                    else
+                    {
+                        i++;
+                    }
+                }
+                i = 0;
+                while (i < list2.Count)
+                {
+                    if (list2[i] == num)
+                    {
+                        list2.RemoveAt(i);
+                    }
+                    else
+                    {
+                        i++;
+                    }
+                }
+            }
+            if (list2.Count == 0)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    public GemsConfigContent.MatchEvent getMatchEventData(string id)
+    {
+        using (List<GemsConfigContent.MatchEvent>.Enumerator enumerator = this.events.GetEnumerator())
+        {
+            while (enumerator.MoveNext())
+            {
+                GemsConfigContent.MatchEvent current = enumerator.Current;
+                if (current.id == id)
+                {
+                    return current;
+                }
+            }
+        }
+        return null;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+using GalriVo.UIFramework;
+
+public class CharacterInfo
+{
+    public bool isTitle;
+    public string infoString;
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+	
+namespace GalriVo.Effects
+{	
+	public enum EffectType
+	{
+		EFFECT_TYPE_DEFAULT,
+		EFFECT_TYPE_PARTICLE,
+		EFFECT_TYPE_SPRITEANIM,
+		EFFECT_TYPE_TEXTANIM,
+		EFFECT_TYPE_SHADER,
+		EFFECT_TYPE_ANIMATION
+	}
+}

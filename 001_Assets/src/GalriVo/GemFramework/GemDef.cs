@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using UnityEngine;
+using GalriVo.Utility.Tools;
+
+namespace GalriVo.GemFramework
+{
+	public struct	GemDef
+	{
+		public uint         gemID;
+		public List<uint>   Values;
+		public string		textureName;
+	}
+}

@@ -1,0 +1,7 @@
+namespace GalriVo.UIFramework
+{
+	public interface AnimateObjectFinderInterface
+	{
+		object GetAnimateObjectByName( string name );
+	}
+}

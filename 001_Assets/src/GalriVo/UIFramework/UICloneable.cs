@@ -1,0 +1,6 @@
+namespace GalriVo.UIFramework
+{
+	public interface UICloneable {
+		UIObject Clone();
+	}
+}

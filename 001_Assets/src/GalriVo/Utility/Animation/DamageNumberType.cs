@@ -1,0 +1,8 @@
+namespace GalriVo.Utility.Animation
+{
+	public enum DamageNumberType
+	{
+		Heal,
+		Damage
+	}
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+namespace GalriVo.Utility.Tools
+{
+	public interface BaseStateInterface
+	{
+		bool onEnterState ();
+
+		void onUpdate ();
+
+		bool onLeaveState ();
+		
+		int ShouldChangeState();
+
+		bool HandleTouchEvent( StateInput stateInput );
+
+	}
+}

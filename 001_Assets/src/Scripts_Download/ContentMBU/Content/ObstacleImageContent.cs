@@ -1,0 +1,22 @@
+public class ObstacleImageContent : BaseContent
+{
+    public ObstacleImageContent()
+    {
+    }
+
+    public float width
+    {
+        get;
+        set;
+    }
+    public float height
+    {
+        get;
+        set;
+    }
+
+    public string getImageName()
+    {
+        return this.getResourceName("image.png");
+    }
+}

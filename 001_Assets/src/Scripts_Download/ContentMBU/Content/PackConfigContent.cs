@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+public class PackConfigContent : BaseContent
+{
+    public List<uint> pack_list;
+
+    public PackConfigContent()
+    {
+    }
+}

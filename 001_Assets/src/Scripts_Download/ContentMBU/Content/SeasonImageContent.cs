@@ -1,0 +1,11 @@
+public class SeasonImageContent : BaseContent
+{
+    public SeasonImageContent()
+    {
+    }
+
+    public string getImageName()
+    {
+        return this.getResourceName("image.png");
+    }
+}
