@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using GalriVo.Aspect;
-using XMLNode = XMLNode;
 
 namespace GalriVo.UIFramework
 {

@@ -1,0 +1,49 @@
+// Stand-in for Unity's UnityEngine.Rect: x, y, width, height with min/max edges.
+namespace UnityEngine
+{
+	public struct Rect
+	{
+		float m_X;
+		float m_Y;
+		float m_Width;
+		float m_Height;
+
+		public Rect(float x, float y, float width, float height)
+		{
+			m_X = x;
+			m_Y = y;
+			m_Width = width;
+			m_Height = height;
+		}
+
+		public float x { get { return m_X; } set { m_X = value; } }
+		public float y { get { return m_Y; } set { m_Y = value; } }
+		public float width { get { return m_Width; } set { m_Width = value; } }
+		public float height { get { return m_Height; } set { m_Height = value; } }
+
+		public float xMin { get { return m_X; } set { float max = xMax; m_X = value; m_Width = max - m_X; } }
+		public float yMin { get { return m_Y; } set { float max = yMax; m_Y = value; m_Height = max - m_Y; } }
+		public float xMax { get { return m_X + m_Width; } set { m_Width = value - m_X; } }
+		public float yMax { get { return m_Y + m_Height; } set { m_Height = value - m_Y; } }
+
+		public void Set(float x, float y, float width, float height)
+		{
+			m_X = x;
+			m_Y = y;
+			m_Width = width;
+			m_Height = height;
+		}
+
+		public bool Contains(Vector2 point)
+		{
+			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+		}
+
+		public static bool operator ==(Rect a, Rect b) { return a.m_X == b.m_X && a.m_Y == b.m_Y && a.m_Width == b.m_Width && a.m_Height == b.m_Height; }
+		public static bool operator !=(Rect a, Rect b) { return !(a == b); }
+
+		public override bool Equals(object other) { return other is Rect && this == (Rect)other; }
+		public override int GetHashCode() { return m_X.GetHashCode() ^ (m_Width.GetHashCode() << 2) ^ (m_Y.GetHashCode() >> 2) ^ (m_Height.GetHashCode() >> 1); }
+		public override string ToString() { return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", m_X, m_Y, m_Width, m_Height); }
+	}
+}
