@@ -6,6 +6,7 @@ using GalriVo.DoctorWho;
 using GalriVo.DoctorWho.Config;
 using GalriVo.Managers;
 using GalriVo.Utility;
+using Text = GalriVo.Text;
 
 public class BagData
 {

@@ -6,7 +6,6 @@ using GalriVo.UIFramework;
 using GalriVo.DebugExtension;
 using GalriVo.Text;
 using GalriVo.Utility.Tools;
-using GalriVo.Utility.Time;
 using GalriVo.Utility.GoKitTween;
 
 public class BonusPointBox : UIDialog

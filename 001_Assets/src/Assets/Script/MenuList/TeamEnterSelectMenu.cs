@@ -3,6 +3,7 @@ using AdAgent;
 using GalriVo.Store;
 using GalriVo.UIFramework;
 using GalriVo.Utility;
+using GalriVo.Utility.Tools;
 using GalriVo.UITutorial;
 
 /// <summary>

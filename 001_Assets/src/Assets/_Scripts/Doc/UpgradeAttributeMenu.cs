@@ -13,7 +13,6 @@ using GalriVo.GameHelper;
 using GalriVo.IO;
 using GalriVo.SceneFramework;
 using GalriVo.UIFramework.Config;
-using GalriVo.UIFramework.Configs;
 using GalriVo.Utility.Algorithm;
 using GalriVo.Utility.GoKitTween;
 using GalriVo.Utility.Text;

@@ -255,7 +255,7 @@ namespace GalriVo.UIFramework
 		/// <param name='page'>
 		/// Page.
 		/// </param>
-		public void UpdatePage(int page)
+		public void UpdatePage(int page = 0)
 		{
 			if (page < 0)
 				page = 0;

@@ -424,7 +424,7 @@ namespace GalriVo.UIFramework
 			this.alpha = alpha;
 		}
 		
-		public void MakeVisible ( bool visible )
+		public void MakeVisible ( bool visible = true )
 		{
 			isVisible = visible;
 		}

@@ -19,7 +19,6 @@ using GalriVo.Text;
 using GalriVo.PerkSkillFrameWork;
 using GalriVo.PerkSkillFrameWork.Input;
 using GalriVo.PerkSkillFrameWork.Output;
-using GoKitTween = GalriVo.Utility.GoKitTween;
 using PerkSkillFrameWork = GalriVo.PerkSkillFrameWork;
 
 public partial class LevelScene : Scene, FSingleTouchableInterface, GemComboDestroyEventListen, BasicGemGameInterface

@@ -8,7 +8,7 @@ using GalriVo.Utility.Tools;
 using GalriVo.UITutorial;
 using GalriVo.DoctorWho.Config;
 using GalriVo.Text;
-using OTBSystem;
+using static OTBSystem;
 using GalriVo.Utility.GoKitTween;
 
 public class TeamSelectionMenu : ContentView {

@@ -8,7 +8,7 @@ namespace GalriVo.SkillFrameWork.Skills
     /// 增加游戏时间
     /// </summary>
     [Skill("IncreaseMoveTime")]
-    public class Skill_IncreaseMoveTime : BaseCharacterSkill<Skill_UseConvertGemsA2B>
+    public class Skill_IncreaseMoveTime : BaseCharacterSkill<Skill_IncreaseMoveTime>
     {
         [GmMethod("IncreaseMoveTime")]
         public override bool Run(params string[] parameters)

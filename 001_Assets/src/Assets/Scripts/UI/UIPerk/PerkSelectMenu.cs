@@ -8,7 +8,6 @@ using GalriVo.Utility;
 using GalriVo.Utility.Text;
 using GalriVo.Text;
 using GalriVo.Utility.Tools;
-using GoKitTween = GalriVo.Utility.GoKitTween;
 using GalriVo.UITutorial ;
 
 public class PerkSelectMenu : ContentView

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using GalriVo.UIFramework;
 using GalriVo.Utility.Tools;
 using GalriVo.Utility;
-using GalriVo.Animation;
 
 public class SuitData
 {

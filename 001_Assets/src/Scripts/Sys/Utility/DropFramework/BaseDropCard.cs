@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using GalriVo.Utility.Tools;
-using DropBuilder;
+using static GalriVo.DropFramework.DropBuilder;
 using JsonFx.Json;
 using GalriVo.Utility;
 using System.Reflection;

@@ -13,7 +13,6 @@ using GalriVo.Utility.Tools;
 using GalriVo.Utility.Animation;
 using GalriVo.Utility;
 using GalriVo.Effects;
-using GalriVo.Effects.ParticleEffect;
 using UnityEngine.Advertisements;
 
 

@@ -1,0 +1,5 @@
+// Whose episode a unit stars in (UnitContent.unit_type).
+public enum EpisodeType
+{
+    EP_TYPE_DOCTOR = 1
+}
