@@ -4,7 +4,7 @@ using GalriVo.Utility.Tools;
 
 namespace GalriVo.GemFramework
 {
-	public struct	GemDef
+	public class	GemDef
 	{
 		public uint         gemID;
 		public List<uint>   Values;

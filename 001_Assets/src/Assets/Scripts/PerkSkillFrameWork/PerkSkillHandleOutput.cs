@@ -307,7 +307,7 @@ namespace GalriVo.PerkSkillFrameWork
 			foreach (CommandOutput baseOutput in outputs)
 			{
 				Output.WAVE_STRONG_OPT wo = (Output.WAVE_STRONG_OPT)baseOutput;
-				if (wo.colortodamage.color == GalriVo.AtlantisFramework.AtlantisDefine.BRICK_TYPE.BrickType_None)
+				if (wo.colortodamage.color == 0)
 				{
 					continue;
 				}

@@ -291,7 +291,9 @@ public class ContentPatchProxy
     {
         unhookUpdate();
         m_PatchSuccess = success;
-        if (success && m_PatchData != null)
+        // The state is written only when the patch changed it: otherwise the shipped one stays in use.
+        if (success && m_PatchData != null && (m_Total > 0 || m_PatchData.version > config.version ||
+            config.broken_list.Count > 0 || hasEntries(m_PatchData.unPatchFiles) || hasEntries(m_PatchData.verifies)))
         {
             if (m_PatchData.version > config.version)
             {
@@ -305,6 +307,11 @@ public class ContentPatchProxy
         {
             notifyProgress(m_Loaded, 0, string.Empty);
         }
+    }
+
+    static bool hasEntries<T>(List<T> list)
+    {
+        return list != null && list.Count > 0;
     }
 
     void hookUpdate()

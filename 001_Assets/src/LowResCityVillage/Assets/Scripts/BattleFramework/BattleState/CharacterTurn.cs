@@ -238,14 +238,14 @@ namespace GalriVo.BattleFramework.BattleState
 
 
                     //change damage by color perks.
-                    PerkSkillFrameWork.Input.COLOR_DAMAGE_IPT colorddamageipt = new PerkSkillFrameWork.Input.COLOR_DAMAGE_IPT((uint)PerkSkillCommandType.Color_Normal_Damage);
+                    PerkSkillFrameWork.Input.COLOR_DAMAGE_IPT colorddamageipt = new PerkSkillFrameWork.Input.COLOR_DAMAGE_IPT((int)PerkSkillCommandType.Color_Normal_Damage);
                     colorddamageipt.color = color;
                     colorddamageipt.damage = battledamage.Value;
                     var colorDamageopt = Singleton<PerkSkillSys>.Instance.TriggetCommand(colorddamageipt) as GalriVo.PerkSkillFrameWork.Output.COLOR_DAMAGE_OPT;
                     perkValue += colorDamageopt.damage;
 
                   //change story skill
-                    PerkSkillFrameWork.Input.STORE_SKILL_TO_STRONG_COMMAND_IPT storeSkillToStrongCmdIpt = new PerkSkillFrameWork.Input.STORE_SKILL_TO_STRONG_COMMAND_IPT((uint)PerkSkillCommandType.Story_Skill_To_Strong);
+                    PerkSkillFrameWork.Input.STORE_SKILL_TO_STRONG_COMMAND_IPT storeSkillToStrongCmdIpt = new PerkSkillFrameWork.Input.STORE_SKILL_TO_STRONG_COMMAND_IPT((int)PerkSkillCommandType.Story_Skill_To_Strong);
                     storeSkillToStrongCmdIpt.color = characterDieCount;
                     storeSkillToStrongCmdIpt.value = battledamage.Value;
                     var storeSkillToStrongCmdOpt = Singleton<PerkSkillSys>.Instance.TriggetCommand(storeSkillToStrongCmdIpt) as GalriVo.PerkSkillFrameWork.Output.STORE_SKILL_TO_STRONG_COMMAND_OPT;
@@ -253,21 +253,21 @@ namespace GalriVo.BattleFramework.BattleState
 
                  //add hp or less command.
                     LevelScene levelScene = SceneManager.instance.currentScene as LevelScene;
-                    PerkSkillFrameWork.Input.ADD_DAMAGE_HP_OR_LESS_IPT addDamageIpt = new PerkSkillFrameWork.Input.ADD_DAMAGE_HP_OR_LESS_IPT((uint)PerkSkillCommandType.Add_Damager_Hp_Or_Less);
+                    PerkSkillFrameWork.Input.ADD_DAMAGE_HP_OR_LESS_IPT addDamageIpt = new PerkSkillFrameWork.Input.ADD_DAMAGE_HP_OR_LESS_IPT((int)PerkSkillCommandType.Add_Damager_Hp_Or_Less);
                     addDamageIpt.HpPercentage = ((float)levelScene.playerHp) / (float)levelScene.playMaxHp;
                     addDamageIpt.Dmage = battledamage.Value;
                     var adddamageopt = Singleton<PerkSkillSys>.Instance.TriggetCommand(addDamageIpt) as GalriVo.PerkSkillFrameWork.Output.ADD_DAMAGE_HP_OR_LESS_OPT;
                     perkValue += adddamageopt.addDAmage;
 
                  //add new combo damage strong .
-                    PerkSkillFrameWork.Input.COMBO_STRONG_IPT comboStrongIpt = new PerkSkillFrameWork.Input.COMBO_STRONG_IPT((uint)PerkSkillCommandType.combo_strong);
+                    PerkSkillFrameWork.Input.COMBO_STRONG_IPT comboStrongIpt = new PerkSkillFrameWork.Input.COMBO_STRONG_IPT((int)PerkSkillCommandType.combo_strong);
                     comboStrongIpt.totalcombo = _BattleSys.totalCombo;
                     comboStrongIpt.damage = battledamage.Value;
                     var ComboStrongOpt = Singleton<PerkSkillSys>.Instance.TriggetCommand(comboStrongIpt) as GalriVo.PerkSkillFrameWork.Output.COMBO_STRONG_OPT;
                     perkValue += ComboStrongOpt.damage;
 
                //match gem strong
-                    PerkSkillFrameWork.Input.MATCH_GEM_STRONG_IPT matchGemStrongIpt = new PerkSkillFrameWork.Input.MATCH_GEM_STRONG_IPT((uint)PerkSkillCommandType.match_gem_strong);
+                    PerkSkillFrameWork.Input.MATCH_GEM_STRONG_IPT matchGemStrongIpt = new PerkSkillFrameWork.Input.MATCH_GEM_STRONG_IPT((int)PerkSkillCommandType.match_gem_strong);
                     matchGemStrongIpt.damage = battledamage.Value;
                     matchGemStrongIpt.color=color;
                     matchGemStrongIpt.matchgemcount = _BattleSys.matchcolorcount[matchGemStrongIpt.color];
@@ -277,7 +277,7 @@ namespace GalriVo.BattleFramework.BattleState
                 //shape strong
                    if(_BattleSys.inThisBattleShpaName!=null)
                    {
-                       PerkSkillFrameWork.Input.SHAPE_DAMAGE_IPT shapeDamageStrongIpt = new PerkSkillFrameWork.Input.SHAPE_DAMAGE_IPT((uint)PerkSkillCommandType.Shape_Damage);
+                       PerkSkillFrameWork.Input.SHAPE_DAMAGE_IPT shapeDamageStrongIpt = new PerkSkillFrameWork.Input.SHAPE_DAMAGE_IPT((int)PerkSkillCommandType.Shape_Damage);
                        shapeDamageStrongIpt.shapename = new Dictionary<string, int>(_BattleSys.inThisBattleShpaName);
                        shapeDamageStrongIpt.damage = battledamage.Value;
                        var shapeDamageStrongOpt = Singleton<PerkSkillSys>.Instance.TriggetCommand(shapeDamageStrongIpt) as GalriVo.PerkSkillFrameWork.Output.SHAPE_DAMAGE_OPT;
@@ -285,7 +285,7 @@ namespace GalriVo.BattleFramework.BattleState
                    }
 
               //leech attack
-                  PerkSkillFrameWork.Input.LEECH_COMMAND_ID_IPT leechCmdIpt = new PerkSkillFrameWork.Input.LEECH_COMMAND_ID_IPT((uint)PerkSkillCommandType.LEECH);
+                  PerkSkillFrameWork.Input.LEECH_COMMAND_ID_IPT leechCmdIpt = new PerkSkillFrameWork.Input.LEECH_COMMAND_ID_IPT((int)PerkSkillCommandType.LEECH);
                   leechCmdIpt.commandtype = PerkSkillFrameWork.Input.LEECH_COMMAND_ID_IPT.CommandType.ATTACK;
                   var leechCmdOpt = Singleton<PerkSkillSys>.Instance.TriggetCommand(leechCmdIpt) as GalriVo.PerkSkillFrameWork.Output.LEECH_COMMAND_ID_OPT;
                   perkValue += (int)(battledamage.Value * leechCmdOpt.totoalrate);
@@ -410,7 +410,7 @@ namespace GalriVo.BattleFramework.BattleState
 
                 if (count != 0)
                 {
-                    PerkSkillFrameWork.Input.VAMPIRE_IPT vampireipt = new PerkSkillFrameWork.Input.VAMPIRE_IPT((uint)PerkSkillCommandType.VAMPIRE);
+                    PerkSkillFrameWork.Input.VAMPIRE_IPT vampireipt = new PerkSkillFrameWork.Input.VAMPIRE_IPT((int)PerkSkillCommandType.VAMPIRE);
                     vampireipt.HitCount = count;
                     PerkSkillFrameWork.Output.VAMPIRE_OPT opt = Singleton<PerkSkillSys>.Instance.TriggetCommand(vampireipt) as GalriVo.PerkSkillFrameWork.Output.VAMPIRE_OPT;
 
@@ -462,7 +462,7 @@ namespace GalriVo.BattleFramework.BattleState
                 int addhp = 0;
 
                 //恢复血量技能
-                PerkSkillFrameWork.Input.AUTO_HEAL_HP_OR_LESS_IPT autohealipt = new PerkSkillFrameWork.Input.AUTO_HEAL_HP_OR_LESS_IPT((uint)PerkSkillCommandType.Auto_Heal_Hp_Or_Less);
+                PerkSkillFrameWork.Input.AUTO_HEAL_HP_OR_LESS_IPT autohealipt = new PerkSkillFrameWork.Input.AUTO_HEAL_HP_OR_LESS_IPT((int)PerkSkillCommandType.Auto_Heal_Hp_Or_Less);
                 autohealipt.MaxHp = scene.playMaxHp;
                 autohealipt.HpPercentage = ((float)scene.playerHp) / (float)scene.playMaxHp;
                 var autohealopt = Singleton<PerkSkillSys>.Instance.TriggetCommand(autohealipt) as GalriVo.PerkSkillFrameWork.Output.AUTO_HEAL_HP_OR_LESS_OPT;
@@ -470,7 +470,7 @@ namespace GalriVo.BattleFramework.BattleState
 
 
                 //结束回合恢复
-                PerkSkillFrameWork.Input.AUTO_HEAL_IPT autoTurnHealIpt = new PerkSkillFrameWork.Input.AUTO_HEAL_IPT((uint)PerkSkillCommandType.Auto_Heal);
+                PerkSkillFrameWork.Input.AUTO_HEAL_IPT autoTurnHealIpt = new PerkSkillFrameWork.Input.AUTO_HEAL_IPT((int)PerkSkillCommandType.Auto_Heal);
 
                 autoTurnHealIpt.playerMaxHp = scene.playMaxHp;
                 autoTurnHealIpt.totalcombo = _BattleSys.totalCombo;
@@ -480,14 +480,14 @@ namespace GalriVo.BattleFramework.BattleState
 
                 if (_BattleSys.inThisBattleShpaName != null)
                 {
-                    PerkSkillFrameWork.Input.SHAPE_CURE_RATE_IPT shapecureipt = new PerkSkillFrameWork.Input.SHAPE_CURE_RATE_IPT((uint)PerkSkillCommandType.Shape_Cure);
+                    PerkSkillFrameWork.Input.SHAPE_CURE_RATE_IPT shapecureipt = new PerkSkillFrameWork.Input.SHAPE_CURE_RATE_IPT((int)PerkSkillCommandType.Shape_Cure);
                     shapecureipt.shapename = new Dictionary<string, int>(_BattleSys.inThisBattleShpaName);
                     shapecureipt.PlayerMaxHp = scene.playMaxHp;
                     var storeskillopt = Singleton<PerkSkillSys>.Instance.TriggetCommand(shapecureipt) as GalriVo.PerkSkillFrameWork.Output.SHAPE_CURE_RATE_OPT;
                     addhp += storeskillopt.addhp;
                 }
 
-                PerkSkillFrameWork.Input.LEECH_COMMAND_ID_IPT leechCmdIpt = new PerkSkillFrameWork.Input.LEECH_COMMAND_ID_IPT((uint)PerkSkillCommandType.LEECH);
+                PerkSkillFrameWork.Input.LEECH_COMMAND_ID_IPT leechCmdIpt = new PerkSkillFrameWork.Input.LEECH_COMMAND_ID_IPT((int)PerkSkillCommandType.LEECH);
                 leechCmdIpt.commandtype = PerkSkillFrameWork.Input.LEECH_COMMAND_ID_IPT.CommandType.HP;
                 var leechCmdOpt = Singleton<PerkSkillSys>.Instance.TriggetCommand(leechCmdIpt) as GalriVo.PerkSkillFrameWork.Output.LEECH_COMMAND_ID_OPT;
                 if (leechCmdOpt.totoalrate > 0)

@@ -105,7 +105,7 @@ namespace GalriVo.BattleFramework.BattleState
 
                     m.Release();
                     //实体死亡增加冷却技能使用
-                    ENMEY_DIE_TO_ADD_DOCTOR_CD_IPT ipt = new ENMEY_DIE_TO_ADD_DOCTOR_CD_IPT((uint)PerkSkillCommandType.Doctor_CD);
+                    ENMEY_DIE_TO_ADD_DOCTOR_CD_IPT ipt = new ENMEY_DIE_TO_ADD_DOCTOR_CD_IPT((int)PerkSkillCommandType.Doctor_CD);
                     ENMEY_DIE_TO_ADD_DOCTOR_CD_OPT opt = Singleton<PerkSkillSys>.Instance.TriggetCommand(ipt) as GalriVo.PerkSkillFrameWork.Output.ENMEY_DIE_TO_ADD_DOCTOR_CD_OPT;
                     DWCharacterManager.Instance.GetEnitybyEID<CharacterAbility>(eid).Decrement(opt.addCombo);
                 }

@@ -1,0 +1,7 @@
+namespace GalriVo.ComboSys
+{
+	public interface GemComboDestroyEventListen
+	{
+		void processEvent(EventData eventData);
+	}
+}
