@@ -1,5 +1,6 @@
 // Stand-in for the Unity player: what Unity does to run the game. It puts the game's start component,
 // SceneManager, on a GameObject, runs frames at a fixed 1/30 s, and turns typed commands into the device's input:
+// The game's servers are the stand-ins of stubs/GameServers, which the game's address settings are pointed at.
 //   wait S | tap X Y | drag X1 Y1 X2 Y2 [X3 Y3 ...] | back | pause | resume | screen | quit
 // Coordinates are the stage's (origin bottom-left, 640 x 960). `screen` prints the stage as a tree, one visible node a
 // line: its class, its name where it has one, its text or element name, and its stage rectangle.
@@ -22,6 +23,10 @@ public class Player
 	{
 		PlayerLoop.Reset();
 		Application.persistentDataPath = dataPath;
+		// The game's servers are stand-ins on this machine; the game's settings point at them.
+		GameServers.Register();
+		ContentConfig.SERVER_IP = GameServers.PatchServerAddress;
+		GalriVo.DoctorWho.Config.AppInformation.SERVICE_SERVER_IP = GameServers.ServiceServerAddress;
 		new GameObject("SceneManager").AddComponent<SceneManager>();
 		PlayerLoop.Frame();
 	}

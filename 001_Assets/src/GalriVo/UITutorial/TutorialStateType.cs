@@ -10,5 +10,7 @@ namespace GalriVo.UITutorial
         TARDIS,
         HOME,
         COMPLETE,
+        none = NONE,
+        DONE = COMPLETE,
 	}
 }

@@ -55,7 +55,7 @@ public class ContentConfig
         };
     }
 
-    public static string SERVER_IP = "http://localhost/patch"; // this machine's stand-in of the patch server
+    public static string SERVER_IP = ServerList.data[EServerType.AmazonLive].address;
     public static int PATCH_STATE = (int) EPatchState.Release;
 
     public static string PATCH_URL_PHP

@@ -86,7 +86,7 @@ public class BagDetailView : ContentView {
 			SetUnitAttributeTypeImage(unit_content, detail_view.GetObjectByPath("doctor_head"));
 		}
 		else {
-			DebugUtils.Log("Unit No Attribute");
+			GalriVo.Utility.DebugUtils.Log("Unit No Attribute");
 		}
 		
 		// name
