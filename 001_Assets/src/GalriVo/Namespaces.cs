@@ -73,6 +73,7 @@ namespace CitMainGame.Hero { }
 namespace CitMainGame.Menu { }
 namespace Content { }
 namespace GalriVoGameState { }
+namespace P31.ContentPatching { }
 namespace PRODUCTION { }
 namespace RA { }
 namespace stdCOMMUNICATION_GIFTFRAMEWORK { }

@@ -310,7 +310,7 @@ public partial class LevelScene : Scene,FSingleTouchableInterface,GemComboDestro
     }
 
     [GmMethod("ChangeTouchTime")]
-    public bool GMChangeTouchTime(string[] parameters)
+    public bool GMChangeTouchTime(params string[] parameters)
     {
         if (parameters.Length < 2)
         {

@@ -675,7 +675,7 @@ public class BagData
         return false;
     }
 
-    public bool AddNewSuit(uint id,bool defaultSuit,bool postNotification)
+    public bool AddNewSuit(uint id,bool defaultSuit = false,bool postNotification = false)
     {
         if(!canPutInBagMore(id,(uint)ContentManager.ContentType.Suit,false,false))
         {
@@ -926,7 +926,7 @@ public class BagData
         StorageSlot += quantity;
     }
 
-    public bool canPutInBagMore(uint id, uint type, bool newUnit, bool levelUnit)
+    public bool canPutInBagMore(uint id, uint type, bool newUnit = false, bool levelUnit = false)
     {
         if(0 != id)
         {

@@ -324,9 +324,10 @@ namespace GalriVo.GameStateFramework.LevelSceneState
 			}
 			else
 			{
-				this._NextState = 22;
+				this._NextState = 19;
 
                 GemComboManager.Instance.endDestoryCombo();
+				this.scene.battleSys.StartFlowState(0);
 			}
 		}
 
@@ -873,7 +874,7 @@ namespace GalriVo.GameStateFramework.LevelSceneState
 		{
 			if (this.scene.IsFlushGem)
 			{
-				this.scene.GMKillAllGems();
+				this.scene.GMKillAllGems(null);
 			}
 
 			return true;

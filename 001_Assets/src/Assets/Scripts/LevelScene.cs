@@ -30,50 +30,6 @@ using GalriVo.ComboSys;
 
 public partial class LevelScene : Scene, FSingleTouchableInterface, GemComboDestroyEventListen, BasicGemGameInterface
 {
-    #region class Defination
-
-    enum ModeType
-    {
-        Normal,
-        TurnLimit,
-    }
-
-    #region class TutorialData
-    class TutorialData
-    {
-        public class RowColData
-        {
-            public int row;
-            public int col;
-            public uint EID;
-            public RowColData(int r, int c, uint e)
-            {
-                row = r;
-                col = c;
-                EID = e;
-            }
-        };
-
-        public void OpenTutorialGem(RowColData fromData, RowColData toData)
-        {
-            fromPos.row = fromData.row;
-            fromPos.col = fromData.col;
-            fromEID = fromData.EID;
-            toPos.row = toData.row;
-            toPos.col = toData.col;
-            toEID = toData.EID;
-
-            pathData.Clear();
-        }
-
-        public RowColData fromPos = new RowColData(0, 0, 0);
-        public RowColData toPos = new RowColData(0, 0, 0);
-        public List<RowColData> pathData = new List<RowColData>();
-        public uint fromEID = 0;
-        public uint toEID = 0;
-    }
-    #endregion
-    #endregion
 
     #region CommandLine
 

@@ -535,8 +535,8 @@ public class LoadingScene : Scene
 
         UserData.Instance.droppableList.Add("LevelDrop", DropList);
 
-        SeasonConfigContent config = (SeasonConfigContent)ContentManager.instance.findContent(ContentType.SeasonConfig);
-        foreach (SeasonConfigContent.Season season in config.season_data)
+        SeasonConfigContent seasonConfig = (SeasonConfigContent)ContentManager.instance.findContent(ContentType.SeasonConfig);
+        foreach (SeasonConfigContent.Season season in seasonConfig.season_data)
         {
             List<List<DropData.DropInfo>> roll_data = new List<List<DropData.DropInfo>>();
             season.roll_data.getDropInfoList(roll_data, null);

@@ -30,11 +30,6 @@ namespace GalriVo.ComboSys
 			get { return m_Combos.Count; }
 		}
 
-		public int totalCombo
-		{
-			get { return m_TotalCombo; }
-		}
-
 		public void RegisterDestoryEvent(GemComboDestroyEventListen listener)
 		{
 			if (!m_Listeners.Contains(listener))

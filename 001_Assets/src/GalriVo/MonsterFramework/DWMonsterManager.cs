@@ -104,10 +104,6 @@ namespace GalriVo.MonsterFramework
 			return m_MonsterObjects.Find(monsterObject => monsterObject.EID == eid);
 		}
 
-		public MonsterObject GetMonsterObjByEID(int eid)
-		{
-			return GetMonsterObjByEID((uint)eid);
-		}
 
 		// The monster's place in monsterObjects, -1 if it is not there.
 		public int GetIndexByEID(uint eid)
@@ -115,10 +111,6 @@ namespace GalriVo.MonsterFramework
 			return m_MonsterObjects.FindIndex(monsterObject => monsterObject.EID == eid);
 		}
 
-		public int GetIndexByEID(int eid)
-		{
-			return GetIndexByEID((uint)eid);
-		}
 
 		public IEnumerable<uint> GetAllEID()
 		{

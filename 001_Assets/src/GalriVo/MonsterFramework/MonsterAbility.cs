@@ -54,7 +54,7 @@ namespace GalriVo.MonsterFramework
 		}
 
 		// From the level, one value "name,cd,cd,rate,count,link_image,roll_hp,gmname[,parameter...]"; from the GM
-		// command AssignAbility, "skill, nowround, maxround, rate, usecount[, parameter]", which is used next.
+		// command AssignAbility, "ability, nowround, maxround, rate, usecount[, parameter]", which is used next.
 		public override void AssignData(object obj, params string[] parameters)
 		{
 			bool isFromLevel = parameters.Length == 1;
@@ -78,7 +78,11 @@ namespace GalriVo.MonsterFramework
 			}
 			else
 			{
-				ability.command = values[0];
+				// The skill of the Config ability of that id, else the skill of that name.
+				AbilityData config = new AbilityData();
+				config.id = values[0];
+				string command = config.getAbilityGMName();
+				ability.command = string.IsNullOrEmpty(command) ? values[0] : command;
 				for (int i = 5; i < values.Length; i++)
 				{
 					ability.parameters.Add(values[i]);

@@ -36,7 +36,6 @@ using GalriVo.DialogStoryComponents;
 using GalriVo.FutileExt;
 
 using Rect = GalriVo.Utility.Math.Rect;
-using StartState = GalriVo.GameStateFramework.TurnBaseStartState;
 #endregion
 
 public partial class LevelScene : Scene,FSingleTouchableInterface,GemComboDestroyEventListen,BasicGemGameInterface

@@ -462,18 +462,6 @@ public partial class LevelScene:Scene ,FSingleTouchableInterface ,GemComboDestro
 
     #region Tutorial Related
 
-    public class TutorialData
-    {
-        /// <summary>
-        /// 表示到某一步時要key的寶石eid
-        /// </summary>
-        public statusData[] status;
-
-        /// <summary>
-        /// 記錄玩家卡關執行次數
-        /// </summary>
-        public int ExecNumber { get; set; }
-    }
     public TutorialData tutorialData { get { return _tutorialData; } }
 
     #endregion
@@ -865,7 +853,7 @@ public partial class LevelScene:Scene ,FSingleTouchableInterface ,GemComboDestro
                 }
                 else
                 {
-                    return levelBuilder.GenerateRandomGemID();
+                    return levelBuilder.GenerateRandomGemID(_currLevelIndex);
                 }
             }
         }

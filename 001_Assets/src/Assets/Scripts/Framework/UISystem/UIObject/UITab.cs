@@ -16,7 +16,7 @@ namespace GalriVo.UIFramework
 			public Color _Color;
 			public string _FontName;
 			
-			public UITabElementAttribute(bool IsText, bool IsSprite, string name, string att, Color color, string FontName, int index = -1)
+			public UITabElementAttribute(bool IsText, bool IsSprite, string name, string att, Color color, string FontName = "", int index = -1)
 			{
 				this.IsText = IsText;
 				this.IsSprite = IsSprite;
