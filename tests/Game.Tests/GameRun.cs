@@ -9,12 +9,14 @@ using Xunit;
 // folder; the game's log is kept in Log instead of standard error.
 public sealed class GameRun : IDisposable
 {
-	public readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+	public readonly string DataPath;
 	public readonly System.Text.StringBuilder Log = new System.Text.StringBuilder();
 	public readonly Player Player;
 
-	public GameRun()
+	// A new player, or (dataPath given) the same player coming back.
+	public GameRun(string dataPath = null)
 	{
+		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		UnityEngine.Debug.output = line => Log.AppendLine(line);
 		Player = new Player(DataPath);
 	}
@@ -42,5 +44,31 @@ public sealed class GameRun : IDisposable
 		catch (IOException)
 		{
 		}
+	}
+}
+
+// The player as its own process (`dotnet UnityPlayer.dll --data DIR`), for runs that must start as fresh as a new
+// start of the app: it returns each `screen` the commands asked for.
+public static class PlayerProcess
+{
+	public static string[] Screens(string dataPath, params string[][] commandLists)
+	{
+		string[] commands = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.SelectMany(commandLists, c => c));
+		System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("dotnet");
+		start.ArgumentList.Add(typeof(Player).Assembly.Location);
+		start.ArgumentList.Add("--data");
+		start.ArgumentList.Add(dataPath);
+		start.RedirectStandardInput = true;
+		start.RedirectStandardOutput = true;
+		start.RedirectStandardError = true;
+		using System.Diagnostics.Process process = System.Diagnostics.Process.Start(start);
+		process.ErrorDataReceived += (sender, e) => { };
+		process.BeginErrorReadLine();
+		foreach (string command in commands)
+			process.StandardInput.WriteLine(command);
+		process.StandardInput.WriteLine("quit");
+		string output = process.StandardOutput.ReadToEnd();
+		process.WaitForExit();
+		return System.Text.RegularExpressions.Regex.Split(output, "(?m)^(?=FStage)");
 	}
 }

@@ -434,6 +434,7 @@ namespace GalriVo.UIFramework
                 for (int i = 0; i < allText.Count; ++i)
                 {
                     string textLine = allText[i];
+                    text = string.Empty;
                     float currentWidthInPixel = 0;
                     int j = 0;
                     foreach (char letter in textLine)
