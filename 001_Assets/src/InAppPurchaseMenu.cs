@@ -1109,13 +1109,13 @@ public class InAppPurchaseMenu : ContentView
 
 				newTardis.SetActive(true);															//Set the tardis active
 				newTardis.gameObject.transform.position = new Vector3(-720f, 0f, 0f);				//Left off screen
-				UIObject resultBg = GetObjectByName("roll_result_bg");
-				if(resultBg != null)
-					resultBg.isVisible = true;														//show the roll result
-				m_Parent.EnableSlidingMenu(false);													//Disable sliding menu
-				PrepareAndShowResult(item, false);													//Add to bag and so forth
 			}
 		}
+		UIObject resultBg = GetObjectByName("roll_result_bg");									//the result shows with or without the Tardis prefab
+		if(resultBg != null)
+			resultBg.isVisible = true;															//show the roll result
+		m_Parent.EnableSlidingMenu(false);														//Disable sliding menu
+		PrepareAndShowResult(item, false);														//Add to bag and so forth
 	}
 
 	private void UpdateBagWithNewItem(InGameContentInfo item)

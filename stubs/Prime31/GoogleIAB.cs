@@ -1,7 +1,8 @@
 // Stand-in for Prime31's Google In-App Billing plugin (GoogleIAB, GoogleIABManager, GooglePurchase, GoogleSkuInfo):
 // a store where nothing is paid. Billing is supported and the requested items are listed, but a purchase fails as
 // the store answers when the player does not pay (response 1, user canceled). Only a test's own call,
-// GoogleIAB.SetPaidForTest(true), makes purchases go through. As on the device, the answers come on a later frame.
+// GoogleIAB.SetPaidForTest(true), makes purchases go through; the store signs what it sells, and an item still owned
+// can't be bought again. As on the device, the answers come on a later frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -50,10 +51,20 @@ public class GoogleIABManager : MonoBehaviour
 
 	static GoogleIABManager()
 	{
+		// A new start of the app: no answer pending and nobody listening yet.
 		PlayerLoop.reset += () =>
 		{
 			s_Instance = null;
 			s_Answers.Clear();
+			billingSupportedEvent = null;
+			billingNotSupportedEvent = null;
+			queryInventorySucceededEvent = null;
+			queryInventoryFailedEvent = null;
+			purchaseCompleteAwaitingVerificationEvent = null;
+			purchaseSucceededEvent = null;
+			purchaseFailedEvent = null;
+			consumePurchaseSucceededEvent = null;
+			consumePurchaseFailedEvent = null;
 		};
 	}
 
@@ -89,14 +100,29 @@ public static class GoogleIAB
 	static int s_Orders;
 	static readonly List<GooglePurchase> s_Owned = new List<GooglePurchase>();
 
+	// What the player owns is the store account's: it outlives a new start of the app (for the life of the process).
 	static GoogleIAB()
 	{
 		PlayerLoop.reset += () =>
 		{
 			s_Bound = false;
 			s_PaidForTest = false;
-			s_Owned.Clear();
 		};
+	}
+
+	// The store signs each purchase's data, as Google Play does with the app's key pair; a receipt check (the
+	// service-server stand-in) tells a receipt the store issued from any other.
+	static readonly byte[] s_SigningKey = System.Text.Encoding.ASCII.GetBytes("stand-in store key");
+
+	internal static string Sign(string purchaseData)
+	{
+		using (System.Security.Cryptography.HMACSHA256 hmac = new System.Security.Cryptography.HMACSHA256(s_SigningKey))
+			return Convert.ToBase64String(hmac.ComputeHash(System.Text.Encoding.UTF8.GetBytes(purchaseData)));
+	}
+
+	internal static bool IsSignedByStore(string purchaseData, string signature)
+	{
+		return purchaseData != null && signature == Sign(purchaseData);
 	}
 
 	// For tests only: whether the player pays for the purchases that follow.
@@ -123,9 +149,10 @@ public static class GoogleIAB
 			GoogleIABManager.Answer(() => GoogleIABManager.QueryInventoryFailed("Billing service is not bound (response: 3:Billing Unavailable)"));
 			return;
 		}
-		List<GooglePurchase> owned = s_Owned.FindAll(purchase => Array.IndexOf(skus, purchase.productId) >= 0);
+		// As Google Play's inventory: every purchase owned, and the details of the items asked for.
+		List<GooglePurchase> owned = new List<GooglePurchase>(s_Owned);
 		List<GoogleSkuInfo> listed = new List<GoogleSkuInfo>();
-		foreach (string sku in skus)
+		foreach (string sku in skus ?? new string[0])
 			listed.Add(new GoogleSkuInfo { productId = sku, title = sku, price = "US$0.99", description = sku });
 		GoogleIABManager.Answer(() => GoogleIABManager.QueryInventorySucceeded(owned, listed));
 	}
@@ -137,8 +164,14 @@ public static class GoogleIAB
 			GoogleIABManager.Answer(() => GoogleIABManager.PurchaseFailed("User canceled. (response: 1:User Canceled)", 1));
 			return;
 		}
-		GooglePurchase purchase = new GooglePurchase { orderId = "GPA.TEST-" + (++s_Orders), productId = sku, purchaseToken = Guid.NewGuid().ToString("N"), signature = "" };
+		if (s_Owned.Exists(owned => owned.productId == sku))
+		{
+			GoogleIABManager.Answer(() => GoogleIABManager.PurchaseFailed("Unable to buy item (response: 7:Item Already Owned)", 7));
+			return;
+		}
+		GooglePurchase purchase = new GooglePurchase { orderId = "GPA.TEST-" + (++s_Orders), productId = sku, purchaseToken = Guid.NewGuid().ToString("N") };
 		purchase.originalJson = MiniJsonExtensions.toJson(new Dictionary<string, object> { { "orderId", purchase.orderId }, { "productId", sku }, { "purchaseToken", purchase.purchaseToken } });
+		purchase.signature = Sign(purchase.originalJson);
 		s_Owned.Add(purchase);
 		GoogleIABManager.Answer(() =>
 		{

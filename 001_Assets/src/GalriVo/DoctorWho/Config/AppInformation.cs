@@ -10,5 +10,8 @@ namespace GalriVo.DoctorWho.Config
 
 		// The address of the game's service server (promotion codes, logs, save upload, receipt checks); a setting.
 		public static string SERVICE_SERVER_IP = "http://localhost/service";
+
+		// The game's licence key for Google Play billing (IAPBindingsAndroid.init); a placeholder.
+		public const string GOOGLE_PLAY_PUBLIC_KEY = "YOUR_GOOGLE_PLAY_PUBLIC_KEY";
 	}
 }

@@ -114,6 +114,9 @@ public class SceneManager : MonoBehaviour
 	{
 		UserData.Instance.CreateNewOrLoad(false);
 
+		// The store's billing service is bound once, at the start of the app.
+		GalriVo.InAppPurchase.IAPBindingsAndroid.init(GalriVo.DoctorWho.Config.AppInformation.GOOGLE_PLAY_PUBLIC_KEY);
+
 		goScene(new LogoScene());
 	}
 

@@ -1,0 +1,206 @@
+using System.IO;
+using GalriVo.DoctorWho.Config;
+using GalriVo.InAppPurchase;
+using Xunit;
+
+// The store (InAppPurchaseMenu, from the drawer's Store entry): crystals bought through the billing stand-in, rolls,
+// sets. The billing stand-in answers unpaid; only GoogleIAB.SetPaidForTest makes it pay.
+public class StoreTests : System.IDisposable
+{
+	const uint Crystal = 45;
+
+	static readonly string[] ToStore = { "wait 7", "tap 320 300", "wait 1", "tap 450 360", "wait 3", "tap 15 480", "wait 1", "tap 120 480", "wait 2" };
+	static readonly string[] CrystalsTab = { "tap 510 830", "wait 1" };
+	static readonly string[] OkOrYes = { "tap 320 360", "wait 1" };
+	// Back to the news page: the store ends and lets go of the billing events.
+	static readonly string[] Leave = { "tap 100 50", "wait 1" };
+
+	// A player past the tutorials (the store's crystal tutorial too) with this many crystals, coming back.
+	internal static GameRun Returning(int crystals)
+	{
+		string data;
+		using (GameRun first = new GameRun())
+		{
+			NewPlayer();
+			first.Do("wait 7", "tap 320 300", "wait 1", "tap 450 360", "wait 8");
+			UserData.Instance.data.UITutorialState = 7;
+			UserData.Instance.data.TutorialCrystal = true;
+			UserData.Instance.data.bag_data.AddItem(Crystal, crystals);
+			UserData.Instance.Save(false);
+			first.Do("quit");
+			data = first.DataPath + "-again";
+			Directory.CreateDirectory(data);
+			foreach (string file in Directory.GetFiles(first.DataPath))
+				File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+		}
+		return new GameRun(data);
+	}
+
+	// The game's save lives in a static: a new player in this process starts from a new one, as in a new process.
+	internal static void NewPlayer()
+	{
+		UserData.Instance.data = new Data();
+		UserData.Instance.data.loginData = new LoginData();
+		GalriVo.UIFramework.UIDialog.DialogStack.Clear();
+	}
+
+	public void Dispose()
+	{
+		NewPlayer();
+	}
+
+	static int Crystals()
+	{
+		ItemData item = UserData.Instance.data.bag_data.GetItemByID(Crystal);
+		return item == null ? 0 : item.count;
+	}
+
+	[Fact]
+	public void CrystalPageListsTheStoreItemsAnUnpaidPurchaseFailsAPaidOneAddsCrystalsAndIsVerified()
+	{
+		using GameRun run = Returning(0);
+		run.Do(ToStore);
+		run.Do(CrystalsTab);
+		string page = run.Screen();
+		Assert.Contains("text=\"android_dwlegacy_crystalpack_100\"", page);
+		Assert.Contains("text=\"170 crystals\"", page);
+		Assert.Contains("text=\"US$0.99\"", page);
+
+		run.Do("tap 320 710", "wait 1");
+		Assert.Contains("The purchase failed", run.Screen());
+		Assert.Equal(0, Crystals());
+		run.Do(OkOrYes);
+
+		GoogleIAB.SetPaidForTest(true);
+		run.Do("tap 320 200", "wait 1");
+		Assert.Equal(70, Crystals());
+		Assert.False(UserData.Instance.data.IsFanAreaLocked);
+		run.Do(OkOrYes);
+		Assert.Contains("You received 70 crystals!", run.Screen());
+		Assert.Equal("{}", IAPBindingsAndroid.GetUnverifiedPurchases().Trim());
+		Assert.DoesNotContain("Verify failed", run.Log.ToString());
+		run.Do(OkOrYes);
+		run.Do(OkOrYes);
+		run.Do(Leave);
+		Assert.Contains("NewsMenu", run.Screen());
+	}
+
+	[Fact]
+	public void AReceiptTheServerCannotCheckIsKeptAndCheckedAtTheNextVisitToTheCrystalPage()
+	{
+		using GameRun run = Returning(0);
+		string server = AppInformation.SERVICE_SERVER_IP;
+		try
+		{
+			AppInformation.SERVICE_SERVER_IP = "http://unreachable.invalid/service";
+			run.Do(ToStore);
+			run.Do(CrystalsTab);
+			GoogleIAB.SetPaidForTest(true);
+			run.Do("tap 320 710", "wait 1");
+			Assert.Equal(1, Crystals());
+			Assert.Contains("\"unverified_", IAPBindingsAndroid.GetUnverifiedPurchases());
+		}
+		finally
+		{
+			AppInformation.SERVICE_SERVER_IP = server;
+		}
+
+		run.Do(OkOrYes);
+		run.Do(Leave);
+		run.Do("tap 15 480", "wait 1", "tap 120 480", "wait 2");
+		run.Do(CrystalsTab);
+		Assert.Equal("{}", IAPBindingsAndroid.GetUnverifiedPurchases().Trim());
+		Assert.Equal(1, Crystals());
+		run.Do(Leave);
+	}
+
+	static bool Owns(uint unit)
+	{
+		BagData bag = UserData.Instance.data.bag_data;
+		return bag.DoctorUnit.Exists(u => u.id == unit) || bag.CompanionUnit.Exists(u => u.id == unit);
+	}
+
+	[Fact]
+	public void ARollSpendsTheSeasonsCrystalsAddsTheRolledUnitAndShowsItThenTooFewCrystalsLeadToTheCrystalPage()
+	{
+		using GameRun run = Returning(7);
+		run.Do(ToStore);
+		Assert.Contains("text=\"Season 7\"", run.Screen());
+		run.Do("tap 320 710", "wait 1");
+		Assert.Contains("text=\"Spend 5 crystals?\"", run.Screen());
+		run.Do("tap 190 360", "wait 1");
+		string result = run.Screen();
+		Assert.Contains("UIText \"roll_result_text\"", result);
+		Assert.Equal(2, Crystals());
+		Assert.True(Owns(16) ^ Owns(30));
+		Assert.Contains(Owns(16) ? "The Archivist" : "Jonah Reyes", result);
+
+		run.Do("tap 320 50", "wait 1");
+		Assert.DoesNotContain("roll_result_text", run.Screen());
+		run.Do("tap 320 710", "wait 1");
+		Assert.Contains("text=\"Not enough crystals.\"", run.Screen());
+		run.Do("tap 190 360", "wait 1");
+		Assert.Contains("text=\"170 crystals\"", run.Screen());
+		Assert.Equal(2, Crystals());
+		run.Do(Leave);
+	}
+
+	[Fact]
+	public void ASetBoughtWithCrystalsAddsItsUnitAndOutfitAndLeavesTheList()
+	{
+		using GameRun run = Returning(12);
+		run.Do(ToStore);
+		run.Do("tap 320 830", "wait 1");
+		Assert.Contains("text=\"Starter Set\"", run.Screen());
+		run.Do("tap 320 710", "wait 1");
+		Assert.Contains("Buy Jonah Reyes and the Formal", run.Screen());
+		run.Do("tap 190 360", "wait 1");
+		Assert.Equal(4, Crystals());
+		Assert.True(Owns(30));
+		Assert.True(UserData.Instance.data.bag_data.UserSuitList.Exists(suit => suit.id == 105));
+		string after = run.Screen();
+		Assert.Contains("Jonah Reyes has joined you!", after);
+		Assert.Contains("text=\"No sets to buy.\"", after);
+		run.Do(OkOrYes);
+		run.Do(Leave);
+	}
+
+	// The billing path of a paid episode pack, driven as EpisodeEntryMenu drives it (its page is the episodes issue's):
+	// the Google helper buys the pack's SKU, which unlocks it; the store refuses it a second time, and a restore on a
+	// new install of the game finds it again.
+	[Fact]
+	public void APaidPackIsBoughtOnceThroughTheGoogleHelperAndRestoredOnANewInstall()
+	{
+		using GameRun run = Returning(0);
+		run.Do("wait 7", "tap 320 300", "wait 1", "tap 450 360", "wait 3");
+		InAppPurcahseHelper helper = InAppPurcahseHelper.CreateHelper();
+		helper.Initialize(null, IAPLevelKeyData.PurchaseLevelPack);
+		string sku = helper.ResolveSKUName(IAPLevelKeyData.SonicAdventurePack), bought = null, failed = null;
+		System.Collections.Generic.List<string> restored = null;
+		helper.DoOnPurchaseComplete = result => bought = result;
+		helper.DoOnPurchaseFailed = result => failed = result;
+		helper.DoOnRestoreCompleted = purchases => restored = purchases["success"];
+
+		helper.BuyProduct(sku);
+		run.Do("wait 0.1");
+		Assert.Equal("User canceled. ", failed);
+		GoogleIAB.SetPaidForTest(true);
+		helper.BuyProduct(sku);
+		run.Do("wait 0.1");
+		Assert.Equal(sku, bought);
+		Assert.True(UserData.UnlockPaidLevelPack(bought));
+		Assert.True(UserData.Instance.IsPaidPackByName(LevelProgress.PACK_ADVENTURE));
+		helper.BuyProduct(sku);
+		run.Do("wait 0.1");
+		Assert.Equal("Unable to buy item ", failed);
+
+		UserData.Instance.data = new Data();
+		Assert.False(UserData.Instance.IsPaidPackByName(LevelProgress.PACK_ADVENTURE));
+		helper.RestorePurchase();
+		run.Do("wait 0.1");
+		Assert.Contains(sku, restored);
+		Assert.True(UserData.UnlockPaidLevelPack(restored[0]));
+		Assert.True(UserData.Instance.IsPaidPackByName(LevelProgress.PACK_ADVENTURE));
+		helper.Deinitialize();
+	}
+}
