@@ -34,8 +34,16 @@ public sealed class GameRun : IDisposable
 		return Player.Screen();
 	}
 
+	// The game's managers are statics that outlive a run in one process: the scene still running is ended and taken
+	// off the stage as a scene change would, so that it releases them.
 	public void Dispose()
 	{
+		Scene scene = SceneManager.instance == null ? null : SceneManager.instance.currentScene;
+		if (scene != null)
+		{
+			scene.End();
+			scene.RemoveFromContainer();
+		}
 		UnityEngine.Debug.output = line => Console.Error.WriteLine(line);
 		try
 		{
