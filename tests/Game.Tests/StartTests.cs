@@ -59,6 +59,7 @@ public class StartTests
 		run.Do(ToOffline);
 		run.Do("wait 8");
 		UserData.Instance.data.UITutorialState = 7;
+		UserData.Instance.data.dailyBonus.TakeBonus(1);
 		UserData.Instance.Save(false);
 		run.Do("quit");
 

@@ -225,10 +225,18 @@ public class EpisodeMenu : ContentView
 		initShowOTB = false;
 	}
 
+	// Entering a level, the team selection edits the team for that level (the special team, which the level then
+	// uses), starting from the team in use.
 	public void SwitchToTeamSelectionMenu(bool enterGame)
 	{
 		if (m_Parent != null)
 		{
+			if (enterGame)
+			{
+				TeamData team = UserData.Instance.data.team_data;
+				team.SpecialTeam = (uint[])team.GetSelectTeam().Clone();
+				team.UseWhichTeam = TeamData.TeamType.SpecialTeam;
+			}
 			m_Parent.SwichViewAnimation = MainFrameScene.SwichViewAnimationType.TRANSLATE_ALPHA_RIGHT_FADE;
 			MainFrameSceneSwitchToView(new TeamSelectionMenu(m_Parent, enterGame));
 			m_Parent.HideSlidingMenu();

@@ -1,0 +1,88 @@
+using System.Text.RegularExpressions;
+using GalriVo.UITutorial;
+using Xunit;
+
+// The guided UI tutorial after the first battle: each step shows over the control it names and goes on when that is
+// used; the step reached is saved.
+public class UITutorialTests
+{
+	static readonly string[] ToOffline = { "wait 7", "tap 320 300", "wait 1", "tap 450 360", "wait 3" };
+
+	static System.Type Page()
+	{
+		return ((MainFrameScene)SceneManager.instance.currentScene).GetContentViewType();
+	}
+
+	static State Step()
+	{
+		return ((MainFrameScene)SceneManager.instance.currentScene).UITutorialContext.State;
+	}
+
+	[Fact]
+	public void TheGuideLeadsFromTheWelcomeThroughEpisodesAndTheTeamToTheTardis()
+	{
+		using GameRun run = MainFrameTests.MainFrame((int)TutorialStateType.WELCOME, data => data.bag_data.AddNewUnit(30, false, true));
+		Assert.IsType<WelcomeTutorial>(Step());
+		Assert.Contains("text=\"Welcome aboard, traveller!\"", run.Screen());
+
+		// Yes, then the drawer opened from its nub.
+		run.Do("tap 210 520", "wait 1", "tap 15 480", "wait 2");
+		Assert.IsType<EpisodeSelectTutorial>(Step());
+		Assert.Contains("text=\"Tap to play.\"", run.Screen());
+
+		// Episodes, the season, the episode: its team; OK, then the drawer again.
+		run.Do("tap 120 780", "wait 2");
+		Assert.Equal(typeof(EpisodeEntryMenu), Page());
+		Assert.Contains("text=\"Choose a season.\"", run.Screen());
+		run.Do("tap 320 710", "wait 2");
+		Assert.Equal(typeof(EpisodeMenu), Page());
+		run.Do("tap 320 710", "wait 2");
+		Assert.Equal(typeof(TeamSelectionMenu), Page());
+		run.Do("tap 320 380", "wait 2", "tap 15 480", "wait 2");
+		Assert.IsType<TeamSelectTutorial>(Step());
+		Assert.Equal((int)TutorialStateType.TEAM_SELECT, UserData.Instance.data.UITutorialState);
+
+		// The drawer's Team, then the team hub's: only the control shown takes a tap.
+		run.Do("tap 120 680", "wait 2");
+		Assert.Equal(typeof(TeamEnterSelectManu), Page());
+		Assert.Contains("text=\"Open your team.\"", run.Screen());
+		run.Do("tap 320 620", "wait 2");
+		Assert.Equal(typeof(TeamEnterSelectManu), Page());
+		run.Do("tap 320 850", "wait 2");
+		Assert.Equal(typeof(TeamSelectionMenu), Page());
+
+		// OK, a slot, a companion, Done.
+		run.Do("tap 320 290", "wait 1", "tap 267 850", "wait 1");
+		Assert.Contains("text=\"Tap a character.\"", run.Screen());
+		run.Do("tap 380 550", "wait 1");
+		Assert.Contains("text=\"Your team is ready!\"", run.Screen());
+		run.Do("tap 137 40", "wait 2");
+		Assert.IsType<TardisTutorial>(Step());
+		Assert.Equal(typeof(TeamEnterSelectManu), Page());
+		Assert.Equal(new uint[] { 15, 29, 30, 0, 0, 0 }, UserData.Instance.data.team_data.GetSelectTeam());
+		Assert.Equal((int)TutorialStateType.TARDIS, UserData.Instance.data.UITutorialState);
+		Assert.Contains("UISprite \"left\" [0,287 109x200]", run.Screen());
+		Assert.Empty(UnityEngine.PlayerLoop.exceptions);
+
+		// Started again, the guide goes on at the TARDIS.
+		run.Do("quit");
+		string[] screens = PlayerProcess.Screens(run.DataPath, ToOffline, new[] { "wait 2", "screen" });
+		Assert.Contains("TeamEnterSelectManu", screens[1]);
+		Assert.Contains("text=\"Now visit the TARDIS.\"", screens[1]);
+	}
+
+	[Fact]
+	public void SkippingTheWelcomeEndsTheGuideForGood()
+	{
+		using GameRun run = MainFrameTests.MainFrame((int)TutorialStateType.WELCOME);
+		run.Do("tap 430 520", "wait 2");
+		Assert.Equal((int)TutorialStateType.COMPLETE, UserData.Instance.data.UITutorialState);
+		Assert.Equal(typeof(NewsMenu), Page());
+		Assert.DoesNotContain("Tutorial", run.Screen());
+
+		run.Do("quit");
+		string[] screens = PlayerProcess.Screens(run.DataPath, ToOffline, new[] { "screen" });
+		Assert.Contains("NewsMenu", screens[1]);
+		Assert.DoesNotContain("Tutorial", screens[1]);
+	}
+}
