@@ -18,6 +18,8 @@ public sealed class GameRun : IDisposable
 	{
 		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		UnityEngine.Debug.output = line => Log.AppendLine(line);
+		// As in a new start of the app, the player's data is read again from the data folder (a new player's is new).
+		typeof(UserData).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		Player = new Player(DataPath);
 	}
 

@@ -33,6 +33,9 @@ public class SceneManagerTests
 		run.Do("wait 0.5");
 		Assert.Same(loading, manager.currentScene);
 		Assert.Empty(UnityEngine.PlayerLoop.exceptions);
+
+		// The loading ends before the run does: contents left loading would stay queued for the next runs in this process.
+		run.Do("wait 3");
 	}
 
 	static int IndexOnStage(FNode node)
