@@ -44,7 +44,7 @@ internal static class ServiceServer
 			{
 				new Reward { Type = "TimeCrystal", Qty = 10 },
 				new Reward { Type = "TimeFragment", Id = "37", Qty = 3 },
-				new Reward { Type = "PaidPack", Id = "dwlegacy_levelpack_100" },
+				new Reward { Type = "PaidPack", Id = "dwlegacy_levelpack_300" },
 				new Reward { Type = "UnlockFanArea" },
 			} } },
 		{ "IPHO-NEON-LY00-0001", new Code { Platform = "ios", Rewards = new[] { new Reward { Type = "TimeCrystal", Qty = 5 } } } },

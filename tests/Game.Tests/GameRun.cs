@@ -18,6 +18,8 @@ public sealed class GameRun : IDisposable
 	{
 		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		UnityEngine.Debug.output = line => Log.AppendLine(line);
+		// As in a new start of the app, the player's data is read again from the data folder (a new player's is new).
+		typeof(UserData).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		Player = new Player(DataPath);
 	}
 
@@ -34,8 +36,16 @@ public sealed class GameRun : IDisposable
 		return Player.Screen();
 	}
 
+	// The game's managers are statics that outlive a run in one process: the scene still running is ended and taken
+	// off the stage as a scene change would, so that it releases them.
 	public void Dispose()
 	{
+		Scene scene = SceneManager.instance == null ? null : SceneManager.instance.currentScene;
+		if (scene != null)
+		{
+			scene.End();
+			scene.RemoveFromContainer();
+		}
 		UnityEngine.Debug.output = line => Console.Error.WriteLine(line);
 		try
 		{
