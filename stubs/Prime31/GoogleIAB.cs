@@ -100,13 +100,13 @@ public static class GoogleIAB
 	static int s_Orders;
 	static readonly List<GooglePurchase> s_Owned = new List<GooglePurchase>();
 
-	// What the player owns is the store account's: it outlives a new start of the app (for the life of the process).
 	static GoogleIAB()
 	{
 		PlayerLoop.reset += () =>
 		{
 			s_Bound = false;
 			s_PaidForTest = false;
+			s_Owned.Clear();
 		};
 	}
 

@@ -4,7 +4,7 @@ using Xunit;
 
 // Promotion codes sent with Promotion.SendPromotionRequest to the service-server stand-in, from
 // PromotionCodeTestScene (reached as RootDebugScene reaches it); the answers the game shows and what a code grants.
-public class PromotionTests : IDisposable
+public class PromotionTests
 {
 	static readonly string[] Ok = { "tap 320 360", "wait 1" };
 	static readonly string[] SendCode1 = { "tap 320 760", "wait 1" };
@@ -17,11 +17,6 @@ public class PromotionTests : IDisposable
 		((UITextbox)frame.GetObjectByPath("enter_promo_code.textbox1")).Text = code;
 	}
 
-	public void Dispose()
-	{
-		StoreTests.NewPlayer();
-	}
-
 	static int Count(uint item)
 	{
 		ItemData data = UserData.Instance.data.bag_data.GetItemByID(item);
@@ -32,7 +27,6 @@ public class PromotionTests : IDisposable
 	public void CodesAreClaimedOnceGrantWhatTheServerSaysAndBadCodesAreRefused()
 	{
 		using GameRun run = StoreTests.Returning(0);
-		run.Do("wait 7", "tap 320 300", "wait 1", "tap 450 360", "wait 3");
 		SceneManager.instance.goScene(new PromotionCodeTestScene());
 		run.Do("wait 1");
 
@@ -70,12 +64,12 @@ public class PromotionTests : IDisposable
 		run.Do(Ok);
 		string gifts = run.Screen();
 		Assert.Contains("Red Time Fragment!", gifts);
-		Assert.Contains("You unlocked The Adventure", gifts);
+		Assert.Contains("You unlocked Dark Moons!", gifts);
 		Assert.Contains("The fan area is unlocked!", gifts);
 		run.Do(Ok);
 		Assert.Equal(15, Count(45));
 		Assert.Equal(3, Count(37));
-		Assert.True(UserData.Instance.IsPaidPackByName(LevelProgress.PACK_ADVENTURE));
+		Assert.True(IAPLevelKeyData.IsUnlock("Dark Moons"));
 		Assert.False(UserData.Instance.data.IsFanAreaLocked);
 		Assert.Empty(UIDialog.DialogStack);
 

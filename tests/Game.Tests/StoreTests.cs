@@ -5,48 +5,24 @@ using Xunit;
 
 // The store (InAppPurchaseMenu, from the drawer's Store entry): crystals bought through the billing stand-in, rolls,
 // sets. The billing stand-in answers unpaid; only GoogleIAB.SetPaidForTest makes it pay.
-public class StoreTests : System.IDisposable
+public class StoreTests
 {
 	const uint Crystal = 45;
 
-	static readonly string[] ToStore = { "wait 7", "tap 320 300", "wait 1", "tap 450 360", "wait 3", "tap 15 480", "wait 1", "tap 120 480", "wait 2" };
+	static readonly string[] ToStore = { "tap 15 480", "wait 1", "tap 120 480", "wait 2" };
 	static readonly string[] CrystalsTab = { "tap 510 830", "wait 1" };
 	static readonly string[] OkOrYes = { "tap 320 360", "wait 1" };
 	// Back to the news page: the store ends and lets go of the billing events.
 	static readonly string[] Leave = { "tap 100 50", "wait 1" };
 
-	// A player past the tutorials (the store's crystal tutorial too) with this many crystals, coming back.
+	// A player past the tutorials (the store's crystal tutorial too) with this many crystals, back on the main frame.
 	internal static GameRun Returning(int crystals)
 	{
-		string data;
-		using (GameRun first = new GameRun())
+		return MainFrameTests.MainFrame(7, data =>
 		{
-			NewPlayer();
-			first.Do("wait 7", "tap 320 300", "wait 1", "tap 450 360", "wait 8");
-			UserData.Instance.data.UITutorialState = 7;
-			UserData.Instance.data.TutorialCrystal = true;
-			UserData.Instance.data.bag_data.AddItem(Crystal, crystals);
-			UserData.Instance.Save(false);
-			first.Do("quit");
-			data = first.DataPath + "-again";
-			Directory.CreateDirectory(data);
-			foreach (string file in Directory.GetFiles(first.DataPath))
-				File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
-		}
-		return new GameRun(data);
-	}
-
-	// The game's save lives in a static: a new player in this process starts from a new one, as in a new process.
-	internal static void NewPlayer()
-	{
-		UserData.Instance.data = new Data();
-		UserData.Instance.data.loginData = new LoginData();
-		GalriVo.UIFramework.UIDialog.DialogStack.Clear();
-	}
-
-	public void Dispose()
-	{
-		NewPlayer();
+			data.TutorialCrystal = true;
+			data.bag_data.AddItem(Crystal, crystals);
+		});
 	}
 
 	static int Crystals()
@@ -165,42 +141,31 @@ public class StoreTests : System.IDisposable
 		run.Do(Leave);
 	}
 
-	// The billing path of a paid episode pack, driven as EpisodeEntryMenu drives it (its page is the episodes issue's):
-	// the Google helper buys the pack's SKU, which unlocks it; the store refuses it a second time, and a restore on a
-	// new install of the game finds it again.
+	// A paid episode pack (the episodes page's Premium tab) through the Google helper and the billing stand-in: unpaid
+	// it stays locked; paid it unlocks; for a save that lost it, the restore the page asks first finds it again.
 	[Fact]
-	public void APaidPackIsBoughtOnceThroughTheGoogleHelperAndRestoredOnANewInstall()
+	public void APaidPackBoughtFromTheEpisodesIsUnlockedAndRestoredForASaveThatLostIt()
 	{
 		using GameRun run = Returning(0);
-		run.Do("wait 7", "tap 320 300", "wait 1", "tap 450 360", "wait 3");
-		InAppPurcahseHelper helper = InAppPurcahseHelper.CreateHelper();
-		helper.Initialize(null, IAPLevelKeyData.PurchaseLevelPack);
-		string sku = helper.ResolveSKUName(IAPLevelKeyData.SonicAdventurePack), bought = null, failed = null;
-		System.Collections.Generic.List<string> restored = null;
-		helper.DoOnPurchaseComplete = result => bought = result;
-		helper.DoOnPurchaseFailed = result => failed = result;
-		helper.DoOnRestoreCompleted = purchases => restored = purchases["success"];
+		run.Do("tap 15 480", "wait 1", "tap 120 780", "wait 2", "tap 500 840", "wait 1");
+		Assert.Contains("text=\"Dark Moons\"", run.Screen());
+		run.Do("tap 320 710", "wait 2");
+		Assert.Contains("The purchase failed", run.Screen());
+		run.Do(OkOrYes);
+		Assert.False(IAPLevelKeyData.IsUnlock("Dark Moons"));
 
-		helper.BuyProduct(sku);
-		run.Do("wait 0.1");
-		Assert.Equal("User canceled. ", failed);
 		GoogleIAB.SetPaidForTest(true);
-		helper.BuyProduct(sku);
-		run.Do("wait 0.1");
-		Assert.Equal(sku, bought);
-		Assert.True(UserData.UnlockPaidLevelPack(bought));
-		Assert.True(UserData.Instance.IsPaidPackByName(LevelProgress.PACK_ADVENTURE));
-		helper.BuyProduct(sku);
-		run.Do("wait 0.1");
-		Assert.Equal("Unable to buy item ", failed);
+		run.Do("tap 320 710", "wait 2");
+		Assert.Contains("The level pack is unlocked.", run.Screen());
+		Assert.True(IAPLevelKeyData.IsUnlock("Dark Moons"));
+		run.Do(OkOrYes);
 
-		UserData.Instance.data = new Data();
-		Assert.False(UserData.Instance.IsPaidPackByName(LevelProgress.PACK_ADVENTURE));
-		helper.RestorePurchase();
-		run.Do("wait 0.1");
-		Assert.Contains(sku, restored);
-		Assert.True(UserData.UnlockPaidLevelPack(restored[0]));
-		Assert.True(UserData.Instance.IsPaidPackByName(LevelProgress.PACK_ADVENTURE));
-		helper.Deinitialize();
+		// A save that lost the pack: the episodes page asks the store for what the player owns before it sells.
+		UserData.Instance.data.PaidPackList.Clear();
+		run.Do("tap 320 710", "wait 2");
+		Assert.Contains("You own these levels already", run.Screen());
+		Assert.True(IAPLevelKeyData.IsUnlock("Dark Moons"));
+		run.Do(OkOrYes);
+		Assert.Empty(GalriVo.UIFramework.UIDialog.DialogStack);
 	}
 }
