@@ -1,82 +1,47 @@
 using System;
-using System.Xml;
-using GalriVo.BattleFramework;
+using System.Collections.Generic;
+using System.Linq;
 using GalriVo.CharacterFramework;
-using GalriVo.Effects;
+using GalriVo.GameStateFramework;
+using GalriVo.GemFramework;
 using GalriVo.GeneralComponents;
 using GalriVo.MonsterFramework;
-using GalriVo.GameStateFramework;
-using GalriVo.UIFramework;
 using GalriVo.Utility.Tools;
-using UnityEngine;
 using Xunit;
 
-// The tutorial level (18: The Wanderer, red, and Mira Holt, yellow, against a red Clockwork Drone, 40 HP, attack 5
-// every 3 turns, and a blue Static Wisp, 30 HP, attack 4 every 2 turns) started as LoadingScene.StartTutorial starts
-// it, after what LoadingScene sets up for it (effects, contents). Today the start stops in LevelScene.SetupUI: there
-// is no Resources/UIdata (nor GamePlay layout, matcheventdata, testGemdata, DropData, DialogStoryData, nor a layout
-// registering the fonts); the rest of SetupUI/CreateGamePlaySys is then done here as LevelScene does it, with the HP
-// window of UIdata given below, and the first wave comes in through LevelBuilder.CreateWave. Leaving the level
-// releases it as the game does.
-public sealed class BattleLevel : IDisposable
+// The tutorial battle as the player's first run starts it (title, "Play offline", LoadingScene.StartTutorial): level
+// 18, the Wanderer (red, attack 11) and Mira Holt (yellow, 7), 180 HP, against a red Clockwork Drone (40 HP, attack 5
+// every 3 turns) and a blue Static Wisp (30 HP, attack 4 every 2 turns). Random is seeded before the board is dealt, so
+// the board, and the gems that fill it after a move, are the same each run (the moves the tests need are found on it).
+// Moves are the player's drags.
+public sealed class TutorialBattle : IDisposable
 {
-	const string HpWindow = "<ui><window id='10' classType='wnds' x='20' y='520' width='600' height='30'>"
-		+ "<child>11</child><Action>ActPlayerHpHUD</Action></window>"
-		+ "<window id='11' classType='wnd' icon='hp_bar' x='0' y='0' width='600' height='30' anx='0'/></ui>";
+	public static readonly uint Cols = DWGemManager.BOARD_COLUMNS, Rows = DWGemManager.BOARD_ROWS;
+	const int Seed = 13;
 
 	public readonly GameRun Run;
 	public readonly LevelScene Scene;
 	public readonly MonsterObject Drone, Wisp;
 
-	public BattleLevel(Action<string> beforeStart = null)
+	// beforeStart: what the player's data folder and save hold before the game loads its content.
+	public TutorialBattle(Action<string> beforeStart = null)
 	{
 		Run = new GameRun();
-		ContentManager.instance.release();
-		new UIBuilder().Release(); // a level left on stage by another test keeps UIBuilder's static instance
-		foreach (string font in new[] { "FontDroid32", "FontNicotine40", "FontNicotine120" })
-			Futile.atlasManager.LoadFont(font, font, font, 0, 0);
-		EffectManager.Instance.Initialize();
 		beforeStart?.Invoke(Run.DataPath);
-		ContentManager.instance.addLoadFile(ContentType.Config, true);
-		ContentManager.instance.addLoadFile(ContentType.PerkConfig, true);
-		ContentManager.instance.load(false, true);
-		Run.Do("wait 1");
-
-		var data = UserData.Instance.data;
-		data.selectedSeason = "Season 7";
-		data.currentLevel = 18;
-		data.team_data.TeamUnit[0] = TeamData.default_team;
-		data.team_data.Index = 0;
-		data.teamUnitIds = data.team_data.GetSelectTeam();
-		data.bag_data.AddNewUnit(BagData.DefaultDoctorID, false, false);
-		data.bag_data.AddNewUnit(BagData.DefaultCompanionID, false, false);
-		data.UITutorialState = 1;
-		SceneManager.instance.goScene(new LevelScene());
-		Run.Do("wait 3");
-
+		Run.Do("wait 7", "tap 320 300", "wait 1", "tap 450 360");
 		Scene = (LevelScene)SceneManager.instance.currentScene;
-		Assert.Equal(2, DWCharacterManager.Instance.characterObjects.Count);
-		if (Scene.battleSys == null)
+		// Seeded once the level enters FirstInGame, whose next frame deals the board: what ran before (the HP bar's
+		// effect plays on the first level of the process only) then leaves no trace on the gems.
+		for (int frame = 0; Scene.lsFiniteStatMachine?.CurrentStateID != LSGameStateMachine.StateID.FirstInGame; frame++)
 		{
-			XmlDocument doc = new XmlDocument();
-			doc.LoadXml(HpWindow);
-			Scene.UIBuilder.ParseUIXmlDoc(ref doc);
-			Scene.CharacterHpEID = UIBuilder.CreateUI((uint)Define.UIID.HPUI, Scene.teamLayer);
-			Scene.CreateGamePlaySys();
-			Scene.levelBuilder.CreateWave(0, 1, Scene.monsterLayer);
-			Scene.battleSys.SetAllMonsterSeat();
+			Assert.True(frame < 300, "the level does not start");
+			UnityEngine.PlayerLoop.Frame();
 		}
-		else
-		{
-			// The level starts by itself (its data is there): its first wave comes in on its own.
-			for (int frame = 0; Scene.lsFiniteStatMachine.CurrentStateID != LSGameStateMachine.StateID.WaveInMoveTouch; frame++)
-			{
-				Assert.True(frame < 1800, "the level's first wave does not come in");
-				PlayerLoop.Frame();
-			}
-		}
-		Drone = DWMonsterManager.Instance.monsterObjects.Find(m => Hp(m) == 40);
-		Wisp = DWMonsterManager.Instance.monsterObjects.Find(m => Hp(m) == 30);
+		UnityEngine.Random.seed = Seed;
+		Run.Do("wait 5");
+		Assert.Equal(LSGameStateMachine.StateID.WaveInMoveTouch, Scene.lsFiniteStatMachine.CurrentStateID);
+		Drone = DWMonsterManager.Instance.monsterObjects.Single(m => Hp(m) == 40);
+		Wisp = DWMonsterManager.Instance.monsterObjects.Single(m => Hp(m) == 30);
 	}
 
 	public static int Hp(MonsterObject monster)
@@ -84,93 +49,199 @@ public sealed class BattleLevel : IDisposable
 		return DWMonsterManager.Instance.GetEnitybyEID<MonsterHealth>(monster.EID).Hp;
 	}
 
-	// The team's move matched these colours (count gems each, one combo); its turn runs to its end.
-	public void TeamAttack(MonsterObject target, int count, params int[] colors)
+	// The player taps the monster to aim at it (in its sprite's stage rectangle, drone 340-500 x 748-908, wisp 460-620,
+	// where the other's does not reach).
+	public void Pick(MonsterObject monster)
 	{
-		BattleSys battle = Scene.battleSys;
-		battle.pickedMonsterEID = target.EID;
-		foreach (int color in colors)
-		{
-			battle.matchcolor[color] = true;
-			battle.matchcolorcount[color] = count;
-		}
-		battle.totalCombo = 1;
-		RunTurn(BattleSys.BATTLESYSTYPE.BS_CHARACTER);
+		Run.Do($"tap {(monster == Drone ? 380 : 580)} 828");
+		Assert.Equal(monster.EID, Scene.battleSys.pickedMonsterEID);
 	}
 
-	// Runs that turn alone, or the level's whole round from it (team, de-buffs, clean-up, monsters) as the level
-	// starts it after a move.
-	public void RunTurn(BattleSys.BATTLESYSTYPE turn, bool wholeRound = false)
+	// The player drags a gem through these cells (centres at 70 + 100 col, 50 + 100 row); the level runs the move
+	// and its battle round until the player may move again (3) or the team is down (8). Returns the level's states
+	// from the move on.
+	public int[] Drag((uint col, uint row)[] cells)
 	{
-		if (wholeRound)
-			Scene.battleSys.StartFlowState((int)turn);
-		else
-			Scene.battleSys.JumpToState((int)turn);
-		for (int frame = 0; Scene.battleSys.TurnUpdate(); frame++)
+		var machine = Scene.lsFiniteStatMachine;
+		Run.Do("drag" + string.Concat(cells.Select(cell => $" {70 + 100 * cell.col} {50 + 100 * cell.row}")));
+		List<int> states = new List<int> { machine.CurrentStateID };
+		for (int frame = 0; states.Last() != LSGameStateMachine.StateID.WaveInMoveTouch && states.Last() != LSGameStateMachine.StateID.GameOver; frame++)
 		{
-			Assert.True(frame < 300, turn + " does not end");
-			PlayerLoop.Frame();
+			Assert.True(frame < 900, "the move does not end: " + string.Join(",", states));
+			UnityEngine.PlayerLoop.Frame();
+			if (machine.CurrentStateID != states.Last())
+				states.Add(machine.CurrentStateID);
 		}
-		Run.Do("wait 1");
+		return states.ToArray();
+	}
+
+	// The gems on the board (col, row) by EID, and by colour.
+	public static uint[,] Board()
+	{
+		uint[,] board = new uint[Cols, Rows];
+		for (uint c = 0; c < Cols; c++)
+			for (uint r = 0; r < Rows; r++)
+				board[c, r] = DWGemManager.Instance.gemBoard.GetGemAtColRow(c, r);
+		return board;
+	}
+
+	public static uint[,] Colours(uint[,] board)
+	{
+		uint[,] colours = new uint[Cols, Rows];
+		for (uint c = 0; c < Cols; c++)
+			for (uint r = 0; r < Rows; r++)
+				colours[c, r] = DWGemManager.Instance.gemtypes[board[c, r]].types.Single();
+		return colours;
+	}
+
+	// The runs of three or more of one colour (0: no gem known) in a row or a column.
+	public static List<List<(uint col, uint row)>> Runs(uint[,] t)
+	{
+		var runs = new List<List<(uint, uint)>>();
+		for (uint c = 0; c < Cols; c++)
+			for (uint r = 0; r < Rows; r++)
+			{
+				if (t[c, r] == 0)
+					continue;
+				if (c == 0 || t[c - 1, r] != t[c, r])
+					AddRun(runs, Enumerable.Range((int)c, (int)(Cols - c)).Select(i => ((uint)i, r)).TakeWhile(p => t[p.Item1, r] == t[c, r]));
+				if (r == 0 || t[c, r - 1] != t[c, r])
+					AddRun(runs, Enumerable.Range((int)r, (int)(Rows - r)).Select(i => (c, (uint)i)).TakeWhile(p => t[c, p.Item2] == t[c, r]));
+			}
+		return runs;
+	}
+
+	static void AddRun(List<List<(uint, uint)>> runs, IEnumerable<(uint, uint)> cells)
+	{
+		if (cells.Count() >= 3)
+			runs.Add(cells.ToList());
+	}
+
+	// A drag on the board now, through at most 4 neighbouring cells (the dragged gem trades places with each), that
+	// makes no run (no colour given), or exactly one run of three, of one of these colours, and no run among the gems
+	// that then fall.
+	public static (uint col, uint row)[] FindMove(params uint[] colours)
+	{
+		uint[,] t = Colours(Board());
+		for (int length = 1; length <= 4; length++)
+			for (uint r = 0; r < Rows; r++)
+				for (uint c = 0; c < Cols; c++)
+				{
+					var path = FindPath(t, colours, new List<(uint, uint)> { (c, r) }, length);
+					if (path != null)
+						return path.ToArray();
+				}
+		throw new Xunit.Sdk.XunitException("no such move on this board");
+	}
+
+	// The board after the drag through these cells.
+	public static uint[,] Moved(uint[,] board, (uint col, uint row)[] path)
+	{
+		board = (uint[,])board.Clone();
+		for (int i = 1; i < path.Length; i++)
+			(board[path[i - 1].col, path[i - 1].row], board[path[i].col, path[i].row]) = (board[path[i].col, path[i].row], board[path[i - 1].col, path[i - 1].row]);
+		return board;
+	}
+
+	static List<(uint col, uint row)> FindPath(uint[,] t, uint[] colours, List<(uint col, uint row)> path, int length)
+	{
+		if (path.Count == length + 1)
+		{
+			var runs = Runs(t);
+			if (colours.Length == 0)
+				return runs.Count == 0 ? path : null;
+			if (runs.Count != 1 || runs[0].Count != 3 || !colours.Contains(t[runs[0][0].col, runs[0][0].row]))
+				return null;
+			uint[,] fallen = new uint[Cols, Rows];
+			for (uint c = 0; c < Cols; c++)
+			{
+				uint row = 0;
+				for (uint r = 0; r < Rows; r++)
+					if (!runs[0].Contains((c, r)))
+						fallen[c, row++] = t[c, r];
+			}
+			return Runs(fallen).Count == 0 ? path : null;
+		}
+		(uint col, uint row) at = path[path.Count - 1];
+		foreach ((int dc, int dr) in new[] { (1, 0), (-1, 0), (0, 1), (0, -1) })
+		{
+			(uint col, uint row) next = ((uint)(at.col + dc), (uint)(at.row + dr));
+			if (next.col >= Cols || next.row >= Rows || path.Count > 1 && next == path[path.Count - 2])
+				continue;
+			(t[at.col, at.row], t[next.col, next.row]) = (t[next.col, next.row], t[at.col, at.row]);
+			path.Add(next);
+			var found = FindPath(t, colours, path, length);
+			(t[at.col, at.row], t[next.col, next.row]) = (t[next.col, next.row], t[at.col, at.row]);
+			if (found != null)
+				return found;
+			path.RemoveAt(path.Count - 1);
+		}
+		return null;
 	}
 
 	public void Dispose()
 	{
-		SceneManager.instance.goScene(new LogoScene());
 		Run.Dispose();
 	}
 }
 
 public class BattleTests
 {
+	const uint Red = 1;
+	static readonly int[] OneRunRound = { 13, 6, 7, 20, 6, 19, 5, 22, 3 };
+
 	[Fact]
 	public void TeamHitCountsColourRelationOfTarget()
 	{
-		using var level = new BattleLevel();
-		// Red on the red drone: 11 (the Wanderer's level-1 attack (10+13)/2); red on the blue wisp: half.
-		level.TeamAttack(level.Drone, 3, 1);
-		Assert.Equal(29, BattleLevel.Hp(level.Drone));
-		level.TeamAttack(level.Wisp, 3, 1);
-		Assert.Equal(25, BattleLevel.Hp(level.Wisp));
-		// Red on a green monster: twice; yellow (Mira, 7) is neutral to it and adds its own hit.
+		using var level = new TutorialBattle();
+		// A run of three red: the Wanderer's 11 on the red drone; on the blue wisp, half.
+		level.Pick(level.Drone);
+		Assert.Equal(OneRunRound, level.Drag(TutorialBattle.FindMove(Red)));
+		Assert.Equal(29, TutorialBattle.Hp(level.Drone));
+		Assert.Equal(30, TutorialBattle.Hp(level.Wisp));
+		level.Pick(level.Wisp);
+		Assert.Equal(OneRunRound, level.Drag(TutorialBattle.FindMove(Red)));
+		Assert.Equal(25, TutorialBattle.Hp(level.Wisp));
+		// Red on a green monster (the tutorial has none: the drone is made green): twice.
 		DWMonsterManager.Instance.GetEnitybyEID<MonsterVulnerability>(level.Drone.EID).type = 4;
-		level.TeamAttack(level.Drone, 3, 1, 3);
-		Assert.Equal(29 - 22 - 7, BattleLevel.Hp(level.Drone));
+		level.Pick(level.Drone);
+		Assert.Equal(OneRunRound, level.Drag(TutorialBattle.FindMove(Red)));
+		Assert.Equal(29 - 22, TutorialBattle.Hp(level.Drone));
 	}
 
 	[Fact]
 	public void MonstersAttackOnTheirTurnAndTheTeamFallsAtZeroHp()
 	{
-		using var level = new BattleLevel();
+		using var level = new TutorialBattle();
 		Assert.Equal(180, level.Scene.playerHp);
-		// Whole rounds without a match: the wisp attacks (4) every 2nd round, the drone (5) every 3rd.
-		int[] hpAfterRound = { 180, 176, 171 };
-		foreach (int hp in hpAfterRound)
+		// Moves that match nothing: the wisp attacks (4) every 2nd round, the drone (5) every 3rd.
+		foreach (int hp in new[] { 180, 176, 171 })
 		{
-			level.RunTurn(BattleSys.BATTLESYSTYPE.BS_CHARACTER, true);
+			Assert.Equal(new[] { 13, 6, 19, 5, 22, 3 }, level.Drag(TutorialBattle.FindMove()));
 			Assert.Equal(hp, level.Scene.playerHp);
 		}
 		level.Scene.playerHp = 3;
-		level.RunTurn(BattleSys.BATTLESYSTYPE.BS_MONSTER);
+		Assert.Equal(LSGameStateMachine.StateID.GameOver, level.Drag(TutorialBattle.FindMove()).Last());
 		Assert.Equal(0, level.Scene.playerHp);
+		level.Run.Do("wait 1");
 		Assert.Equal(LSGameStateMachine.StateID.GameOver, level.Scene.lsFiniteStatMachine.CurrentStateID);
 	}
 
 	[Fact]
-	public void PoisonStrikesEachDeBuffTurnUntilItsTurnsRunOut()
+	public void PoisonStrikesEachRoundUntilItsTurnsRunOut()
 	{
-		using var level = new BattleLevel();
+		using var level = new TutorialBattle();
 		uint doctor = DWCharacterManager.Instance.characterObjects[0].EID;
-		level.Scene.battleSys.pickedMonsterEID = level.Drone.EID;
+		level.Pick(level.Drone);
 		// PoisonEnemy as a doctor's ability runs it (doctor, turns, share of HP, ability index): the picked monster, 2 turns.
 		Assert.True(GMTool.HandleSingleCommandAndReturnResult("PoisonEnemy", doctor.ToString(), "2", "0.25", "0"));
-		level.RunTurn(BattleSys.BATTLESYSTYPE.BS_DEBUFF);
-		Assert.Equal(30, BattleLevel.Hp(level.Drone));
-		Assert.True(PoisonState.IsPoison(level.Drone.EID));
-		level.RunTurn(BattleSys.BATTLESYSTYPE.BS_DEBUFF);
-		Assert.Equal(23, BattleLevel.Hp(level.Drone));
-		Assert.False(PoisonState.entities.ContainsKey(level.Drone.EID));
-		level.RunTurn(BattleSys.BATTLESYSTYPE.BS_DEBUFF);
-		Assert.Equal(23, BattleLevel.Hp(level.Drone));
+		Assert.DoesNotContain("no effect named", level.Run.Log.ToString());
+		// Moves that match nothing: the poison takes a quarter of the drone's HP in each of its 2 rounds, then ends.
+		foreach ((int hp, bool poisoned) in new[] { (30, true), (23, false), (23, false) })
+		{
+			level.Drag(TutorialBattle.FindMove());
+			Assert.Equal(hp, TutorialBattle.Hp(level.Drone));
+			Assert.Equal(poisoned, PoisonState.entities.ContainsKey(level.Drone.EID));
+		}
 	}
 }

@@ -13,11 +13,14 @@ public sealed class GameRun : IDisposable
 	public readonly System.Text.StringBuilder Log = new System.Text.StringBuilder();
 	public readonly Player Player;
 
-	// A new player, or (dataPath given) the same player coming back.
+	// A new player, or (dataPath given) the same player coming back. As in a new process, no player's data (UserData
+	// makes it so when first asked) nor content is in memory yet: what the runs before left there is dropped.
 	public GameRun(string dataPath = null)
 	{
 		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		UnityEngine.Debug.output = line => Log.AppendLine(line);
+		UserData.Instance.data = new Data { loginData = new LoginData() };
+		ContentManager.instance.release();
 		Player = new Player(DataPath);
 	}
 

@@ -6,11 +6,11 @@ public class PerkSkillTests
 {
 	// A perk of the perk content (here a downloaded PerkConfig, the shipped one has no perks) chosen by the player:
 	// its function 2 (colour damage: colour 1, +50%) is put in play at the level's start and the team's turn adds it
-	// to the red hit only.
+	// to the red hit: 11 + 5 on the drone.
 	[Fact]
 	public void ChosenPerkRaisesItsColoursHit()
 	{
-		using var level = new BattleLevel(dataPath =>
+		using var level = new TutorialBattle(dataPath =>
 		{
 			Directory.CreateDirectory(Path.Combine(dataPath, "Data"));
 			File.WriteAllText(Path.Combine(dataPath, "Data", "T8N1.json"), "{\"id\":1,\"type\":8,\"version\":2,\"name\":\"PerkConfig\","
@@ -19,9 +19,9 @@ public class PerkSkillTests
 				+ "\"function_parameters\":[\"1\",\"0.5\"]}]}]}]}],\"perk_function_config_list\":[]}");
 			UserData.Instance.data.ChosePerk.ListData.Add(new ChosePerkList.SavePerkData(1, 1, 3));
 		});
-		// Red 11 + 5, yellow 7 on the red drone (neutral to both).
-		level.TeamAttack(level.Drone, 3, 1, 3);
-		Assert.Equal(40 - 16 - 7, BattleLevel.Hp(level.Drone));
+		level.Pick(level.Drone);
+		level.Drag(TutorialBattle.FindMove(1));
+		Assert.Equal(40 - 16, TutorialBattle.Hp(level.Drone));
 	}
 
 	// Mira's ability (content heal_me, the Config's skill HealMe, 20) runs through GMTool once it is charged, and
@@ -29,7 +29,7 @@ public class PerkSkillTests
 	[Fact]
 	public void CompanionAbilityRunsItsSkillByName()
 	{
-		using var level = new BattleLevel();
+		using var level = new TutorialBattle();
 		CharacterAbility ability = DWCharacterManager.Instance.GetEnitybyEID<CharacterAbility>(DWCharacterManager.Instance.characterObjects[1].EID);
 		level.Scene.playerHp = 150;
 		Assert.False(ability.Use(0));
