@@ -13,13 +13,14 @@ public sealed class GameRun : IDisposable
 	public readonly System.Text.StringBuilder Log = new System.Text.StringBuilder();
 	public readonly Player Player;
 
-	// A new player, or (dataPath given) the same player coming back.
+	// A new player, or (dataPath given) the same player coming back. As in a new process, no player's data (UserData
+	// makes it so when first asked) nor content is in memory yet: what the runs before left there is dropped.
 	public GameRun(string dataPath = null)
 	{
 		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		UnityEngine.Debug.output = line => Log.AppendLine(line);
-		// As in a new start of the app, the player's data is read again from the data folder (a new player's is new).
 		typeof(UserData).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		ContentManager.instance.release();
 		Player = new Player(DataPath);
 	}
 

@@ -22,6 +22,7 @@ public class OptionsTests
 		GameRun run = new GameRun();
 		run.Do("wait 7");
 		UserData.Instance.data.UITutorialState = 7;
+		UserData.Instance.data.dailyBonus.TakeBonus(1);
 		run.Do(ToOffline.Skip(1).ToArray());
 		run.Do("wait 3");
 		Assert.Contains("NewsMenu", run.Screen());
