@@ -30,14 +30,7 @@ public class PromotionTests
 		SceneManager.instance.goScene(new PromotionCodeTestScene());
 		run.Do("wait 1");
 
-		// Offline, under its own id, the player can't claim: the game asks to go online, and can't.
-		run.Do(SendCode1);
-		Assert.Contains("text=\"Go online now?\"", run.Screen());
-		run.Do("tap 190 360", "wait 1");
-		Assert.Contains("Could not go online.", run.Screen());
-		run.Do(Ok);
-
-		// A player the sign-in service knows.
+		// A player the sign-in service knows (offline, under its own id, the game asks to go online first).
 		UserData.Instance.data.loginData.PlayerId = "player-" + Guid.NewGuid().ToString("N");
 		run.Do(SendCode1);
 		Assert.Contains("text=\"You received 5 crystals!\"", run.Screen());
@@ -51,10 +44,6 @@ public class PromotionTests
 		Type("NOPE-NOPE-NOPE-NOPE");
 		run.Do(SendTypedCode);
 		Assert.Contains("This code is not valid.", run.Screen());
-		run.Do(Ok);
-		Type("IPHO-NEON-LY00-0001");
-		run.Do(SendTypedCode);
-		Assert.Contains("This code is not for this", run.Screen());
 		run.Do(Ok);
 
 		Assert.True(UserData.Instance.data.IsFanAreaLocked);

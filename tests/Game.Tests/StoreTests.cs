@@ -1,10 +1,10 @@
-using System.IO;
 using GalriVo.DoctorWho.Config;
 using GalriVo.InAppPurchase;
 using Xunit;
 
 // The store (InAppPurchaseMenu, from the drawer's Store entry): crystals bought through the billing stand-in, rolls,
-// sets. The billing stand-in answers unpaid; only GoogleIAB.SetPaidForTest makes it pay.
+// sets; and a paid episode pack on the same billing path. The billing stand-in answers unpaid; only
+// GoogleIAB.SetPaidForTest makes it pay.
 public class StoreTests
 {
 	const uint Crystal = 45;
@@ -167,5 +167,7 @@ public class StoreTests
 		Assert.True(IAPLevelKeyData.IsUnlock("Dark Moons"));
 		run.Do(OkOrYes);
 		Assert.Empty(GalriVo.UIFramework.UIDialog.DialogStack);
+		// The page keeps its tab in a static for the next visit: back to the seasons, as other runs expect them.
+		run.Do("tap 140 840", "wait 1");
 	}
 }
