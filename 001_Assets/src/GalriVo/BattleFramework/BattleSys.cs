@@ -18,10 +18,10 @@ namespace GalriVo.BattleFramework
 	// StartFlowState starts a round at a turn of RoundOrder: the team attacks (CharacterTurn), the de-buffs tick
 	// (DeBuffTurn), the dead monsters are cleared (CheckTurn), the monsters attack (MonsterTurn). TurnUpdate steps the
 	// running turn's events each frame; a turn ends when its last event calls RunNextTurn, the round after the last
-	// turn (CurrentTurnID is then BS_END). JumpToState runs one turn alone. The damage the team takes in a round
-	// gathers in totalDamage until CostPlayerHP takes it off the team's HP; at 0 HP the round stops and the level
-	// goes to its game over. BattleSys also hears the move's combos: the colours matched, their gem counts, the
-	// combo count and the shapes.
+	// turn (CurrentTurnID is then BS_END). JumpToState runs one turn alone (a skill's, in the level's attack). The
+	// damage the team takes in a round gathers in totalDamage until CostPlayerHP takes it off the team's HP; at 0 HP
+	// the round stops and the level goes to its game over. BattleSys also hears the move's combos: the colours
+	// matched, their gem counts, the combo count and the shapes.
 	public class BattleSys : BaseFiniteStateMachine, GemComboDestroyEventListen
 	{
 		// The turn ids; BS_END: no turn runs.
@@ -187,6 +187,14 @@ namespace GalriVo.BattleFramework
 			if (stateInput != null)
 			{
 				m_CurrentState.HandleTouchEvent(stateInput);
+			}
+			// The turns run in the level's attack: a turn a skill or a GM command starts while the level waits for the
+			// move (a skill's hit landing after the level left its attack) takes the level back there.
+			LevelScene scene = SceneManager.instance.currentScene as LevelScene;
+			if (scene != null && scene.lsFiniteStatMachine != null
+				&& scene.lsFiniteStatMachine.CurrentStateID == LSGameStateMachine.StateID.WaveInMoveTouch)
+			{
+				scene.lsFiniteStatMachine.JumpToState(LSGameStateMachine.StateID.Attack);
 			}
 			return true;
 		}

@@ -6,7 +6,8 @@ using UnityEngine;
 namespace GalriVo.Effects
 {
 	// A head sprite flying from EffectPosition through the target positions, leaving a particle trail (a skill's
-	// projectile). OnComplete is raised when it reaches the last target; the trail then fades out.
+	// projectile). OnComplete is raised each time it reaches a target (the skills hitting several count them); after
+	// the last the trail fades out.
 	public class PathParticleEffect : ParticleEffect
 	{
 		public event Action OnComplete;
@@ -110,6 +111,7 @@ namespace GalriVo.Effects
 			}
 
 			float distance = MoveSpeed * deltaTime;
+			int reached = 0;
 			while (m_NextTarget < m_TargetPositions.Count)
 			{
 				Vector2 toTarget = m_TargetPositions[m_NextTarget] - EffectPosition;
@@ -122,6 +124,7 @@ namespace GalriVo.Effects
 				EffectPosition = m_TargetPositions[m_NextTarget];
 				distance -= length;
 				m_NextTarget++;
+				reached++;
 			}
 			if (m_Head != null)
 			{
@@ -137,10 +140,12 @@ namespace GalriVo.Effects
 					m_Head = null;
 				}
 				IsEmitting = false;
-				if (OnComplete != null)
-				{
-					OnComplete();
-				}
+				// With no target it is done at once.
+				reached = System.Math.Max(reached, m_TargetPositions.Count == 0 ? 1 : 0);
+			}
+			for (int i = 0; i < reached && OnComplete != null; i++)
+			{
+				OnComplete();
 			}
 		}
 	}

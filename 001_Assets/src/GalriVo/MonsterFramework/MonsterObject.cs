@@ -317,9 +317,11 @@ public class MonsterObject : FContainer, FSingleTouchableInterface
 		}
 	}
 
-	// The monster is gone (dead, or the level is over): its view, its hp bar, its states and components go.
+	// The monster is gone (dead, or the level is over): its view, its hp bar, its states and components go. A
+	// killed monster first drops its gift.
 	public void Release()
 	{
+		DropGift();
 		Futile.touchManager.RemoveSingleTouchTarget(this);
 		if (IsInLevel && m_HpWndEID != 0)
 		{
@@ -338,6 +340,39 @@ public class MonsterObject : FContainer, FSingleTouchableInterface
 		ShadowState.Destroy(m_EID);
 
 		DWMonsterManager.Instance.DestroyComponent(m_EID);
+	}
+
+	// A killed monster rolls its drop ("dropItem"): the gift joins the level's gifts (UserData's giftdatalist, put
+	// in the bag at the victory) and shows where the monster stood, to fly to the team when the wave is cleared.
+	private void DropGift()
+	{
+		Monster monster = DWMonsterManager.Instance.GetEnitybyEID<Monster>(m_EID);
+		MonsterDropItme dropItem = DWMonsterManager.Instance.GetEnitybyEID<MonsterDropItme>(m_EID);
+		LevelScene scene = SceneManager.instance.currentScene as LevelScene;
+		if (scene == null || !IsInLevel || monster == null || monster.state != Monster.State.Die || dropItem == null || dropItem.id < 0)
+		{
+			return;
+		}
+
+		GalriVo.DropFramework.Gift gift = GalriVo.DropFramework.DropSys.Instance.RollByID(dropItem.id);
+		if (gift == null || gift.GiftInfo == null)
+		{
+			return;
+		}
+		UserData.Instance.data.giftdatalist.Add(gift);
+
+		Vector2 from = scene.dropLayer.StageToLocal(m_Sprite.LocalToStage(Vector2.zero));
+		Vector2 to = from;
+		if (DWCharacterManager.Instance.characterObjects.Count > 0)
+		{
+			CharacterObject character = DWCharacterManager.Instance.characterObjects[0];
+			to = scene.dropLayer.StageToLocal(character.LocalToStage(Vector2.zero));
+		}
+		LevelScene.VisualGift visualGift = new LevelScene.VisualGift();
+		visualGift.Sprite = new FSprite("icon_gift");
+		visualGift.Sprite.SetPosition(from);
+		visualGift.Path = new BezierPath(from, new Vector2(from.x, from.y + 150f), to);
+		scene.AddVisualGift(visualGift);
 	}
 
 	public bool HandleSingleTouchBegan(FTouch touch)

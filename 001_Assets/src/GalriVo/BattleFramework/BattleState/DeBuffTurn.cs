@@ -10,7 +10,7 @@ using GalriVo.Utility.Tools;
 
 namespace GalriVo.BattleFramework.BattleState
 {
-	// The de-buffs' turn, after the team's attack. GemDebuff: the gems' states count down (blind, bombs: a bomb
+	// The de-buffs' turn, after the team's attack. GemDebuff: the gems' states count down (blind, locks, bombs: a bomb
 	// that runs out explodes on the team) and the de-buffs on the team strike (poison: percentage of the max HP,
 	// life tap: its damage, a time bomb that runs out: its damage); the team takes it at once. MonsterDeBuff: the
 	// same de-buffs strike the monsters (poison: percentage of the monster's HP; a life tap's damage heals the team).
@@ -68,6 +68,7 @@ namespace GalriVo.BattleFramework.BattleState
 			int playMaxHp = scene != null ? scene.playMaxHp : 0;
 
 			BlindState.Decrement();
+			GemState.Decrement();
 			GemTimeBomb.Decrement();
 			List<uint> explodedBombs = GemTimeBomb.Expired();
 			foreach (uint gemEID in explodedBombs)

@@ -82,6 +82,7 @@ namespace GalriVo.BattleFramework.BattleState
         {
             base.RunNextTurn();
             _BattleSys.FlushData();
+            GMTool.HandleSingleCommand("assignskillcd", DWCharacterManager.Instance.characterObjects.Count.ToString(), "1");
         }
 
         public void CalculateDamage()
