@@ -369,7 +369,7 @@ public class LevelTests : System.IDisposable
 		run.Do("wait 10");
 		Assert.Contains("text=\"Arrival\"", run.Screen());
 		run.Do("tap 320 50", "wait 2", "tap 320 50", "wait 2");
-		Assert.Contains("NewsMenu", run.Screen());
+		Assert.Contains("WelcomeTutorial", run.Screen());
 	}
 
 	[Fact]
