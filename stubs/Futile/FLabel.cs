@@ -1,7 +1,8 @@
 // Stand-in for Futile's FLabel and FLabelAlignment, and the maker's FColoredLabel: a label keeps its font and text;
 // its textRect is measured with the font's characters (lines split at '\n') and placed around its anchor.
-// FColoredLabel's text carries colour markup: "[RRGGBB]" or "[RRGGBBAA]" starts a colour, "[-]" returns to the one
-// before; markup is not measured. Its stored form (EncodeString) writes newlines as "\n" and backslashes as "\\".
+// FColoredLabel's text carries the game's colour markup: "<color:RRGGBB>" or "<color:RRGGBBAA>" starts a colour,
+// "</color>" returns to the one before, "<space/>" is a space; the colour tags are not measured. Its stored form
+// (EncodeString) writes newlines as "\n" and backslashes as "\\".
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -83,7 +84,7 @@ public class FLabel : FFacetNode
 
 public class FColoredLabel : FLabel
 {
-	static readonly Regex s_Markup = new Regex(@"\[(?:(?<hex>[0-9A-Fa-f]{6}(?:[0-9A-Fa-f]{2})?)|-)\]");
+	static readonly Regex s_Markup = new Regex(@"<color:(?<hex>[0-9A-Fa-f]{6}(?:[0-9A-Fa-f]{2})?)>|</color>|<space/>");
 
 	public struct Run
 	{
@@ -96,7 +97,7 @@ public class FColoredLabel : FLabel
 	{
 	}
 
-	public override string displayText { get { return s_Markup.Replace(_text, string.Empty); } }
+	public override string displayText { get { return s_Markup.Replace(_text, tag => tag.Value == "<space/>" ? " " : string.Empty); } }
 
 	// The text cut into runs of one colour; text outside markup has the label's colour.
 	public List<Run> GetRuns()
@@ -111,7 +112,11 @@ public class FColoredLabel : FLabel
 				runs.Add(new Run { text = _text.Substring(start, tag.Index - start), color = colors.Peek() });
 			start = tag.Index + tag.Length;
 			string hex = tag.Groups["hex"].Value;
-			if (hex.Length > 0)
+			if (tag.Value == "<space/>")
+			{
+				runs.Add(new Run { text = " ", color = colors.Peek() });
+			}
+			else if (hex.Length > 0)
 			{
 				uint rgba = uint.Parse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
 				rgba = hex.Length == 6 ? (rgba << 8) | 0xFF : rgba;

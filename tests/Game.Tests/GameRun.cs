@@ -18,6 +18,18 @@ public sealed class GameRun : IDisposable
 	{
 		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		UnityEngine.Debug.output = line => Log.AppendLine(line);
+		// What an earlier run left going ends as the app's end would have ended it: its scene, ended and taken off
+		// the stage as goScene does (which releases a level's systems, game statics), and its content load (whose
+		// requests belonged to that run's frames and would hold up every later load).
+		Scene left = SceneManager.instance != null ? SceneManager.instance.currentScene : null;
+		if (left != null)
+		{
+			left.End();
+			left.RemoveFromContainer();
+		}
+		ContentManager.instance.release();
+		DownloadWorker.workList.Clear();
+		DownloadWorker.executeList.Clear();
 		Player = new Player(DataPath);
 	}
 

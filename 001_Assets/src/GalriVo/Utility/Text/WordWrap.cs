@@ -4,7 +4,8 @@ namespace GalriVo.Utility.Text
 {
 	/// <summary>
 	/// Breaks a text into lines of at most maxChars characters, between words where it can; the text's own line
-	/// breaks are kept, and a word longer than a line is cut.
+	/// breaks are kept, and a word longer than a line is cut. Every line ends with a line break, the last one too
+	/// (callers such as BagDoctorInfoView take the text line by line up to each break).
 	/// </summary>
 	public static class WordWrap
 	{
@@ -16,14 +17,14 @@ namespace GalriVo.Utility.Text
 			}
 
 			StringBuilder result = new StringBuilder(text.Length + 8);
-			string[] paragraphs = text.Replace("\r\n", "\n").Split('\n');
+			string lines = text.Replace("\r\n", "\n");
+			if (lines.EndsWith("\n"))
+			{
+				lines = lines.Substring(0, lines.Length - 1);
+			}
+			string[] paragraphs = lines.Split('\n');
 			for (int i = 0; i < paragraphs.Length; ++i)
 			{
-				if (i > 0)
-				{
-					result.Append('\n');
-				}
-
 				int lineLength = 0;
 				foreach (string word in paragraphs[i].Split(' '))
 				{
@@ -54,6 +55,7 @@ namespace GalriVo.Utility.Text
 					result.Append(rest);
 					lineLength += rest.Length;
 				}
+				result.Append('\n');
 			}
 			return result.ToString();
 		}
