@@ -20,7 +20,10 @@ public sealed class GameRun : IDisposable
 		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		UnityEngine.Debug.output = line => Log.AppendLine(line);
 		typeof(UserData).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		// The content load of an earlier run: its requests belonged to that run's frames and would hold up every later load.
 		ContentManager.instance.release();
+		DownloadWorker.workList.Clear();
+		DownloadWorker.executeList.Clear();
 		Player = new Player(DataPath);
 	}
 

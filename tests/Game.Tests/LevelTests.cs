@@ -304,7 +304,7 @@ public class LevelTests : System.IDisposable
 	public void AChosenPerkChangesTheBattleAsItsCommandSays()
 	{
 		// Vitality / Endurance / Sturdy: AddBaseAttr hp 0.2 on the team's 120 + 60.
-		using GameRun run = Level(19, 1, () => UserData.Instance.data.ChosePerk.ListData.Add(new ChosePerkList.SavePerkData(1, 1, 1)));
+		using GameRun run = Level(19, 1, () => UserData.Instance.data.ChosePerk.ListData.Add(new ChosePerkList.SavePerkData(1, 1, 2)));
 		Assert.Contains("text=\"216/216\"", run.Screen());
 	}
 
