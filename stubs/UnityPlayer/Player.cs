@@ -27,6 +27,7 @@ public class Player
 		GameServers.Register();
 		ContentConfig.SERVER_IP = GameServers.PatchServerAddress;
 		GalriVo.DoctorWho.Config.AppInformation.SERVICE_SERVER_IP = GameServers.ServiceServerAddress;
+		UserData.Instance.dailyDateTime.DailyMissionServerURL = GameServers.TimeServerAddress + "/D50/Service/UTCTimestamp.php";
 		new GameObject("SceneManager").AddComponent<SceneManager>();
 		PlayerLoop.Frame();
 	}

@@ -38,7 +38,9 @@ public sealed class TutorialBattle : IDisposable
 			UnityEngine.PlayerLoop.Frame();
 		}
 		UnityEngine.Random.seed = Seed;
-		Run.Do("wait 5");
+		// The level's story (its three lines) holds the board until the player has tapped through it.
+		Run.Do("wait 5", "tap 320 150", "wait 0.5", "tap 320 150", "wait 0.5", "tap 320 150", "wait 1");
+		Assert.False(GalriVo.Utility.Tools.Singleton<GalriVo.DialogStoryFramework.DialogStorySys>.Instance.isLockGamePlayTouch);
 		Assert.Equal(LSGameStateMachine.StateID.WaveInMoveTouch, Scene.lsFiniteStatMachine.CurrentStateID);
 		Drone = DWMonsterManager.Instance.monsterObjects.Single(m => Hp(m) == 40);
 		Wisp = DWMonsterManager.Instance.monsterObjects.Single(m => Hp(m) == 30);

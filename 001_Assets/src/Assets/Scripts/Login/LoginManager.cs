@@ -39,6 +39,7 @@ public class LoginManager
 
 	public void PerformLogin(Action onSuccess, Action onFail)
 	{
+		RequestServerTime();
 		LoginData login = UserData.Instance.data.loginData;
 		SignInService.SignIn(login.PlayerId, login.SecretKey, delegate(SignInResult result)
 		{
@@ -65,6 +66,20 @@ public class LoginManager
 				{
 					onFail();
 				}
+			}
+		});
+	}
+
+	// The time server's clock (UTC seconds, UserData.GetDailyMissionServer): while it answers, the daily missions run
+	// on its day (UserData.SetDailyMissionServerEnable); unreached, they stay as they were (off at first).
+	void RequestServerTime()
+	{
+		new SimpleDownloader(UserData.Instance.GetDailyMissionServer(), delegate(string text, string error)
+		{
+			int seconds;
+			if (string.IsNullOrEmpty(error) && int.TryParse(text.Trim(), out seconds))
+			{
+				UserData.Instance.SetDailyMissionServerEnable(true, seconds);
 			}
 		});
 	}

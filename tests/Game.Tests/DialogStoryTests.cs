@@ -1,0 +1,81 @@
+using System.Text.RegularExpressions;
+using GalriVo.DialogStoryComponents;
+using GalriVo.DialogStoryFramework;
+using GalriVo.GameStateFramework;
+using GalriVo.Utility.Tools;
+using Xunit;
+
+// The story of the tutorial level, named by its content (LevelContent.script), plays as the level starts: the
+// Wanderer comes in over the board dealt for the first wave, its lines go on with a tap on the dialog (the window's
+// DialogStoryTouch), a goto skips the line meant for a lone enemy, Skip (and Yes) goes to the end the story tags 0.
+public class DialogStoryTests
+{
+	const string Dialog = "tap 320 150", SkipButton = "tap 580 315", Yes = "tap 190 360", Swap = "drag 70 450 170 450";
+
+	static DialogStorySys Story
+	{
+		get { return Singleton<DialogStorySys>.Instance; }
+	}
+
+	static LevelScene StartTutorial(GameRun run)
+	{
+		run.Do("wait 7", "tap 320 300", "wait 1", "tap 450 360", "wait 6");
+		return (LevelScene)SceneManager.instance.currentScene;
+	}
+
+	static string Line(string screen)
+	{
+		Match line = Regex.Match(screen, "dialog_bg.*\\n.*T25N101/image.png.*\\n\\s*FLabel text=\"([^\"]*)\"");
+		return line.Success ? line.Groups[1].Value : null;
+	}
+
+	[Fact]
+	public void TheLevelsStoryShowsItsActorAndLinesJumpsByItsConditionAndSkipEndsIt()
+	{
+		using GameRun run = new GameRun();
+		LevelScene scene = StartTutorial(run);
+		FSprite wanderer = DialogStoryManager.Instance.GetEnitybyEID<DSCharacterImage>(Story.EID).Characters["unit.15"];
+		string screen = run.Screen();
+		Assert.Equal("Welcome, traveller!\\nClockwork trouble is\\ncoming down the street.", Line(screen));
+		Assert.Equal(1f, wanderer.alpha);
+		Assert.Equal(30, Regex.Matches(screen, "GemSprite").Count);
+		Assert.Contains("text=\"Skip\"", screen);
+
+		// Two enemies: the goto passes over the line for one.
+		run.Do(Dialog, "wait 0.5");
+		Assert.Equal("Two of them! Tap one\\nto aim your strikes at it.", Line(run.Screen()));
+
+		// Skip asks; Yes ends the story: the Wanderer fades out, the dialog and its button go, the board plays.
+		run.Do(SkipButton, "wait 0.5");
+		Assert.Contains("Do you really want to skip", run.Screen());
+		run.Do(Yes, "wait 1");
+		screen = run.Screen();
+		Assert.Null(Line(screen));
+		Assert.DoesNotContain("text=\"Skip\"", screen);
+		Assert.Equal(0f, wanderer.alpha);
+		Assert.False(Story.isLockGamePlayTouch);
+		run.Do(Swap);
+		Assert.Equal(LSGameStateMachine.StateID.GemMove, scene.lsFiniteStatMachine.CurrentStateID);
+	}
+
+	// The story holds the board while it talks the player through the first move, then lets the move and the
+	// monsters' turns go on.
+	[Fact]
+	public void TheTutorialsStoryGuidesTheFirstMoveThenLetsItPlay()
+	{
+		using GameRun run = new GameRun();
+		LevelScene scene = StartTutorial(run);
+		Assert.Equal(LSGameStateMachine.StateID.WaveInMoveTouch, scene.lsFiniteStatMachine.CurrentStateID);
+		run.Do(Swap, "wait 0.5");
+		Assert.Equal(LSGameStateMachine.StateID.WaveInMoveTouch, scene.lsFiniteStatMachine.CurrentStateID);
+
+		run.Do(Dialog, "wait 0.5", Dialog, "wait 0.5");
+		Assert.Equal("Drag a gem across the board:\\nline up three of one colour\\nto strike.", Line(run.Screen()));
+		Assert.True(Story.isWaitEnemyAttack);
+		run.Do(Dialog, "wait 1");
+		Assert.Null(Line(run.Screen()));
+		Assert.False(Story.isWaitEnemyAttack);
+		run.Do(Swap);
+		Assert.Equal(LSGameStateMachine.StateID.GemMove, scene.lsFiniteStatMachine.CurrentStateID);
+	}
+}
