@@ -18,6 +18,9 @@ public class StoreTests
 	// A player past the tutorials (the store's crystal tutorial too) with this many crystals, back on the main frame.
 	internal static GameRun Returning(int crystals)
 	{
+		// A new start of the app has no dialog nor queued notification left by an earlier run in this process.
+		GalriVo.UIFramework.UIDialog.DialogStack.Clear();
+		typeof(NotificationManager).GetField("s_Instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		return MainFrameTests.MainFrame(7, data =>
 		{
 			data.TutorialCrystal = true;
@@ -129,7 +132,7 @@ public class StoreTests
 		run.Do("tap 320 830", "wait 1");
 		Assert.Contains("text=\"Starter Set\"", run.Screen());
 		run.Do("tap 320 710", "wait 1");
-		Assert.Contains("Buy Jonah Reyes and the Formal", run.Screen());
+		Assert.Contains("Reyes and the Formal Coat?", run.Screen());
 		run.Do("tap 190 360", "wait 1");
 		Assert.Equal(4, Crystals());
 		Assert.True(Owns(30));
