@@ -4,46 +4,11 @@ using Xunit;
 
 // Issue 13: the collection reached from the team hub (drawer "Team"): doctors, companions and items, upgrades,
 // attribute and bonus points, profile and outfit, perks. Each job runs through the player's taps.
-// UserData and the dialog stack outlive a GameRun in-process: each test starts and leaves them as a new start has them.
-public class CollectionTests : IDisposable
+public class CollectionTests
 {
-	public CollectionTests()
-	{
-		NewPlayer();
-	}
-
-	public void Dispose()
-	{
-		NewPlayer();
-	}
-
-	static void NewPlayer()
-	{
-		GalriVo.UIFramework.UIDialog.DialogStack.Clear();
-		UserData.Instance.data = new Data();
-		UserData.Instance.data.loginData = new LoginData();
-	}
-
-	static readonly string[] ToOffline = { "wait 7", "tap 320 300", "wait 1", "tap 450 360" };
 	// Drawer, "Team", then the hub's "Collection" or "Perks".
 	static readonly string[] ToTeamHub = { "tap 15 480", "wait 2", "tap 120 680", "wait 2" };
 	static readonly string[] ToCollection = { "tap 15 480", "wait 2", "tap 120 680", "wait 2", "tap 320 380", "wait 2" };
-
-	// A player past the tutorial battle, whose save edit changes, back at the main frame.
-	static GameRun AtMainFrame(Action<Data> edit)
-	{
-		GameRun first = new GameRun();
-		first.Do(ToOffline);
-		first.Do("wait 8");
-		UserData.Instance.data.UITutorialState = 7;
-		edit(UserData.Instance.data);
-		UserData.Instance.Save(true);
-		first.Do("quit");
-		GameRun run = new GameRun(first.DataPath);
-		run.Do(ToOffline);
-		run.Do("wait 3");
-		return run;
-	}
 
 	static void Items(Data data, params int[] idCounts)
 	{
@@ -78,7 +43,7 @@ public class CollectionTests : IDisposable
 	[Fact]
 	public void BagListsDoctorsCompanionsAndItemsAndAboutShowsAnItemsText()
 	{
-		using GameRun run = AtMainFrame(data => Items(data, 37, 5, 1311, 2));
+		using GameRun run = MainFrameTests.MainFrame(7, data => Items(data, 37, 5, 1311, 2));
 		run.Do(ToCollection);
 		string doctors = run.Screen();
 		Assert.Contains("BagDoctorMenu", doctors);
@@ -106,7 +71,7 @@ public class CollectionTests : IDisposable
 	[Fact]
 	public void UnitsUpgradeWithFragmentsOrWithCrystalsAndTooFewCrystalsLeadToTheShop()
 	{
-		using GameRun run = AtMainFrame(data => Items(data, 37, 5, 38, 3, 39, 3, 45, 7));
+		using GameRun run = MainFrameTests.MainFrame(7, data => Items(data, 37, 5, 38, 3, 39, 3, 45, 7));
 		run.Do(ToCollection);
 		// The doctor's detail, "Upgrade": his recipe is there.
 		run.Do("tap 500 560", "wait 2");
@@ -159,7 +124,7 @@ public class CollectionTests : IDisposable
 	[Fact]
 	public void AttributeAndBonusPointsAreSpentWithinTheirLimitsConfirmedAndReset()
 	{
-		using GameRun run = AtMainFrame(data =>
+		using GameRun run = MainFrameTests.MainFrame(7, data =>
 		{
 			data.bag_data.CompanionUnit[0].level = 10;
 			Items(data, 45, 2, 498, 12);
@@ -210,7 +175,7 @@ public class CollectionTests : IDisposable
 	[Fact]
 	public void ProfileShowsTheUnitAndChangeOutfitPutsOnAnOwnedSuit()
 	{
-		using GameRun run = AtMainFrame(data => data.bag_data.UserSuitList.Add(new UserSuitData { id = 105, new_suit = true }));
+		using GameRun run = MainFrameTests.MainFrame(7, data => data.bag_data.UserSuitList.Add(new UserSuitData { id = 105, new_suit = true }));
 		run.Do(ToCollection);
 		run.Do("tap 500 560", "wait 2", "tap 320 860", "wait 1");
 		string profile = Node(run.Screen(), "BagDoctorInfoView");
@@ -244,7 +209,7 @@ public class CollectionTests : IDisposable
 	[Fact]
 	public void PerksAreChosenAfterTheTutorialUnlockedWithCrystalsSummedUpAndPlayedInTheNextLevel()
 	{
-		using GameRun run = AtMainFrame(data => Items(data, 45, 3));
+		using GameRun run = MainFrameTests.MainFrame(7, data => Items(data, 45, 3));
 		run.Do(ToTeamHub);
 		// The 2 stars of the bag open "Vitality": the hub marks the perks new.
 		Assert.Contains("icon_new", Node(run.Screen(), "perk_select"));

@@ -13,18 +13,59 @@ public sealed class GameRun : IDisposable
 	public readonly System.Text.StringBuilder Log = new System.Text.StringBuilder();
 	public readonly Player Player;
 
-	// A new player, or (dataPath given) the same player coming back. As in a new process, no player's data (UserData
-	// makes it so when first asked) nor content is in memory yet: what the runs before left there is dropped.
+	// A new player, or (dataPath given) the same player coming back. The game's statics start as in a new process: the
+	// scene an earlier run left going is ended (its managers released), and no player's data (UserData makes it so
+	// when first asked), content, open dialog or box, queued notification or sign-in is in memory yet.
 	public GameRun(string dataPath = null)
 	{
 		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		UnityEngine.Debug.output = line => Log.AppendLine(line);
-		typeof(UserData).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		EndScene();
+		Reset(typeof(UserData), "_instance", null);
 		// The content load of an earlier run: its requests belonged to that run's frames and would hold up every later load.
 		ContentManager.instance.release();
 		DownloadWorker.workList.Clear();
 		DownloadWorker.executeList.Clear();
+		GalriVo.UIFramework.UIDialog.DialogStack.Clear();
+		Reset(typeof(GalriVo.UIFramework.UIBackButtonManager), "m_IsEnable", true);
+		Reset(typeof(GalriVo.UIFramework.UIBackButtonManager), "OnBackButtonUp", null);
+		Reset(typeof(GalriVo.UIFramework.UIWaitingMessageBox), "m_Instance", null);
+		Reset(typeof(GalriVo.UIFramework.PopupMessageManager), "m_Instance", null);
+		Reset(typeof(DailyBonusBox), "s_IsExist", false);
+		Reset(typeof(SkillStateBox), "skill_state", null);
+		Reset(typeof(NotificationManager), "s_Instance", null);
+		Reset(typeof(LoginManager), "s_Instance", null);
+		NewsMenu.ShowBonusButton = false;
+		// The pages' tabs and scroll positions kept for the next visit.
+		EpisodeEntryMenu.SelectEnteryMenu = 0;
+		EpisodeEntryMenu.KidsEpisode = false;
+		EpisodeEntryMenu.ScrollValue = 0;
+		BagDoctorMenu.ScrollValue = 0;
+		Reset(typeof(PerkSkillMenu), "tab_type", PerkData.PerkKind.PERK_1);
+		Reset(typeof(PerkSkillMenu), "ScrollValue", 0f);
 		Player = new Player(DataPath);
+	}
+
+	static void Reset(Type type, string field, object value)
+	{
+		type.GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, value);
+	}
+
+	// The scene still running is ended and taken off the stage as a scene change would, so that it releases the
+	// game's managers (statics that outlive a run in one process).
+	static void EndScene()
+	{
+		Scene scene = SceneManager.instance == null ? null : SceneManager.instance.currentScene;
+		if (scene == null || scene.container == null)
+			return;
+		try
+		{
+			scene.End();
+		}
+		finally
+		{
+			scene.RemoveFromContainer();
+		}
 	}
 
 	public string Do(params string[] commands)
@@ -40,16 +81,9 @@ public sealed class GameRun : IDisposable
 		return Player.Screen();
 	}
 
-	// The game's managers are statics that outlive a run in one process: the scene still running is ended and taken
-	// off the stage as a scene change would, so that it releases them.
 	public void Dispose()
 	{
-		Scene scene = SceneManager.instance == null ? null : SceneManager.instance.currentScene;
-		if (scene != null)
-		{
-			scene.End();
-			scene.RemoveFromContainer();
-		}
+		EndScene();
 		UnityEngine.Debug.output = line => Console.Error.WriteLine(line);
 		try
 		{

@@ -1,80 +1,18 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using GalriVo.BattleFramework;
 using GalriVo.CharacterFramework;
-using GalriVo.ComboSys;
-using GalriVo.DialogStoryFramework;
-using GalriVo.DropFramework;
 using GalriVo.GameStateFramework;
 using GalriVo.GemFramework;
 using GalriVo.GeneralComponents;
 using GalriVo.MonsterFramework;
-using GalriVo.PerkSkillFrameWork;
-using GalriVo.SkillFrameWork;
-using GalriVo.UIFramework;
-using GalriVo.Utility;
 using GalriVo.Utility.Tools;
 using Xunit;
 
 // A level played through the player: drags on the board (cell (col,row) centred at 70 + 100 col, 50 + 100 row), taps on
 // the team and the boxes. The drags are aimed by reading the board the game dealt (from a seeded UnityEngine.Random).
-public class LevelTests : System.IDisposable
+public class LevelTests
 {
-	static readonly string[] ToOffline = { "wait 7", "tap 320 300", "wait 1", "tap 450 360" };
-
-	// Each test starts as a new install and leaves nothing behind: the game's statics outlive a run in this process.
-	public LevelTests()
-	{
-		LeaveLevel();
-		NewInstall();
-		// A content load an earlier run left going, and what a level it left on the stage still holds, go as a new
-		// start and the level's own leaving let them go.
-		ContentManager.instance.release();
-		if (Futile.touchManager == null)
-			return;
-		DWCharacterManager.Instance.Release();
-		DWGemManager.Instance.Release();
-		DWMonsterManager.Instance.Release();
-		GemComboManager.Instance.Release();
-		LevelBuilder.Release();
-		DialogStoryManager.Instance.Release();
-		DialogStoryBuilder.Instance.Release();
-		Singleton<DialogStorySys>.Instance.Release();
-		DropSys.Instance.Release();
-		DropBuilder.Instance.Release();
-		ZSortContainers.RemoveAll();
-		// DWUIManager hands its instance out only while a level is the scene: its windows go with it.
-		typeof(DWUIManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-		TypeRelationTable.Instance.Release();
-		Singleton<PerkSkillSys>.Instance.Release();
-		PerkSkillBuilder.Instance.Release();
-		Singleton<SkillSys>.Instance.Release();
-	}
-
-	public void Dispose()
-	{
-		LeaveLevel();
-		NewInstall();
-	}
-
-	// No save: what UserData holds before a first run.
-	static void NewInstall()
-	{
-		UserData.Instance.data = new Data();
-		UserData.Instance.data.loginData = new LoginData();
-	}
-
-	// The level of this run goes as the game takes a scene off (its singletons released), and so do the dialogs
-	// left open.
-	static void LeaveLevel()
-	{
-		LevelScene left = SceneManager.instance == null ? null : SceneManager.instance.currentScene as LevelScene;
-		if (left != null && left.container != null)
-			left.RemoveFromContainer();
-		UIDialog.DialogStack.Clear();
-	}
-
 	static LevelScene Scene
 	{
 		get { return SceneManager.instance.currentScene as LevelScene; }
@@ -85,31 +23,17 @@ public class LevelTests : System.IDisposable
 		get { return Scene.lsFiniteStatMachine.CurrentStateID; }
 	}
 
-	// A first run, offline into the tutorial battle (level 18) with its board dealt.
-	static GameRun Tutorial(int seed)
+	// A first run into the tutorial battle (level 18), past its story, on its seeded board.
+	static GameRun Tutorial()
 	{
-		GameRun run = new GameRun();
-		run.Do(ToOffline);
-		UnityEngine.Random.seed = seed;
-		run.Do("wait 8");
-		return run;
+		return new TutorialBattle().Run;
 	}
 
-	// A player past the tutorial goes from the main frame into the level with the tutorial's team, as
+	// A player past the tutorials goes from the main frame into the level with the tutorial's team, as
 	// TeamSelectionMenu.OnPlay starts it; choices made outside the level (perks) come with the save.
-	static GameRun Level(uint level, int seed, System.Action choose = null)
+	static GameRun Level(uint level, int seed, System.Action<Data> choose = null)
 	{
-		GameRun first = Tutorial(seed);
-		UserData.Instance.data.UITutorialState = 7;
-		choose?.Invoke();
-		UserData.Instance.Save(false);
-		LeaveLevel();
-		first.Do("quit");
-		GameRun run = new GameRun(first.DataPath);
-		run.Do(ToOffline);
-		run.Do("wait 3");
-		// The first run's tutorial turned the back key off; a new start of the app has it on again.
-		UIBackButtonManager.EnableBackButton(true);
+		GameRun run = MainFrameTests.MainFrame(7, choose);
 		UserData.Instance.data.currentLevel = level;
 		UnityEngine.Random.seed = seed;
 		SceneManager.instance.setSceneAlign(SceneManager.SceneHorizonalAlign.Center, SceneManager.SceneVerticalAlign.Bottom);
@@ -216,7 +140,7 @@ public class LevelTests : System.IDisposable
 	[Fact]
 	public void AMoveThatMatchesHitsTheMonstersByColourAndOneThatDoesNotStillEndsTheTurn()
 	{
-		using GameRun run = Tutorial(1);
+		using GameRun run = Tutorial();
 		Assert.Equal(30, Regex.Matches(run.Screen(), "GemSprite").Count);
 		int monstersHp = MonstersHp();
 
@@ -275,7 +199,7 @@ public class LevelTests : System.IDisposable
 	[Fact]
 	public void ACharacterWhoseAbilityIsChargedOpensAbilityUseBoxWhoseUseRunsItsSkill()
 	{
-		using GameRun run = Tutorial(1);
+		using GameRun run = Tutorial();
 		run.Do("tap 70 586");
 		Assert.DoesNotContain("AbilityUseBox", run.Screen());
 		for (int move = 0; move < 5; move++)
@@ -303,8 +227,8 @@ public class LevelTests : System.IDisposable
 	[Fact]
 	public void AChosenPerkChangesTheBattleAsItsCommandSays()
 	{
-		// Vitality / Endurance / Sturdy: AddBaseAttr hp 0.2 on the team's 120 + 60.
-		using GameRun run = Level(19, 1, () => UserData.Instance.data.ChosePerk.ListData.Add(new ChosePerkList.SavePerkData(1, 1, 2)));
+		// Perks / Fortune / Sturdy: AddBaseAttr hp 0.2 on the team's 120 + 60.
+		using GameRun run = Level(19, 1, data => data.ChosePerk.ListData.Add(new ChosePerkList.SavePerkData(1, 1, 2)));
 		Assert.Contains("text=\"216/216\"", run.Screen());
 	}
 
@@ -348,7 +272,7 @@ public class LevelTests : System.IDisposable
 	[Fact]
 	public void TheTutorialBattleGuidesItsGemPathAndItsVictoryLeadsToTheUITutorial()
 	{
-		using GameRun run = Tutorial(1);
+		using GameRun run = Tutorial();
 		// The tutorial's story calls it so: the gem at (0,1) goes to (2,1), nothing else may be picked.
 		GMTool.HandleSingleCommand("tutorialGem", "0", "1", "2", "1");
 		uint guided = DWGemManager.Instance.gemBoard.GetGemAtColRow(0, 1);

@@ -12,15 +12,14 @@ public class MainFrameTests
 
 	static readonly string[] ToOffline = { "wait 7", "tap 320 300", "wait 1", "tap 450 360", "wait 3" };
 
-	// A player past the tutorial battle (that step is skipped) who has taken the day's bonus; setup changes the save
-	// on the main frame, then the app quits.
+	// A player past the tutorials: the first run, offline into the tutorial battle (which sets up the player's team and
+	// level), then the save says the tutorial is done and the day's bonus taken, setup changes it, and the app quits.
 	public static GameRun SavedPlayer(int tutorialState, Action<Data> setup = null)
 	{
 		GameRun run = new GameRun();
-		run.Do("wait 7");
+		run.Do("wait 7", "tap 320 300", "wait 1", "tap 450 360", "wait 8");
 		UserData.Instance.data.UITutorialState = tutorialState;
 		UserData.Instance.data.dailyBonus.TakeBonus(1);
-		run.Do("tap 320 300", "wait 1", "tap 450 360", "wait 3");
 		if (setup != null)
 			setup(UserData.Instance.data);
 		UserData.Instance.Save(false);

@@ -14,25 +14,11 @@ public class OptionsTests
 	static readonly string[] ToOffline = { "wait 7", "tap 320 300", "wait 1", "tap 450 360" };
 	static readonly string[] ToOptions = { "wait 3", "tap 15 480", "wait 1", "tap 120 380", "wait 2" };
 
-	// A new player whose save says the tutorial is done, at the main frame.
-	static GameRun MainFrame()
-	{
-		// A dialog a test left open stays in the game's static stack; a new start of the app has none.
-		UIDialog.DialogStack.Clear();
-		GameRun run = new GameRun();
-		run.Do("wait 7");
-		UserData.Instance.data.UITutorialState = 7;
-		UserData.Instance.data.dailyBonus.TakeBonus(1);
-		run.Do(ToOffline.Skip(1).ToArray());
-		run.Do("wait 3");
-		Assert.Contains("NewsMenu", run.Screen());
-		return run;
-	}
-
-	// The same at the options: their first page, the app info, tries to go online and says it couldn't (closed here).
+	// A player past the tutorials at the options: their first page, the app info, tries to go online and says it
+	// couldn't (closed here).
 	static GameRun Options()
 	{
-		GameRun run = MainFrame();
+		GameRun run = MainFrameTests.MainFrame(7);
 		run.Do(ToOptions.Skip(1).ToArray());
 		Assert.Contains("text=\"Could not go online.", run.Screen());
 		run.Do("tap 320 360", "wait 1");
@@ -146,7 +132,7 @@ public class OptionsTests
 		Assert.DoesNotContain("UIKeyboard", screen);
 
 		// Offline, under its own id, the player is asked to go online first, which fails.
-		Assert.Contains("text=\"Go online now?\"", screen);
+		Assert.Contains("text=\"Go online now?\\n\"", screen);
 		run.Do("tap 190 360", "wait 1");
 		Assert.Contains("text=\"Could not go online.", run.Screen());
 		run.Do("tap 320 360", "wait 0.5");
@@ -172,7 +158,7 @@ public class OptionsTests
 		run.Do("tap 190 360", "wait 0.5");
 		screen = run.Screen();
 		Assert.Contains("UINotificationBox", screen);
-		Assert.Contains("text=\"Secret key: " + UserData.Instance.data.loginData.SecretKey + "\"", screen);
+		Assert.Contains("text=\"Secret key: " + UserData.Instance.data.loginData.SecretKey + "\\n\"", screen);
 
 		run.Do("tap 320 360", "wait 0.5", "tap 470 570", "wait 1");
 		Assert.Contains("CreditsMenu", run.Screen());
@@ -222,7 +208,7 @@ public class OptionsTests
 	[Fact]
 	public void RateBoxLaterAsksAgainNextDayRateNowOpensTheStoreNoNeverAgain()
 	{
-		using GameRun run = MainFrame();
+		using GameRun run = MainFrameTests.MainFrame(7);
 		AppRateBox.ShowRateDialog();
 		Assert.Contains("text=\"Enjoying the game? Rate it!\"", run.Screen());
 		run.Do("tap 320 360", "wait 0.5");

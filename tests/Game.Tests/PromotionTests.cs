@@ -33,7 +33,7 @@ public class PromotionTests
 		// A player the sign-in service knows (offline, under its own id, the game asks to go online first).
 		UserData.Instance.data.loginData.PlayerId = "player-" + Guid.NewGuid().ToString("N");
 		run.Do(SendCode1);
-		Assert.Contains("text=\"You received 5 crystals!", run.Screen());
+		Assert.Contains("text=\"You received 5 crystals!\\n\"", run.Screen());
 		Assert.Equal(5, Count(45));
 		run.Do(Ok);
 		run.Do(SendCode1);
@@ -49,7 +49,7 @@ public class PromotionTests
 		Assert.True(UserData.Instance.data.IsFanAreaLocked);
 		Type("gift-frag-pack-fans");
 		run.Do(SendTypedCode);
-		Assert.Contains("text=\"You received 10 crystals!", run.Screen());
+		Assert.Contains("text=\"You received 10 crystals!\\n\"", run.Screen());
 		run.Do(Ok);
 		string gifts = run.Screen();
 		Assert.Contains("Red Time Fragment!", gifts);

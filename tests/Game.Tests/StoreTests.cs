@@ -18,9 +18,6 @@ public class StoreTests
 	// A player past the tutorials (the store's crystal tutorial too) with this many crystals, back on the main frame.
 	internal static GameRun Returning(int crystals)
 	{
-		// A new start of the app has no dialog nor queued notification left by an earlier run in this process.
-		GalriVo.UIFramework.UIDialog.DialogStack.Clear();
-		typeof(NotificationManager).GetField("s_Instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		return MainFrameTests.MainFrame(7, data =>
 		{
 			data.TutorialCrystal = true;
@@ -132,7 +129,7 @@ public class StoreTests
 		run.Do("tap 320 830", "wait 1");
 		Assert.Contains("text=\"Starter Set\"", run.Screen());
 		run.Do("tap 320 710", "wait 1");
-		Assert.Contains("Reyes and the Formal Coat?", run.Screen());
+		Assert.Contains("text=\"Spend 8 crystals on Jonah\\nReyes and the Formal Coat?\"", run.Screen());
 		run.Do("tap 190 360", "wait 1");
 		Assert.Equal(4, Crystals());
 		Assert.True(Owns(30));
@@ -170,7 +167,5 @@ public class StoreTests
 		Assert.True(IAPLevelKeyData.IsUnlock("Dark Moons"));
 		run.Do(OkOrYes);
 		Assert.Empty(GalriVo.UIFramework.UIDialog.DialogStack);
-		// The page keeps its tab in a static for the next visit: back to the seasons, as other runs expect them.
-		run.Do("tap 140 840", "wait 1");
 	}
 }

@@ -23,17 +23,17 @@ public class UITutorialTests
 	{
 		using GameRun run = MainFrameTests.MainFrame((int)TutorialStateType.WELCOME, data => data.bag_data.AddNewUnit(30, false, true));
 		Assert.IsType<WelcomeTutorial>(Step());
-		Assert.Contains("text=\"Welcome aboard, traveller!\"", run.Screen());
+		Assert.Contains("text=\"Welcome aboard, traveller!\\n\"", run.Screen());
 
 		// Yes, then the drawer opened from its nub.
 		run.Do("tap 210 520", "wait 1", "tap 15 480", "wait 2");
 		Assert.IsType<EpisodeSelectTutorial>(Step());
-		Assert.Contains("text=\"Tap to play.\"", run.Screen());
+		Assert.Contains("text=\"Tap to play.\\n\"", run.Screen());
 
 		// Episodes, the season, the episode: its team; OK, then the drawer again.
 		run.Do("tap 120 780", "wait 2");
 		Assert.Equal(typeof(EpisodeEntryMenu), Page());
-		Assert.Contains("text=\"Choose a season.\"", run.Screen());
+		Assert.Contains("text=\"Choose a season.\\n\"", run.Screen());
 		run.Do("tap 320 710", "wait 2");
 		Assert.Equal(typeof(EpisodeMenu), Page());
 		run.Do("tap 320 710", "wait 2");
@@ -45,7 +45,7 @@ public class UITutorialTests
 		// The drawer's Team, then the team hub's: only the control shown takes a tap.
 		run.Do("tap 120 680", "wait 2");
 		Assert.Equal(typeof(TeamEnterSelectManu), Page());
-		Assert.Contains("text=\"Open your team.\"", run.Screen());
+		Assert.Contains("text=\"Open your team.\\n\"", run.Screen());
 		run.Do("tap 320 620", "wait 2");
 		Assert.Equal(typeof(TeamEnterSelectManu), Page());
 		run.Do("tap 320 850", "wait 2");
@@ -53,9 +53,9 @@ public class UITutorialTests
 
 		// OK, a slot, a companion, Done.
 		run.Do("tap 320 290", "wait 1", "tap 267 850", "wait 1");
-		Assert.Contains("text=\"Tap a character.\"", run.Screen());
+		Assert.Contains("text=\"Tap a character.\\n\"", run.Screen());
 		run.Do("tap 380 550", "wait 1");
-		Assert.Contains("text=\"Your team is ready!\"", run.Screen());
+		Assert.Contains("text=\"Your team is ready!\\n\"", run.Screen());
 		run.Do("tap 137 40", "wait 2");
 		Assert.IsType<TardisTutorial>(Step());
 		Assert.Equal(typeof(TeamEnterSelectManu), Page());
@@ -68,7 +68,7 @@ public class UITutorialTests
 		run.Do("quit");
 		string[] screens = PlayerProcess.Screens(run.DataPath, ToOffline, new[] { "wait 2", "screen" });
 		Assert.Contains("TeamEnterSelectManu", screens[1]);
-		Assert.Contains("text=\"Now visit the TARDIS.\"", screens[1]);
+		Assert.Contains("text=\"Now visit the TARDIS.\\n\"", screens[1]);
 	}
 
 	[Fact]
