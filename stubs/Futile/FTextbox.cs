@@ -1,7 +1,7 @@
 // Stand-in for the maker's FTextbox (a Futile add-on): an input box centred on its position, with a background
 // sprite (its focused element while focused), a label for its text inside its insets, and a caret after the text
-// while focused. A tap inside it on the stage focuses it; one box has the focus at a time. Text is cut to
-// MaxLength (-1: no limit).
+// while focused. A tap inside it on the stage focuses it; one box has the focus at a time; the focused box takes
+// the on-screen keyboard's text (Input.keyboardText) each frame Futile updates. Text is cut to MaxLength (-1: no limit).
 using System;
 using UnityEngine;
 
@@ -43,6 +43,13 @@ public class FTextbox : FContainer, FSingleTouchableInterface
 	}
 
 	public bool isFocused { get; private set; }
+
+	// The focused box takes the text the on-screen keyboard gives this frame.
+	internal static void TakeKeyboardText()
+	{
+		if (s_Focused != null && Input.keyboardText != null)
+			s_Focused.Text = Input.keyboardText;
+	}
 	public string Text { get { return _label.text; } set { _label.text = Limit(value ?? string.Empty); Layout(); } }
 	public int MaxLength { get { return _maxLength; } set { _maxLength = value; Text = _label.text; } }
 

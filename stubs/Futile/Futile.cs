@@ -1,5 +1,6 @@
 // Stand-in for Futile's Futile, FScreen and FutileException. Futile is made on first use (nobody calls Futile.Init):
-// a MonoBehaviour on the player loop whose Update feeds the frame's touches to the touch manager, then raises
+// a MonoBehaviour on the player loop whose Update feeds the frame's touches to the touch manager (and the keyboard's
+// text to the focused FTextbox), then raises
 // SignalUpdate, and whose LateUpdate raises SignalLateUpdate. Screen 640 x 960 at resolution scale 1, stage origin
 // bottom-left, so stage coordinates are screen pixels. PlayerLoop.Reset forgets it all.
 using System;
@@ -95,6 +96,7 @@ public class Futile : MonoBehaviour
 			GC.Collect();
 		}
 		s_TouchManager.Update();
+		FTextbox.TakeKeyboardText();
 		// A snapshot: handlers may add or remove handlers while it is raised.
 		FutileUpdateDelegate handlers = SignalUpdate;
 		if (handlers != null)

@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.Input: the device's touches and keys, fed a frame at a time by the player
-// (Input.Feed, Input.PressKey) and read by the game and Futile during that frame.
+// (Input.Feed, Input.PressKey) and read by the game and Futile during that frame; and the on-screen keyboard's text
+// (Input.TypeText), which the focused text field (GUI.TextField, FTextbox) takes in the next frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -40,6 +41,10 @@ namespace UnityEngine
 		static readonly Gyroscope s_Gyro = new Gyroscope();
 		static Touch[] s_Touches = new Touch[0];
 		static KeyCode s_KeyDown = KeyCode.None;
+		static readonly Queue<string> s_Typed = new Queue<string>();
+
+		// The text the on-screen keyboard gives this frame (null when none): the whole new text of the focused field.
+		public static string keyboardText { get; private set; }
 
 		public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
 
@@ -64,13 +69,20 @@ namespace UnityEngine
 			s_Keys.Enqueue(key);
 		}
 
+		// The on-screen keyboard's text for the focused field, in one coming frame.
+		public static void TypeText(string text)
+		{
+			s_Typed.Enqueue(text);
+		}
+
 		// Frames still queued.
-		public static int pending { get { return System.Math.Max(s_TouchFrames.Count, s_Keys.Count); } }
+		public static int pending { get { return System.Math.Max(System.Math.Max(s_TouchFrames.Count, s_Keys.Count), s_Typed.Count); } }
 
 		internal static void NextFrame()
 		{
 			s_Touches = s_TouchFrames.Count > 0 ? s_TouchFrames.Dequeue() : new Touch[0];
 			s_KeyDown = s_Keys.Count > 0 ? s_Keys.Dequeue() : KeyCode.None;
+			keyboardText = s_Typed.Count > 0 ? s_Typed.Dequeue() : null;
 		}
 
 		internal static void Reset()
@@ -79,6 +91,8 @@ namespace UnityEngine
 			s_Keys.Clear();
 			s_Touches = new Touch[0];
 			s_KeyDown = KeyCode.None;
+			s_Typed.Clear();
+			keyboardText = null;
 		}
 	}
 }

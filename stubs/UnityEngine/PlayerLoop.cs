@@ -54,6 +54,7 @@ namespace UnityEngine
 				behaviour.coroutines.RemoveAll(coroutine => !Step(coroutine));
 			foreach (MonoBehaviour behaviour in running)
 				Call(behaviour, "LateUpdate");
+			GUI.BeginFrame();
 			foreach (MonoBehaviour behaviour in running)
 				Call(behaviour, "OnGUI");
 			foreach (GameObject go in GameObject.s_All.ToArray())

@@ -1,5 +1,6 @@
 // Stand-in for Unity's rendering, camera, light, animation and immediate GUI: nothing is drawn here, so these are
-// plain objects that keep what the game sets. Texture2D.PackTextures really packs (rows, left to right).
+// plain objects that keep what the game sets; the immediate GUI keeps each frame's controls and answers touches (see
+// GUI). Texture2D.PackTextures really packs (rows, left to right).
 using System;
 using System.Collections.Generic;
 
@@ -114,13 +115,14 @@ namespace UnityEngine
 
 	public class AnimationState
 	{
+		public string name { get; internal set; }
 		public float speed { get; set; } = 1f;
 		public float time { get; set; }
 		public float length { get; set; } = 1f;
 	}
 
 	// Plays its states over their length (one second unless set), at their speed, backwards when it is negative.
-	public class Animation : Behaviour
+	public class Animation : Behaviour, System.Collections.IEnumerable
 	{
 		readonly Dictionary<string, AnimationState> m_States = new Dictionary<string, AnimationState>();
 		bool m_Playing;
@@ -131,9 +133,15 @@ namespace UnityEngine
 			{
 				AnimationState state;
 				if (!m_States.TryGetValue(name, out state))
-					m_States[name] = state = new AnimationState();
+					m_States[name] = state = new AnimationState { name = name };
 				return state;
 			}
+		}
+
+		// Its states, as Unity's foreach over an Animation gives them.
+		public System.Collections.IEnumerator GetEnumerator()
+		{
+			return new List<AnimationState>(m_States.Values).GetEnumerator();
 		}
 
 		public bool Play()
@@ -170,24 +178,76 @@ namespace UnityEngine
 		}
 	}
 
+	// Unity's immediate GUI as a touch screen meets it: each frame's controls are kept (GUI.drawn, which the player's
+	// `screen` prints), a button answers true in the frame a touch ends on it, a text field a touch ends on takes the
+	// focus and then the on-screen keyboard's text (Input.keyboardText). Rects are GUI coordinates: screen pixels,
+	// origin top-left.
 	public static class GUI
 	{
+		public class Control
+		{
+			public string kind;
+			public string text;
+			public Rect position;
+		}
+
+		static readonly List<Control> s_Drawn = new List<Control>();
+		static Rect? s_Focused;
+
+		static GUI()
+		{
+			PlayerLoop.reset += () => { s_Drawn.Clear(); s_Focused = null; };
+		}
+
+		// The controls drawn in the last frame, in order.
+		public static IList<Control> drawn { get { return s_Drawn.AsReadOnly(); } }
+
+		// A new frame's GUI pass begins.
+		internal static void BeginFrame()
+		{
+			s_Drawn.Clear();
+		}
+
 		public static void Label(Rect position, string text)
 		{
+			Draw("Label", position, text);
 		}
 
 		public static void Box(Rect position, string text)
 		{
+			Draw("Box", position, text);
 		}
 
 		public static bool Button(Rect position, string text)
 		{
-			return false;
+			Draw("Button", position, text);
+			return TouchEndedIn(position);
 		}
 
 		public static string TextField(Rect position, string text)
 		{
+			if (TouchEndedIn(position))
+				s_Focused = position;
+			if (s_Focused == position && Input.keyboardText != null)
+				text = Input.keyboardText;
+			Draw("TextField", position, text);
 			return text;
+		}
+
+		static void Draw(string kind, Rect position, string text)
+		{
+			s_Drawn.Add(new Control { kind = kind, position = position, text = text });
+		}
+
+		static bool TouchEndedIn(Rect position)
+		{
+			foreach (Touch touch in Input.touches)
+			{
+				Vector2 point = new Vector2(touch.position.x, Screen.height - touch.position.y);
+				if (touch.phase == TouchPhase.Ended && position.Contains(point))
+					return true;
+			}
+			return false;
 		}
 	}
 }

@@ -13,12 +13,16 @@ public sealed class GameRun : IDisposable
 	public readonly System.Text.StringBuilder Log = new System.Text.StringBuilder();
 	public readonly Player Player;
 
-	// A new player, or (dataPath given) the same player coming back.
-	public GameRun(string dataPath = null)
+	// A new player, or (dataPath given) the same player coming back; scene "tardis" is the Tardis demo's scene.
+	public GameRun(string dataPath = null, string scene = Player.GameScene)
 	{
 		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		UnityEngine.Debug.output = line => Log.AppendLine(line);
-		Player = new Player(DataPath);
+		// A new start has no dialog open and no content loaded: an earlier run's dialogs would keep every layout from
+		// taking touches, and the loads it left half done would never end.
+		GalriVo.UIFramework.UIDialog.DialogStack.Clear();
+		ContentManager.instance.release();
+		Player = new Player(DataPath, scene);
 	}
 
 	public string Do(params string[] commands)

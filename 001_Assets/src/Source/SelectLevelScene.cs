@@ -185,6 +185,10 @@ public class SelectLevelScene : Scene, FMultiTouchableInterface
 
 	public override void Update()
 	{
+		// the level list is not set up until the level flow is loaded
+		if(levelsRoot == null)
+			return;
+
 		// process drag move
 		if(Mathf.Approximately(Mathf.Abs(totalMove), 0) == false)
 		{

@@ -461,6 +461,8 @@ public class SlidingMenu : ContentView
 		{
 			UserData.Instance.EnableSpecialMode = !UserData.Instance.EnableSpecialMode;
 			m_TimerTriggered = false;
+			UpdateTardisColor();
+			GoToSpecialMode();
 		}
 	}
 	
