@@ -27,24 +27,6 @@ namespace UnityEngine
 			return copy as T;
 		}
 
-		// The components of that type on the active objects, as Unity finds them.
-		public static T[] FindObjectsOfType<T>() where T : Component
-		{
-			List<T> found = new List<T>();
-			foreach (GameObject go in GameObject.s_All)
-			{
-				if (!go.activeSelf)
-					continue;
-				foreach (Component component in go.components)
-				{
-					T match = component as T;
-					if (match != null)
-						found.Add(match);
-				}
-			}
-			return found.ToArray();
-		}
-
 		public static void Destroy(Object obj)
 		{
 			GameObject go = obj as GameObject;

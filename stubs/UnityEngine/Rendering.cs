@@ -115,14 +115,13 @@ namespace UnityEngine
 
 	public class AnimationState
 	{
-		public string name { get; internal set; }
 		public float speed { get; set; } = 1f;
 		public float time { get; set; }
 		public float length { get; set; } = 1f;
 	}
 
 	// Plays its states over their length (one second unless set), at their speed, backwards when it is negative.
-	public class Animation : Behaviour, System.Collections.IEnumerable
+	public class Animation : Behaviour
 	{
 		readonly Dictionary<string, AnimationState> m_States = new Dictionary<string, AnimationState>();
 		bool m_Playing;
@@ -133,15 +132,9 @@ namespace UnityEngine
 			{
 				AnimationState state;
 				if (!m_States.TryGetValue(name, out state))
-					m_States[name] = state = new AnimationState { name = name };
+					m_States[name] = state = new AnimationState();
 				return state;
 			}
-		}
-
-		// Its states, as Unity's foreach over an Animation gives them.
-		public System.Collections.IEnumerator GetEnumerator()
-		{
-			return new List<AnimationState>(m_States.Values).GetEnumerator();
 		}
 
 		public bool Play()

@@ -1,12 +1,10 @@
 // Stand-in for the Unity player: what Unity does to run the game. It puts the game's start component,
-// SceneManager, on a GameObject (or loads the Tardis demo's Unity scene instead), runs frames at a fixed 1/30 s, and
-// turns typed commands into the device's input:
+// SceneManager, on a GameObject, runs frames at a fixed 1/30 s, and turns typed commands into the device's input:
 // The game's servers are the stand-ins of stubs/GameServers, which the game's address settings are pointed at.
-//   wait S | tap X Y | drag X1 Y1 X2 Y2 [X3 Y3 ...] | hold X Y S | drag2 AX1 AY1 AX2 AY2 BX1 BY1 BX2 BY2 |
-//   type TEXT | back | pause | resume | screen | quit
+//   wait S | tap X Y | drag X1 Y1 X2 Y2 [X3 Y3 ...] | hold X Y S | type TEXT | back | pause | resume | screen | quit
 // Coordinates are the stage's (origin bottom-left, 640 x 960). `screen` prints the stage as a tree, one visible node a
 // line: its class, its name where it has one, its text or element name, and its stage rectangle; then the immediate
-// GUI controls of the last frame and the scene's animations and lights, where there are any.
+// GUI controls of the last frame, where there are any.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -23,13 +21,8 @@ public class Player
 
 	public bool quit { get; private set; }
 
-	// The Unity scenes the player can start: the game's, and the Tardis touch demo's.
-	public const string GameScene = "game";
-	public const string TardisScene = "tardis";
-
-	// A new start of the game, with dataPath as the player's data folder (PlayerPrefs and saves); scene "tardis"
-	// loads the Tardis demo's Unity scene instead of the game's.
-	public Player(string dataPath, string scene = GameScene)
+	// A new start of the game, with dataPath as the player's data folder (PlayerPrefs and saves).
+	public Player(string dataPath)
 	{
 		PlayerLoop.Reset();
 		Application.persistentDataPath = dataPath;
@@ -37,23 +30,8 @@ public class Player
 		GameServers.Register();
 		ContentConfig.SERVER_IP = GameServers.PatchServerAddress;
 		GalriVo.DoctorWho.Config.AppInformation.SERVICE_SERVER_IP = GameServers.ServiceServerAddress;
-		if (scene == TardisScene)
-			LoadTardisScene();
-		else
-			new GameObject("SceneManager").AddComponent<SceneManager>();
+		new GameObject("SceneManager").AddComponent<SceneManager>();
 		PlayerLoop.Frame();
-	}
-
-	// The objects of the Tardis demo's scene as its code finds them: the model "Tardis" with its door animation
-	// "Take 001" (made-up length 2 s), the two door sides each with a window light, the "TouchCube" that carries the
-	// touch script, and an object with the demo's main script.
-	static void LoadTardisScene()
-	{
-		new GameObject("Tardis").AddComponent<Animation>()["Take 001"].length = 2f;
-		new GameObject("Door_leftside").AddComponent<Light>();
-		new GameObject("Door_rightside").AddComponent<Light>();
-		new GameObject("TouchCube").AddComponent<GalriVo.TardisTouch>();
-		new GameObject("Main").AddComponent<GalriVo.TardisMain>();
 	}
 
 	// Runs one command line; returns what it prints.
@@ -79,9 +57,6 @@ public class Player
 				return "";
 			case "hold":
 				Hold(new Vector2(numbers[1], numbers[2]), numbers[3]);
-				return "";
-			case "drag2":
-				Drag2(new Vector2(numbers[1], numbers[2]), new Vector2(numbers[3], numbers[4]), new Vector2(numbers[5], numbers[6]), new Vector2(numbers[7], numbers[8]));
 				return "";
 			case "type":
 				Input.TypeText(line.Trim().Length > 4 ? line.Trim().Substring(4).Trim() : "");
@@ -148,25 +123,6 @@ public class Player
 		RunInput();
 	}
 
-	// Two fingers (ids 0 and 1) down together, each moving straight from its first point to its second, up together.
-	static void Drag2(Vector2 a1, Vector2 a2, Vector2 b1, Vector2 b2)
-	{
-		int steps = Math.Max(1, (int)Math.Ceiling(Math.Max(Vector2.Distance(a1, a2), Vector2.Distance(b1, b2)) / DragStep));
-		Input.Feed(new Touch { fingerId = 0, position = a1, phase = TouchPhase.Began }, new Touch { fingerId = 1, position = b1, phase = TouchPhase.Began });
-		Vector2 a = a1, b = b1;
-		for (int s = 1; s <= steps; s++)
-		{
-			Vector2 nextA = a1 + (a2 - a1) * ((float)s / steps);
-			Vector2 nextB = b1 + (b2 - b1) * ((float)s / steps);
-			Input.Feed(new Touch { fingerId = 0, position = nextA, deltaPosition = nextA - a, phase = TouchPhase.Moved },
-				new Touch { fingerId = 1, position = nextB, deltaPosition = nextB - b, phase = TouchPhase.Moved });
-			a = nextA;
-			b = nextB;
-		}
-		Input.Feed(new Touch { fingerId = 0, position = a, phase = TouchPhase.Ended }, new Touch { fingerId = 1, position = b, phase = TouchPhase.Ended });
-		RunInput();
-	}
-
 	static void RunInput()
 	{
 		while (Input.pending > 0)
@@ -184,15 +140,6 @@ public class Player
 			text.Append(string.Format(CultureInfo.InvariantCulture, "GUI {0} \"{1}\" [{2:0},{3:0} {4:0}x{5:0}]\n", control.kind,
 				(control.text ?? "").Replace("\n", "\\n"), r.x, UnityEngine.Screen.height - r.y - r.height, r.width, r.height));
 		}
-		// The scene's animations and lights (a 3D scene has nothing on Futile's stage).
-		foreach (Animation animation in UnityEngine.Object.FindObjectsOfType<Animation>())
-		{
-			foreach (AnimationState state in animation)
-				text.Append(string.Format(CultureInfo.InvariantCulture, "Animation \"{0}\" \"{1}\" time={2:0.00}/{3:0.00} speed={4:0.00}{5}\n",
-					animation.gameObject.name, state.name, state.time, state.length, state.speed, animation.IsPlaying(state.name) ? " playing" : ""));
-		}
-		foreach (Light light in UnityEngine.Object.FindObjectsOfType<Light>())
-			text.Append(string.Format(CultureInfo.InvariantCulture, "Light \"{0}\" intensity={1:0.00}\n", light.gameObject.name, light.intensity));
 		return text.ToString();
 	}
 

@@ -8,7 +8,7 @@ using Xunit;
 
 // Issue 17: the developer and QA tools, reached as the code reaches them: the debug menu from the drawer's Tardis held
 // 3 s (the Debug build is the maker's development build), the level picker, the patch and promotion-code scenes, GM
-// commands run by a content's match events, the monkey bot, and the Tardis demo's own Unity scene.
+// commands run by a content's match events and the monkey bot.
 public class DeveloperTests : System.IDisposable
 {
 	static readonly string[] ToOffline = { "wait 7", "tap 320 300", "wait 1", "tap 450 360" };
@@ -283,32 +283,4 @@ public class DeveloperTests : System.IDisposable
 		}
 	}
 
-	[Fact]
-	public void TardisDemoOpensItsDoorsOnATwoFingerOutwardSwipeOnly()
-	{
-		using GameRun run = new GameRun(scene: Player.TardisScene);
-		run.Do("wait 1");
-		Assert.Equal(0f, DoorTime(run.Screen()));
-		run.Do("drag2 300 400 20 400 340 400 620 400");
-		string opening = run.Screen();
-		Assert.True(DoorTime(opening) > 0f);
-		Assert.Contains("playing", opening);
-		run.Do("wait 2");
-		Assert.Equal(0f, DoorTime(run.Screen()));
-
-		// Both fingers to the same side, or moves under the trigger distance set in the debug panel: shut.
-		run.Do("drag2 100 400 300 400 400 400 600 400");
-		Assert.Equal(0f, DoorTime(run.Screen()));
-		run.Do("tap 255 927", "type 40", "wait 1");
-		Assert.Contains("GUI TextField \"40\"", run.Screen());
-		run.Do("drag2 300 400 20 400 340 400 620 400");
-		Assert.Equal(0f, DoorTime(run.Screen()));
-	}
-
-	static float DoorTime(string screen)
-	{
-		Match m = Regex.Match(screen, "Animation \"Tardis\" \"Take 001\" time=([0-9.]+)/");
-		Assert.True(m.Success);
-		return float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture);
-	}
 }

@@ -13,8 +13,8 @@ public sealed class GameRun : IDisposable
 	public readonly System.Text.StringBuilder Log = new System.Text.StringBuilder();
 	public readonly Player Player;
 
-	// A new player, or (dataPath given) the same player coming back; scene "tardis" is the Tardis demo's scene.
-	public GameRun(string dataPath = null, string scene = Player.GameScene)
+	// A new player, or (dataPath given) the same player coming back.
+	public GameRun(string dataPath = null)
 	{
 		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		UnityEngine.Debug.output = line => Log.AppendLine(line);
@@ -22,7 +22,7 @@ public sealed class GameRun : IDisposable
 		// taking touches, and the loads it left half done would never end.
 		GalriVo.UIFramework.UIDialog.DialogStack.Clear();
 		ContentManager.instance.release();
-		Player = new Player(DataPath, scene);
+		Player = new Player(DataPath);
 	}
 
 	public string Do(params string[] commands)
