@@ -1,14 +1,17 @@
 // Stand-in for the Unity player: what Unity does to run the game. It puts the game's start component,
 // SceneManager, on a GameObject, runs frames at a fixed 1/30 s, and turns typed commands into the device's input:
 // The game's servers are the stand-ins of stubs/GameServers, which the game's address settings are pointed at.
-//   wait S | tap X Y | drag X1 Y1 X2 Y2 [X3 Y3 ...] | back | pause | resume | screen | quit
+//   wait S | tap X Y | drag X1 Y1 X2 Y2 [X3 Y3 ...] | hold X Y S | type TEXT | back | pause | resume | screen | quit
 // Coordinates are the stage's (origin bottom-left, 640 x 960). `screen` prints the stage as a tree, one visible node a
-// line: its class, its name where it has one, its text or element name, and its stage rectangle.
+// line: its class, its name where it has one, its text or element name, and its stage rectangle; then the immediate
+// GUI controls of the last frame, where there are any.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
+using System.Diagnostics;
 using System.Text;
+using System.Threading;
 using UnityEngine;
 
 public class Player
@@ -53,6 +56,13 @@ public class Player
 					path.Add(new Vector2(numbers[i], numbers[i + 1]));
 				Drag(path.ToArray());
 				return "";
+			case "hold":
+				Hold(new Vector2(numbers[1], numbers[2]), numbers[3]);
+				return "";
+			case "type":
+				Input.TypeText(line.Trim().Length > 4 ? line.Trim().Substring(4).Trim() : "");
+				RunInput();
+				return "";
 			case "back":
 				Input.PressKey(KeyCode.Escape);
 				RunInput();
@@ -94,6 +104,26 @@ public class Player
 		RunInput();
 	}
 
+	// A finger down at one point for S seconds, then up. The seconds pass in real time as well: the game times its
+	// long presses with the wall clock (System.Timers.Timer).
+	static void Hold(Vector2 at, float seconds)
+	{
+		Input.Feed(new Touch { position = at, phase = TouchPhase.Began });
+		RunInput();
+		Stopwatch clock = Stopwatch.StartNew();
+		int frames = (int)Math.Round(seconds / PlayerLoop.FrameTime);
+		for (int i = 1; i <= frames; i++)
+		{
+			Input.Feed(new Touch { position = at, phase = TouchPhase.Stationary });
+			RunInput();
+			int ahead = (int)(i * PlayerLoop.FrameTime * 1000f) - (int)clock.ElapsedMilliseconds;
+			if (ahead > 0)
+				Thread.Sleep(ahead);
+		}
+		Input.Feed(new Touch { position = at, phase = TouchPhase.Ended });
+		RunInput();
+	}
+
 	static void RunInput()
 	{
 		while (Input.pending > 0)
@@ -104,6 +134,13 @@ public class Player
 	{
 		StringBuilder text = new StringBuilder();
 		Print(text, Futile.stage, 0);
+		// The immediate GUI's controls of the last frame, their rects turned to stage coordinates.
+		foreach (GUI.Control control in GUI.drawn)
+		{
+			Rect r = control.position;
+			text.Append(string.Format(CultureInfo.InvariantCulture, "GUI {0} \"{1}\" [{2:0},{3:0} {4:0}x{5:0}]\n", control.kind,
+				(control.text ?? "").Replace("\n", "\\n"), r.x, UnityEngine.Screen.height - r.y - r.height, r.width, r.height));
+		}
 		return text.ToString();
 	}
 
