@@ -63,7 +63,7 @@ public class ContentManager
 
     // Callbacks of work begun before a release are dropped.
     int m_Generation;
-    Futile m_UpdateOwner;
+    readonly UpdateHook m_UpdateHook = new UpdateHook();
 
     public static ContentManager instance
     {
@@ -135,7 +135,7 @@ public class ContentManager
         readIngameInfos();
 
         m_Loading = true;
-        hookUpdate();
+        m_UpdateHook.Hook(update);
     }
 
     bool isQueued(string key)
@@ -239,7 +239,7 @@ public class ContentManager
         }
 
         m_Loading = false;
-        unhookUpdate();
+        m_UpdateHook.Unhook();
         Dictionary<string, ErrorContentInfo> errors = m_Errors;
         m_Errors = new Dictionary<string, ErrorContentInfo>();
 
@@ -253,26 +253,6 @@ public class ContentManager
         }
     }
 
-    void hookUpdate()
-    {
-        Futile owner = Futile.instance;
-        if (m_UpdateOwner == owner)
-        {
-            return;
-        }
-        unhookUpdate();
-        m_UpdateOwner = owner;
-        m_UpdateOwner.SignalUpdate += update;
-    }
-
-    void unhookUpdate()
-    {
-        if (m_UpdateOwner != null)
-        {
-            m_UpdateOwner.SignalUpdate -= update;
-            m_UpdateOwner = null;
-        }
-    }
 
     #endregion
 
@@ -309,7 +289,7 @@ public class ContentManager
         m_IngameRead = false;
         m_IngameReading = 0;
         m_Loading = false;
-        unhookUpdate();
+        m_UpdateHook.Unhook();
         ResourceManager.instance.ReleaseAll();
     }
 

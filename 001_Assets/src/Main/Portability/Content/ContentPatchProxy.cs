@@ -31,7 +31,7 @@ public class ContentPatchProxy
     int m_Total;
     bool m_Failed;
     bool m_PatchSuccess;
-    Futile m_UpdateOwner;
+    readonly UpdateHook m_UpdateHook = new UpdateHook();
 
     public static ContentPatchProxy instance
     {
@@ -131,7 +131,7 @@ public class ContentPatchProxy
         form.AddField("broken", JsonConvert.SerializeObject(config.broken_list));
         m_PatchRequest = new WWW(ContentConfig.PATCH_URL_PHP, form);
 
-        hookUpdate();
+        m_UpdateHook.Hook(update);
     }
 
     public bool isCurrentPatchSuccess()
@@ -289,7 +289,7 @@ public class ContentPatchProxy
 
     void finish(bool success)
     {
-        unhookUpdate();
+        m_UpdateHook.Unhook();
         m_PatchSuccess = success;
         // The state is written only when the patch changed it: otherwise the shipped one stays in use.
         if (success && m_PatchData != null && (m_Total > 0 || m_PatchData.version > config.version ||
@@ -314,24 +314,4 @@ public class ContentPatchProxy
         return list != null && list.Count > 0;
     }
 
-    void hookUpdate()
-    {
-        Futile owner = Futile.instance;
-        if (m_UpdateOwner == owner)
-        {
-            return;
-        }
-        unhookUpdate();
-        m_UpdateOwner = owner;
-        m_UpdateOwner.SignalUpdate += update;
-    }
-
-    void unhookUpdate()
-    {
-        if (m_UpdateOwner != null)
-        {
-            m_UpdateOwner.SignalUpdate -= update;
-            m_UpdateOwner = null;
-        }
-    }
 }

@@ -39,7 +39,7 @@ public class ResourceManager
     readonly LinkedList<string> m_Used = new LinkedList<string>();
     readonly Dictionary<string, PendingLoad> m_Pending = new Dictionary<string, PendingLoad>();
     bool m_ManuallyClearExtraCache;
-    Futile m_UpdateOwner;
+    readonly UpdateHook m_UpdateHook = new UpdateHook();
 
     public static ResourceManager instance
     {
@@ -95,7 +95,7 @@ public class ResourceManager
             pending.info = info;
             pending.www = new WWW(info.url);
             m_Pending[name] = pending;
-            hookUpdate();
+            m_UpdateHook.Hook(update);
         }
         if (onLoaded != null)
         {
@@ -219,7 +219,7 @@ public class ResourceManager
         }
         if (m_Pending.Count == 0)
         {
-            unhookUpdate();
+            m_UpdateHook.Unhook();
         }
     }
 
@@ -242,24 +242,4 @@ public class ResourceManager
         return new BaseResource(info.name, info.type, info.url, texture);
     }
 
-    void hookUpdate()
-    {
-        Futile owner = Futile.instance;
-        if (m_UpdateOwner == owner)
-        {
-            return;
-        }
-        unhookUpdate();
-        m_UpdateOwner = owner;
-        m_UpdateOwner.SignalUpdate += update;
-    }
-
-    void unhookUpdate()
-    {
-        if (m_UpdateOwner != null)
-        {
-            m_UpdateOwner.SignalUpdate -= update;
-            m_UpdateOwner = null;
-        }
-    }
 }
