@@ -18,6 +18,8 @@ public sealed class TutorialBattle : IDisposable
 {
 	public static readonly uint Cols = DWGemManager.BOARD_COLUMNS, Rows = DWGemManager.BOARD_ROWS;
 	const int Seed = 13;
+	// The tutorial level's story: a tap on its dialog for each of its three lines.
+	public static readonly string[] ThroughStory = { "tap 320 150", "wait 0.5", "tap 320 150", "wait 0.5", "tap 320 150", "wait 1" };
 
 	public readonly GameRun Run;
 	public readonly LevelScene Scene;
@@ -39,7 +41,8 @@ public sealed class TutorialBattle : IDisposable
 		}
 		UnityEngine.Random.seed = Seed;
 		// The level's story (its three lines) holds the board until the player has tapped through it.
-		Run.Do("wait 5", "tap 320 150", "wait 0.5", "tap 320 150", "wait 0.5", "tap 320 150", "wait 1");
+		Run.Do("wait 5");
+		Run.Do(ThroughStory);
 		Assert.False(GalriVo.Utility.Tools.Singleton<GalriVo.DialogStoryFramework.DialogStorySys>.Instance.isLockGamePlayTouch);
 		Assert.Equal(LSGameStateMachine.StateID.WaveInMoveTouch, Scene.lsFiniteStatMachine.CurrentStateID);
 		Drone = DWMonsterManager.Instance.monsterObjects.Single(m => Hp(m) == 40);

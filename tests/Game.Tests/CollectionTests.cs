@@ -223,7 +223,7 @@ public class CollectionTests
 		Assert.Contains(Label("Perks come in groups.\\n"), Node(run.Screen(), "ui_tutorial"));
 		run.Do("tap 510 50", "wait 1");
 		Assert.Equal(typeof(PerkSkillMenu), View());
-		run.Do("tap 250 745", "wait 2", "tap 300 680", "wait 0.5", "tap 420 120", "wait 2");
+		run.Do("tap 250 745", "wait 2", "tap 380 680", "wait 0.5", "tap 500 120", "wait 2");
 		Assert.Equal(typeof(PerkSkillMenu), View());
 		run.Do("tap 490 945", "wait 1", "tap 320 320", "wait 0.5", "tap 320 520", "wait 0.5", "tap 320 320", "wait 0.5");
 		Assert.True(UserData.Instance.data.PassPerkTutorial);
@@ -237,7 +237,7 @@ public class CollectionTests
 		run.Do("tap 190 360", "wait 1");
 		Assert.Contains(Label("Unlocked"), Node(run.Screen(), "detail"));
 		Assert.Equal(0, Count(45));
-		run.Do("tap 420 120", "wait 2", "tap 510 50", "wait 2");
+		run.Do("tap 500 120", "wait 2", "tap 510 50", "wait 2");
 		string summary = Node(run.Screen(), "PerkSummaryMenu");
 		Assert.Contains(Label("Your team has 50% more HP.\\n"), summary);
 		Assert.Contains(Label("Your team heals 10% more.\\n"), summary);

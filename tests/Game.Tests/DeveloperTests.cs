@@ -9,44 +9,8 @@ using Xunit;
 // Issue 17: the developer and QA tools, reached as the code reaches them: the debug menu from the drawer's Tardis held
 // 3 s (the Debug build is the maker's development build), the level picker, the patch and promotion-code scenes, GM
 // commands run by a content's match events and the monkey bot.
-public class DeveloperTests : System.IDisposable
+public class DeveloperTests
 {
-	static readonly string[] ToOffline = { "wait 7", "tap 320 300", "wait 1", "tap 450 360" };
-
-	// What a new start of the app would drop besides what GameRun drops: a level an earlier run left running, the
-	// player's data in memory.
-	static void AsANewProcess()
-	{
-		LevelScene left = SceneManager.instance == null ? null : SceneManager.instance.currentScene as LevelScene;
-		if (left != null)
-		{
-			left.End();
-			left.RemoveFromContainer();
-		}
-		UserData.Instance.data = new Data();
-		UserData.Instance.data.loginData = new LoginData();
-	}
-
-	public void Dispose()
-	{
-		AsANewProcess();
-	}
-
-	// A new player past the tutorial, on the main frame: the tutorial battle is left as its quit does.
-	static GameRun MainFrame()
-	{
-		AsANewProcess();
-		GameRun run = new GameRun();
-		run.Do(ToOffline);
-		run.Do("wait 8");
-		Assert.IsType<LevelScene>(SceneManager.instance.currentScene);
-		UserData.Instance.data.UITutorialState = 7;
-		UserData.Instance.Save(false);
-		SceneManager.instance.goScene(new MainFrameScene());
-		run.Do("wait 2");
-		return run;
-	}
-
 	// The drawer open, the Tardis at its foot held (the game times the 3 s with the wall clock).
 	static string ToDebugMenu(GameRun run)
 	{
@@ -63,7 +27,7 @@ public class DeveloperTests : System.IDisposable
 	[Fact]
 	public void TardisHeldInTheDrawerOpensTheDebugMenuWhichGivesCrystalsAndSwitchesGroups()
 	{
-		using GameRun run = MainFrame();
+		using GameRun run = MainFrameTests.MainFrame(7);
 		// A tap on the Tardis is not enough.
 		run.Do("tap 15 480", "wait 1", "tap 120 150", "wait 1");
 		Assert.Contains("SlidingMenu", run.Screen());
@@ -91,7 +55,7 @@ public class DeveloperTests : System.IDisposable
 	[Fact]
 	public void LevelPickerChecksForUpdatesThenGoesThroughTheTeamIntoTheLevel()
 	{
-		using GameRun run = MainFrame();
+		using GameRun run = MainFrameTests.MainFrame(7);
 		ToDebugMenu(run);
 		run.Do("tap 165 760", "wait 2");
 		string picker = run.Screen();
@@ -118,7 +82,7 @@ public class DeveloperTests : System.IDisposable
 	[Fact]
 	public void PatchConfigSetsThreadsPatchesDeletesThePatchAndGoesOn()
 	{
-		using GameRun run = MainFrame();
+		using GameRun run = MainFrameTests.MainFrame(7);
 		ToDebugMenu(run);
 		run.Do("tap 475 760", "wait 1");
 		Assert.Contains("text=\"4\" [312,784", run.Screen());
@@ -145,17 +109,17 @@ public class DeveloperTests : System.IDisposable
 	[Fact]
 	public void PromotionCodeTestSendsTheTypedCodeToTheServiceServerOnceOnline()
 	{
-		using GameRun run = MainFrame();
+		using GameRun run = MainFrameTests.MainFrame(7);
 		ToDebugMenu(run);
 		run.Do("tap 475 680", "wait 1", "tap 320 480", "type ABCD-EFGH-IJKL-MNOP", "tap 320 360", "wait 1");
 		string offline = run.Screen();
 		Assert.Contains("text=\"ABCD-EFGH-IJKL-MNOP\"", offline);
-		Assert.Contains("text=\"Go online now?\"", offline);
+		Assert.Contains("text=\"Go online now?\\n\"", offline);
 
 		// With an id the game's server gave, the code goes to the service server, which knows no code.
 		run.Do("tap 450 360", "wait 1");
 		UserData.Instance.data.loginData.PlayerId = "100042";
-		run.Do("tap 320 460", "wait 1");
+		run.Do("tap 320 360", "wait 1");
 		Assert.Contains("text=\"This code is not valid.\"", run.Screen());
 		run.Do("tap 320 360", "wait 1", "tap 320 120", "wait 1");
 		Assert.Contains("MainFrameScene", run.Screen());
@@ -187,11 +151,13 @@ public class DeveloperTests : System.IDisposable
 		File.WriteAllText(path, ContentHelper.encodeText(config.ToString(), "T3N1"));
 	}
 
-	// Through the level picker, whose check for updates reloads the contents, into level 18, until it waits for a move.
+	// Through the level picker, whose check for updates reloads the contents, into level 18 (the tutorial level), past
+	// its story, until it waits for a move.
 	static void ToLevel(GameRun run)
 	{
 		ToDebugMenu(run);
 		run.Do("tap 165 760", "wait 2", "tap 260 935", "wait 3", "tap 200 660", "wait 3", "tap 470 80", "wait 5");
+		run.Do(TutorialBattle.ThroughStory);
 		for (int i = 0; i < 20 && (SceneManager.instance.currentScene as LevelScene)?.lsFiniteStatMachine?.CurrentStateID != GalriVo.GameStateFramework.LSGameStateMachine.StateID.WaveInMoveTouch; i++)
 			run.Do("wait 1");
 	}
@@ -227,7 +193,7 @@ public class DeveloperTests : System.IDisposable
 	[Fact]
 	public void GmCommandsOfAMatchEventOpenTheMonkeyPanelAndKillEveryEnemy()
 	{
-		using GameRun run = MainFrame();
+		using GameRun run = MainFrameTests.MainFrame(7);
 		MatchEvents(run, "SetMonkeyData 1", "KillAllEnemy");
 		ToLevel(run);
 		try
@@ -259,7 +225,7 @@ public class DeveloperTests : System.IDisposable
 	[Fact]
 	public void MonkeyTurnedOnByItsGmCommandPlaysTheLevelAndTheResultGoesOnByItself()
 	{
-		using GameRun run = MainFrame();
+		using GameRun run = MainFrameTests.MainFrame(7);
 		MatchEvents(run, "enablemonkey 1");
 		ToLevel(run);
 		try

@@ -43,7 +43,7 @@ namespace GalriVo.UITutorial
         private readonly string TUTORIAL_DETAIL = Localization.GetString("id_perk_tutorial_detail");
         private readonly string TUTORIAL_SUMMARY = Localization.GetString("id_perk_tutorial_summary");
         private int STRING_WIDTH = 33;
-        private float SCREEN_OFFSET = 0f;
+        private float SCREEN_OFFSET = 80f;
 
         public PerkTutorial(MainFrameScene main_frame)
         {
