@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using GalriVo.ComponentSys;
 using GalriVo.Utility.Tools;
@@ -9,9 +8,8 @@ namespace GalriVo.CharacterFramework
 	/// The team of the level (doctor first, then the companions): their components, each kept by type under the
 	/// member's EID, and their portraits (characterObjects, in team order).
 	/// </summary>
-	public class DWCharacterManager : Singleton<DWCharacterManager>
+	public class DWCharacterManager : ComponentStore<DWCharacterManager>
 	{
-		private readonly Dictionary<Type, Dictionary<uint, Entity>> m_Components = new Dictionary<Type, Dictionary<uint, Entity>>();
 		private readonly List<CharacterObject> m_CharacterObjects = new List<CharacterObject>();
 
 		public List<CharacterObject> characterObjects
@@ -35,17 +33,6 @@ namespace GalriVo.CharacterFramework
 			return character;
 		}
 
-		public T GetEnitybyEID<T>(uint eid) where T : Entity
-		{
-			Dictionary<uint, Entity> components;
-			Entity entity;
-			if (m_Components.TryGetValue(typeof(T), out components) && components.TryGetValue(eid, out entity))
-			{
-				return (T)entity;
-			}
-			return null;
-		}
-
 		public CharacterObject GetCharacterObjByEID(uint eid)
 		{
 			return m_CharacterObjects.Find(characterObject => characterObject.EID == eid);
@@ -54,12 +41,7 @@ namespace GalriVo.CharacterFramework
 
 		public IEnumerable<uint> GetAllEID()
 		{
-			Dictionary<uint, Entity> characters;
-			if (!m_Components.TryGetValue(typeof(Character), out characters))
-			{
-				return new List<uint>();
-			}
-			return new List<uint>(characters.Keys);
+			return GetAllEID<Character>();
 		}
 
 		// The level is over: the team's portraits and components go.
@@ -69,27 +51,8 @@ namespace GalriVo.CharacterFramework
 			{
 				characterObject.Release();
 			}
-			foreach (Dictionary<uint, Entity> components in m_Components.Values)
-			{
-				foreach (Entity entity in components.Values)
-				{
-					entity.ReleaseData();
-				}
-			}
-			m_Components.Clear();
 			m_CharacterObjects.Clear();
 			base.Release();
-		}
-
-		private void AddComponent(Entity entity)
-		{
-			Dictionary<uint, Entity> components;
-			if (!m_Components.TryGetValue(entity.GetType(), out components))
-			{
-				components = new Dictionary<uint, Entity>();
-				m_Components.Add(entity.GetType(), components);
-			}
-			components[entity.EID] = entity;
 		}
 	}
 }

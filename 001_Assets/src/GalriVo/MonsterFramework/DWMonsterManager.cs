@@ -10,7 +10,7 @@ namespace GalriVo.MonsterFramework
 	/// their views on the battle field (monsterObjects, in field order). A dead monster's view releases itself,
 	/// which takes its components away too.
 	/// </summary>
-	public class DWMonsterManager : Singleton<DWMonsterManager>
+	public class DWMonsterManager : ComponentStore<DWMonsterManager>
 	{
 		// A value of the level's enemy that belongs to the monster's view (image, position, wave) or to its attack
 		// turns rather than to a component of its own.
@@ -30,7 +30,6 @@ namespace GalriVo.MonsterFramework
 			}
 		}
 
-		private readonly Dictionary<Type, Dictionary<uint, Entity>> m_Components = new Dictionary<Type, Dictionary<uint, Entity>>();
 		private readonly List<MonsterObject> m_MonsterObjects = new List<MonsterObject>();
 
 		public List<MonsterObject> monsterObjects
@@ -52,17 +51,6 @@ namespace GalriVo.MonsterFramework
 			AddComponent(new MonsterHealth(eid));
 			AddComponent(new MonsterID(eid));
 			return monster;
-		}
-
-		public T GetEnitybyEID<T>(uint eid) where T : Entity
-		{
-			Dictionary<uint, Entity> components;
-			Entity entity;
-			if (m_Components.TryGetValue(typeof(T), out components) && components.TryGetValue(eid, out entity))
-			{
-				return (T)entity;
-			}
-			return null;
 		}
 
 		// What takes the value of the level enemy's component of that name (LevelBuilder.addComponentToEnemy).
@@ -114,27 +102,14 @@ namespace GalriVo.MonsterFramework
 
 		public IEnumerable<uint> GetAllEID()
 		{
-			Dictionary<uint, Entity> monsters;
-			if (!m_Components.TryGetValue(typeof(Monster), out monsters))
-			{
-				return new List<uint>();
-			}
-			return new List<uint>(monsters.Keys);
+			return GetAllEID<Monster>();
 		}
 
 		// The monster is gone: its view leaves the list and its components are dropped.
 		public void DestroyComponent(uint eid)
 		{
 			m_MonsterObjects.RemoveAll(monsterObject => monsterObject.EID == eid);
-			foreach (Dictionary<uint, Entity> components in m_Components.Values)
-			{
-				Entity entity;
-				if (components.TryGetValue(eid, out entity))
-				{
-					entity.ReleaseData();
-					components.Remove(eid);
-				}
-			}
+			RemoveComponents(eid);
 		}
 
 		// The level is over: every monster goes.
@@ -144,27 +119,8 @@ namespace GalriVo.MonsterFramework
 			{
 				monsterObject.Release();
 			}
-			foreach (Dictionary<uint, Entity> components in m_Components.Values)
-			{
-				foreach (Entity entity in components.Values)
-				{
-					entity.ReleaseData();
-				}
-			}
-			m_Components.Clear();
 			m_MonsterObjects.Clear();
 			base.Release();
-		}
-
-		private void AddComponent(Entity entity)
-		{
-			Dictionary<uint, Entity> components;
-			if (!m_Components.TryGetValue(entity.GetType(), out components))
-			{
-				components = new Dictionary<uint, Entity>();
-				m_Components.Add(entity.GetType(), components);
-			}
-			components[entity.EID] = entity;
 		}
 	}
 }
