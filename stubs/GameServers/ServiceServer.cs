@@ -1,7 +1,8 @@
-// Stand-in for the game's service server: promotion codes (/Claim), the purchase receipt check (/AndroidVerify),
-// the logs and the save upload (accepted). Requests carry d1 (the IV) and d2 (DES-CBC of a JSON text), as the game
-// sends them; replies are the server's plain JSON {"error": ""} form, a claim's rewards sent back the same way.
-// Like a server, it keeps what was claimed across starts of the app (for the life of the process).
+// Stand-in for the game's service server: the players' sign-in (/Login), promotion codes (/Claim), the purchase
+// receipt check (/AndroidVerify), the logs and the save upload (accepted). Requests carry d1 (the IV) and d2 (DES-CBC
+// of a JSON text), as the game sends them; replies are the server's plain JSON {"error": ""} form, a sign-in's account
+// and a claim's rewards sent back the same way. Like a server, it keeps what was claimed across starts of the app
+// (for the life of the process); an account's secret key is derived from its id, so accounts need no keeping.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -12,12 +13,15 @@ using UnityEngine;
 
 internal static class ServiceServer
 {
-	// The keys the game's builds hold: Promotion's (all zero) and the receipt check's.
+	// The keys the game's builds hold: Promotion's and LoginManager's (all zero), and the receipt check's.
 	static readonly byte[] ClaimKey = new byte[8];
 	static readonly byte[] ReceiptKey = Encoding.ASCII.GetBytes("KEY_HERE");
+	// The server's own secret, from which each account's secret key is derived (made up).
+	static readonly byte[] AccountSecret = Encoding.ASCII.GetBytes("service-server-account-secret");
 
 	// The server's errors, as the game reads them.
 	const string ErrorBadRequest = "10001";
+	const string ErrorBadAccount = "10002";
 	const string ErrorAlreadyClaimed = "10005";
 	const string ErrorInvalidCode = "10006";
 	const string ErrorInvalidDevice = "10007";
@@ -61,6 +65,8 @@ internal static class ServiceServer
 		Dictionary<string, string> fields = Query(query < 0 ? string.Empty : rest.Substring(query + 1));
 		switch (path)
 		{
+			case "/Login":
+				return Login(fields);
 			case "/Claim":
 				return Claim(fields);
 			case "/AndroidVerify":
@@ -92,10 +98,37 @@ internal static class ServiceServer
 		if (!Claimed.Add(player + " " + code.ToUpperInvariant()))
 			return Error(ErrorAlreadyClaimed);
 
+		return Reply(known.Rewards);
+	}
+
+	// A player without an account of the server's (no id yet, or the game's own self-generated one) gets a new one; an
+	// account signs in with its secret key.
+	static string Login(Dictionary<string, string> fields)
+	{
+		Dictionary<string, string> request = Read(fields, ClaimKey);
+		string player, key;
+		if (request == null || !request.TryGetValue("PlayerID", out player) || !request.TryGetValue("SecretKey", out key))
+			return Error(ErrorBadRequest);
+		if (string.IsNullOrEmpty(player) || player.StartsWith("self"))
+			player = "P" + RandomNumberGenerator.GetInt32(100000000, 1000000000);
+		else if (key != AccountKey(player))
+			return Error(ErrorBadAccount);
+		return Reply(new Dictionary<string, string> { { "PlayerId", player }, { "SecretKey", AccountKey(player) } });
+	}
+
+	static string AccountKey(string player)
+	{
+		using (HMACSHA256 hmac = new HMACSHA256(AccountSecret))
+			return Convert.ToHexString(hmac.ComputeHash(Encoding.UTF8.GetBytes(player))).Substring(0, 10);
+	}
+
+	// The answer's JSON enciphered with a new IV, as {"d1", "d2"}.
+	static string Reply(object answer)
+	{
 		byte[] iv = new byte[8];
 		RandomNumberGenerator.Fill(iv);
-		byte[] rewards = Crypt(true, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(known.Rewards)), ClaimKey, iv);
-		return JsonConvert.SerializeObject(new Dictionary<string, string> { { "d1", Convert.ToBase64String(iv) }, { "d2", Convert.ToBase64String(rewards) } });
+		byte[] data = Crypt(true, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(answer)), ClaimKey, iv);
+		return JsonConvert.SerializeObject(new Dictionary<string, string> { { "d1", Convert.ToBase64String(iv) }, { "d2", Convert.ToBase64String(data) } });
 	}
 
 	// A receipt is good when the store signed its purchase data.

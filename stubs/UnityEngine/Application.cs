@@ -28,8 +28,9 @@ namespace UnityEngine
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
-		// No network leaves this machine: the game's servers are stand-ins reached through WWW.
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+		// No network leaves this machine: the game's servers are stand-ins reached through WWW. The player sets
+		// NotReachable for a phone without network (--offline).
+		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
 		// The player's data folder (PlayerPrefs and saves); the player and the tests set it.
 		public static string persistentDataPath
@@ -64,6 +65,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			isQuitting = false;
+			internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		}
 	}
 

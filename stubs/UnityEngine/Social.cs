@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.Social: the platform's sign-in; here no one is signed in and sign-in fails.
+// Stand-in for Unity's UnityEngine.Social: the platform's sign-in and achievements; Unity's own platform signs no one
+// in (GooglePlayGames.PlayGamesPlatform does).
 using System;
 
 namespace UnityEngine
@@ -12,6 +13,7 @@ namespace UnityEngine
 	public interface ISocialPlatform
 	{
 		ILocalUser localUser { get; }
+		void ReportProgress(string achievementID, double progress, Action<bool> callback);
 		void ShowAchievementsUI();
 	}
 
@@ -21,6 +23,11 @@ namespace UnityEngine
 		public static ISocialPlatform Active { get; set; } = new Local();
 
 		public static ILocalUser localUser { get { return Active.localUser; } }
+
+		public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
+		{
+			Active.ReportProgress(achievementID, progress, callback);
+		}
 
 		public static void ShowAchievementsUI()
 		{
@@ -35,6 +42,12 @@ namespace UnityEngine
 			public void Authenticate(Action<bool> callback)
 			{
 				callback(false);
+			}
+
+			public void ReportProgress(string achievementID, double progress, Action<bool> callback)
+			{
+				if (callback != null)
+					callback(false);
 			}
 
 			public void ShowAchievementsUI()

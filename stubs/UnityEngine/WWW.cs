@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.WWW and WWWForm: file:// addresses are read from disk; any other address
-// reaches the game-server stand-in registered for its prefix (AddServer), else fails as offline.
+// reaches the game-server stand-in registered for its prefix (AddServer), else fails as offline, as it does when the
+// phone has no network (Application.internetReachability).
 // Requests finish at once (isDone is true when the constructor returns).
 using System;
 using System.Collections.Generic;
@@ -66,6 +67,8 @@ namespace UnityEngine
 		{
 			foreach (KeyValuePair<string, Server> server in s_Servers)
 			{
+				if (Application.internetReachability == NetworkReachability.NotReachable)
+					break;
 				if (address.StartsWith(server.Key, StringComparison.OrdinalIgnoreCase))
 				{
 					string body = server.Value(address, form);

@@ -21,11 +21,14 @@ public class Player
 
 	public bool quit { get; private set; }
 
-	// A new start of the game, with dataPath as the player's data folder (PlayerPrefs and saves).
-	public Player(string dataPath)
+	// A new start of the game, with dataPath as the player's data folder (PlayerPrefs and saves); offline, the phone
+	// has no network: the game's servers and Google sign-in can't be reached.
+	public Player(string dataPath, bool offline = false)
 	{
 		PlayerLoop.Reset();
 		Application.persistentDataPath = dataPath;
+		if (offline)
+			Application.internetReachability = NetworkReachability.NotReachable;
 		// The game's servers are stand-ins on this machine; the game's settings point at them.
 		GameServers.Register();
 		ContentConfig.SERVER_IP = GameServers.PatchServerAddress;

@@ -1,5 +1,5 @@
-// The player's console: `dotnet run --project stubs/UnityPlayer [-- --data DIR]` starts the game and reads commands,
-// one a line, from standard input (see Player.cs). The game's log goes to standard error.
+// The player's console: `dotnet run --project stubs/UnityPlayer [-- --data DIR] [--offline]` starts the game and reads
+// commands, one a line, from standard input (see Player.cs). The game's log goes to standard error.
 using System;
 using System.IO;
 
@@ -13,7 +13,7 @@ public static class Program
 			if (args[i] == "--data")
 				data = args[i + 1];
 		}
-		Player player = new Player(data);
+		Player player = new Player(data, Array.IndexOf(args, "--offline") >= 0);
 		string line;
 		while (!player.quit && (line = Console.ReadLine()) != null)
 		{

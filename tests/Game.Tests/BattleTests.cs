@@ -9,7 +9,7 @@ using GalriVo.MonsterFramework;
 using GalriVo.Utility.Tools;
 using Xunit;
 
-// The tutorial battle as the player's first run starts it (title, "Play offline", LoadingScene.StartTutorial): level
+// The tutorial battle as the player's first run starts it (title, sign-in, LoadingScene.StartTutorial): level
 // 18, the Wanderer (red, attack 11) and Mira Holt (yellow, 7), 180 HP, against a red Clockwork Drone (40 HP, attack 5
 // every 3 turns) and a blue Static Wisp (30 HP, attack 4 every 2 turns). Random is seeded before the board is dealt, so
 // the board, and the gems that fill it after a move, are the same each run (the moves the tests need are found on it).
@@ -30,7 +30,7 @@ public sealed class TutorialBattle : IDisposable
 	{
 		Run = new GameRun();
 		beforeStart?.Invoke(Run.DataPath);
-		Run.Do("wait 7", "tap 320 300", "wait 1", "tap 450 360");
+		Run.Do(GameRun.SignIn);
 		Scene = (LevelScene)SceneManager.instance.currentScene;
 		// Seeded once the level enters FirstInGame, whose next frame deals the board: what ran before (the HP bar's
 		// effect plays on the first level of the process only) then leaves no trace on the gems.

@@ -112,15 +112,12 @@ public class DeveloperTests
 		using GameRun run = MainFrameTests.MainFrame(7);
 		ToDebugMenu(run);
 		run.Do("tap 475 680", "wait 1", "tap 320 480", "type ABCD-EFGH-IJKL-MNOP", "tap 320 360", "wait 1");
-		string offline = run.Screen();
-		Assert.Contains("text=\"ABCD-EFGH-IJKL-MNOP\"", offline);
-		Assert.Contains("text=\"Go online now?\\n\"", offline);
 
-		// With an id the game's server gave, the code goes to the service server, which knows no code.
-		run.Do("tap 450 360", "wait 1");
-		UserData.Instance.data.loginData.PlayerId = "100042";
-		run.Do("tap 320 360", "wait 1");
-		Assert.Contains("text=\"This code is not valid.\"", run.Screen());
+		// Signed in at the start, with an id the game's server gave, the code goes to the service server, which knows
+		// no such code.
+		string screen = run.Screen();
+		Assert.Contains("text=\"ABCD-EFGH-IJKL-MNOP\"", screen);
+		Assert.Contains("text=\"This code is not valid.\"", screen);
 		run.Do("tap 320 360", "wait 1", "tap 320 120", "wait 1");
 		Assert.Contains("MainFrameScene", run.Screen());
 	}

@@ -19,7 +19,8 @@ public class DialogStoryTests
 
 	static LevelScene StartTutorial(GameRun run)
 	{
-		run.Do("wait 7", "tap 320 300", "wait 1", "tap 450 360", "wait 6");
+		run.Do(GameRun.SignIn);
+		run.Do("wait 6");
 		return (LevelScene)SceneManager.instance.currentScene;
 	}
 

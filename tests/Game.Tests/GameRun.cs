@@ -13,10 +13,19 @@ public sealed class GameRun : IDisposable
 	public readonly System.Text.StringBuilder Log = new System.Text.StringBuilder();
 	public readonly Player Player;
 
-	// A new player, or (dataPath given) the same player coming back. The game's statics start as in a new process: the
-	// scene an earlier run left going is ended (its managers released), and no player's data (UserData makes it so
-	// when first asked), content, open dialog or box, queued notification or sign-in is in memory yet.
-	public GameRun(string dataPath = null)
+	// Through the logo and the loading to the title, and a tap on it: the game signs in and goes on to the tutorial
+	// battle or the main frame.
+	public static readonly string[] SignIn = { "wait 7", "tap 320 300", "wait 0.1" };
+
+	// The same start without network (new GameRun(offline: true), the player's --offline): the sign-in fails, and
+	// "Play offline" in the message box goes on.
+	public static readonly string[] PlayOffline = { "wait 7", "tap 320 300", "wait 1", "tap 450 360" };
+
+	// A new player, or (dataPath given) the same player coming back; offline, the phone has no network. The game's
+	// statics start as in a new process: the scene an earlier run left going is ended (its managers released), and no
+	// player's data (UserData makes it so when first asked), content, open dialog or box, queued notification, sign-in,
+	// cloud save, achievement progress or coroutine host is in memory yet.
+	public GameRun(string dataPath = null, bool offline = false)
 	{
 		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		UnityEngine.Debug.output = line => Log.AppendLine(line);
@@ -35,6 +44,10 @@ public sealed class GameRun : IDisposable
 		Reset(typeof(SkillStateBox), "skill_state", null);
 		Reset(typeof(NotificationManager), "s_Instance", null);
 		Reset(typeof(LoginManager), "s_Instance", null);
+		Reset(typeof(GalriVo.SSCloudSavingGoogle), "s_Instance", null);
+		Reset(typeof(Main), "s_Scheduler", null);
+		Reset(typeof(GalriVo.DoctorWho.GameAchievement), "s_Progress", null);
+		UserData.DelayBeforeNextCloudSaveOnPause = UserData.DefaultTimeBeforeCloudSaveOnPause;
 		NewsMenu.ShowBonusButton = false;
 		// The pages' tabs and scroll positions kept for the next visit.
 		EpisodeEntryMenu.SelectEnteryMenu = 0;
@@ -43,7 +56,7 @@ public sealed class GameRun : IDisposable
 		BagDoctorMenu.ScrollValue = 0;
 		Reset(typeof(PerkSkillMenu), "tab_type", PerkData.PerkKind.PERK_1);
 		Reset(typeof(PerkSkillMenu), "ScrollValue", 0f);
-		Player = new Player(DataPath);
+		Player = new Player(DataPath, offline);
 	}
 
 	static void Reset(Type type, string field, object value)

@@ -10,14 +10,14 @@ public class MainFrameTests
 	const string Nub = "tap 15 480", News = "tap 120 880", Episodes = "tap 120 780", Team = "tap 120 680", Kids = "tap 120 580",
 		FanArea = "tap 120 280", MessageOK = "tap 320 360", BonusOK = "tap 320 340";
 
-	static readonly string[] ToOffline = { "wait 7", "tap 320 300", "wait 1", "tap 450 360", "wait 3" };
-
-	// A player past the tutorials: the first run, offline into the tutorial battle (which sets up the player's team and
-	// level), then the save says the tutorial is done and the day's bonus taken, setup changes it, and the app quits.
-	public static GameRun SavedPlayer(int tutorialState, Action<Data> setup = null)
+	// A player past the tutorials: the first run, signed in (offline: without network) into the tutorial battle (which
+	// sets up the player's team and level), then the save says the tutorial is done and the day's bonus taken, setup
+	// changes it, and the app quits.
+	public static GameRun SavedPlayer(int tutorialState, Action<Data> setup = null, bool offline = false)
 	{
-		GameRun run = new GameRun();
-		run.Do("wait 7", "tap 320 300", "wait 1", "tap 450 360", "wait 8");
+		GameRun run = new GameRun(null, offline);
+		run.Do(offline ? GameRun.PlayOffline : GameRun.SignIn);
+		run.Do("wait 8");
 		UserData.Instance.data.UITutorialState = tutorialState;
 		UserData.Instance.data.dailyBonus.TakeBonus(1);
 		if (setup != null)
@@ -28,10 +28,11 @@ public class MainFrameTests
 	}
 
 	// That player coming back: the run ends on the main frame.
-	public static GameRun MainFrame(int tutorialState, Action<Data> setup = null)
+	public static GameRun MainFrame(int tutorialState, Action<Data> setup = null, bool offline = false)
 	{
-		GameRun run = new GameRun(SavedPlayer(tutorialState, setup).DataPath);
-		run.Do(ToOffline);
+		GameRun run = new GameRun(SavedPlayer(tutorialState, setup, offline).DataPath, offline);
+		run.Do(offline ? GameRun.PlayOffline : GameRun.SignIn);
+		run.Do("wait 3");
 		return run;
 	}
 
@@ -155,7 +156,7 @@ public class MainFrameTests
 			data.bag_data.AddNewUnit(30, false, true);
 		});
 		// Static Corridors, its team: the third slot, then the second companion of the list; a sort by the next key.
-		string[] screens = PlayerProcess.Screens(saved.DataPath, ToOffline, new[] { Nub, "wait 1", Episodes, "wait 2",
+		string[] screens = PlayerProcess.Screens(saved.DataPath, GameRun.SignIn, new[] { "wait 3", Nub, "wait 1", Episodes, "wait 2",
 			"tap 320 710", "wait 2", "tap 320 710", "wait 2", "screen", "tap 267 850", "wait 1", "tap 380 550", "wait 1",
 			"tap 264 40", "wait 1", "screen", "tap 550 40", "wait 8", "screen" });
 		Assert.Contains("TeamSelectionMenu", screens[1]);

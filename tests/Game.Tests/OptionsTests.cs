@@ -8,20 +8,22 @@ using UnityEngine;
 using Xunit;
 
 // The options of the main frame (OptionsMenu and its OptionContainView pages), the on-screen keyboard of the promo
-// code, and the rating box, as the player uses them. The sign-in stand-ins never sign in: the game runs offline.
+// code, and the rating box, as the player uses them, signed in or (offline) on a phone without network.
 public class OptionsTests
 {
-	static readonly string[] ToOffline = { "wait 7", "tap 320 300", "wait 1", "tap 450 360" };
 	static readonly string[] ToOptions = { "wait 3", "tap 15 480", "wait 1", "tap 120 380", "wait 2" };
 
-	// A player past the tutorials at the options: their first page, the app info, tries to go online and says it
-	// couldn't (closed here).
-	static GameRun Options()
+	// A player past the tutorials at the options: their first page, the app info; offline, it tries to go online and
+	// says it couldn't (closed here).
+	static GameRun Options(bool offline = false)
 	{
-		GameRun run = MainFrameTests.MainFrame(7);
+		GameRun run = MainFrameTests.MainFrame(7, null, offline);
 		run.Do(ToOptions.Skip(1).ToArray());
-		Assert.Contains("text=\"Could not go online.", run.Screen());
-		run.Do("tap 320 360", "wait 1");
+		if (offline)
+		{
+			Assert.Contains("text=\"Could not go online.", run.Screen());
+			run.Do("tap 320 360", "wait 1");
+		}
 		return run;
 	}
 
@@ -76,7 +78,7 @@ public class OptionsTests
 		run.Do("quit");
 
 		// A new start of the app, on the same save.
-		string[] screens = PlayerProcess.Screens(run.DataPath, ToOffline, ToOptions, new[] { "tap 320 360", "wait 1", "tap 560 840", "wait 1", "screen" });
+		string[] screens = PlayerProcess.Screens(run.DataPath, GameRun.SignIn, ToOptions, new[] { "tap 560 840", "wait 1", "screen" });
 		string settings = screens[1];
 		Assert.Contains("text=\"Bright\"", settings);
 		Assert.Equal(new[] { "08", "09", "06", "07", "08", "09" }, Regex.Matches(settings, "UISprite \"blank(\\d\\d)\"").Select(m => m.Groups[1].Value));
@@ -102,7 +104,7 @@ public class OptionsTests
 	[Fact]
 	public void PromoCodeTypedOnTheKeyboardIsRefusedIncompleteThenSentOnceOnline()
 	{
-		using GameRun run = Options();
+		using GameRun run = Options(true);
 		run.Do("tap 240 840", "wait 1");
 		Assert.DoesNotContain("UIKeyboard", run.Screen());
 
@@ -135,19 +137,89 @@ public class OptionsTests
 		Assert.Contains("text=\"Go online now?\\n\"", screen);
 		run.Do("tap 190 360", "wait 1");
 		Assert.Contains("text=\"Could not go online.", run.Screen());
+		run.Do("tap 320 360", "wait 0.5", "quit");
+
+		// Back with network, the player signs in and gets an id of the server's; the service server gives a code's items
+		// once, and knows no other code.
+		using GameRun online = new GameRun(run.DataPath);
+		online.Do(GameRun.SignIn);
+		online.Do(ToOptions);
+		Assert.False(UserData.Instance.data.loginData.HasSelfGeneratedId());
+		online.Do("tap 240 840", "wait 1", "tap 95 640", "wait 0.2");
+		online.Do(Type("0000"));
+		for (int box = 1; box < 4; box++)
+			online.Do(new[] { Tab }.Concat(Type("0000")).ToArray());
+		online.Do("wait 0.2", "tap 320 540", "wait 1");
+		Assert.Contains("text=\"You received 5 crystals!\\n\"", online.Screen());
+		Assert.Equal(5, UserData.Instance.data.bag_data.GetItemByID(45).count);
+		// OK, and the two boxes of the crystals' tutorial.
+		online.Do("tap 320 360", "wait 0.5", "tap 320 360", "wait 0.5", "tap 320 360", "wait 0.5", "tap 320 540", "wait 1");
+		Assert.Contains("This code has been claimed", online.Screen());
+
+		online.Do("tap 320 360", "wait 0.5", "tap 395 640", "wait 0.2", Del, Del, Del, Del);
+		online.Do(Type("WXYZ"));
+		online.Do("wait 0.2", "tap 320 540", "wait 1");
+		Assert.Contains("text=\"This code is not valid.\"", online.Screen());
+		Assert.Equal(5, UserData.Instance.data.bag_data.GetItemByID(45).count);
+	}
+
+	// Signed in, the page shows the cloud save, the sign-out, the achievements and the restore. The cloud save keeps the
+	// save in the player's Google Play Games account, and a device that lost its save gets it back at the next start.
+	[Fact]
+	public void SignedInTheCloudSaveKeepsTheSaveAndTheNextStartRestoresItOnceTheDeviceLostIt()
+	{
+		using GameRun run = Options();
+		string screen = run.Screen();
+		Assert.Contains("\"sync\"", screen);
+		Assert.Contains("\"google_signout\"", screen);
+		Assert.Contains("\"achievement\"", screen);
+		Assert.Contains("\"restore_purchased_level\"", screen);
+		Assert.DoesNotContain("\"google_signin\"", screen);
+
+		// What a won level reports (Victorystate) goes to Google Play Games, whose page lists it.
+		GalriVo.DoctorWho.GameAchievement.ReportMatches(1);
+		GalriVo.DoctorWho.GameAchievement.Save();
+		Assert.Contains("  Matches 1", Printed(run, "tap 470 300", "wait 0.5"));
+
+		// The store finds nothing of the player's to restore: nothing is said.
+		run.Do("tap 320 480", "wait 1");
+		Assert.DoesNotContain("MessageBox", run.Screen());
+
+		// Sign-out (Yes) brings the sign-in back; sign-in (Yes) the rest.
+		run.Do("tap 320 390", "wait 0.5", "tap 190 360", "wait 1");
+		Assert.Contains("\"google_signin\"", run.Screen());
+		Assert.DoesNotContain("\"sync\"", run.Screen());
+		run.Do("tap 320 390", "wait 0.5", "tap 190 360", "wait 1");
+		Assert.Contains("text=\"Signed in.\"", run.Screen());
 		run.Do("tap 320 360", "wait 0.5");
 
-		// With an id of the server's, the code goes to the service server, which knows no code.
-		UserData.Instance.data.loginData.PlayerId = "P-1001";
-		run.Do("tap 320 540", "wait 1");
-		Assert.Contains("text=\"This code is not valid.\"", run.Screen());
-		run.Do("tap 320 360", "wait 0.5");
+		// The cloud save: a notice, then the save goes to the cloud and is read back.
+		run.Do("tap 170 300", "wait 0.5", "tap 320 360", "wait 1");
+		Assert.Contains("text=\"Sync complete.\\n\"", run.Screen());
+		string player = UserData.Instance.data.loginData.PlayerId;
+
+		// The developer menu's Delete DWDATA; the next start loads the cloud's save.
+		run.Do("tap 320 360", "wait 0.5", "tap 100 50", "wait 1", "tap 15 480", "wait 1", "hold 120 150 4.5", "wait 1");
+		run.Do("tap 165 360", "wait 0.5", "tap 190 360", "wait 0.5", "quit");
+		Assert.False(PlayerPrefs.HasKey("DWDATA"));
+		using GameRun back = new GameRun(run.DataPath);
+		bool loading = false;
+		for (int frame = 0; frame < 240 && !loading; frame++)
+		{
+			back.Do("wait 0.034");
+			loading = back.Screen().Contains("text=\"Loading Cloud Data");
+		}
+		Assert.True(loading);
+		back.Do("wait 3", "tap 320 300", "wait 3");
+		Assert.IsType<MainFrameScene>(SceneManager.instance.currentScene);
+		Assert.Equal(player, UserData.Instance.data.loginData.PlayerId);
+		Assert.Equal(7, UserData.Instance.data.UITutorialState);
 	}
 
 	[Fact]
 	public void AppInfoShowsThePlayerIdTheSecretAfterAskingAndTheCredits()
 	{
-		using GameRun run = Options();
+		using GameRun run = Options(true);
 		string screen = run.Screen();
 		Assert.Contains("text=\"" + UserData.Instance.data.loginData.PlayerId + "\"", screen);
 		Assert.Contains("text=\"Not Authenticated\"", screen);
@@ -167,12 +239,12 @@ public class OptionsTests
 		run.Do("tap 320 360", "wait 0.5");
 	}
 
-	// Not signed in, the page offers only the sign-in; the sync, the achievements and the sign-out it shows to a
-	// signed-in player are called here as their buttons would.
+	// Without network, Google sign-in fails: the page offers only the sign-in; the sync, the achievements and the
+	// sign-out it shows to a signed-in player are called here as their buttons would.
 	[Fact]
 	public void GoogleSignInSyncAndAchievementsSayNotSignedIn()
 	{
-		using GameRun run = Options();
+		using GameRun run = Options(true);
 		string screen = run.Screen();
 		Assert.Contains("\"google_signin\"", screen);
 		Assert.DoesNotContain("\"google_signout\"", screen);
@@ -190,8 +262,8 @@ public class OptionsTests
 		run.Do("wait 0.5");
 		Assert.Contains("text=\"Sign in to keep your daily", run.Screen());
 		run.Do("tap 320 360", "wait 0.5");
-		Assert.Contains("text=\"Sign-in failed.\\nCode:200:", run.Screen());
-		run.Do("tap 320 360", "wait 0.5");
+		Assert.Contains("text=\"The cloud save could not be\\nreached.", run.Screen());
+		run.Do("tap 450 360", "wait 0.5");
 
 		view.ChooseAchievement(null);
 		run.Do("wait 0.5");

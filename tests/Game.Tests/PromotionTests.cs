@@ -1,4 +1,3 @@
-using System;
 using GalriVo.UIFramework;
 using Xunit;
 
@@ -30,8 +29,6 @@ public class PromotionTests
 		SceneManager.instance.goScene(new PromotionCodeTestScene());
 		run.Do("wait 1");
 
-		// A player the sign-in service knows (offline, under its own id, the game asks to go online first).
-		UserData.Instance.data.loginData.PlayerId = "player-" + Guid.NewGuid().ToString("N");
 		run.Do(SendCode1);
 		Assert.Contains("text=\"You received 5 crystals!\\n\"", run.Screen());
 		Assert.Equal(5, Count(45));

@@ -1,13 +1,10 @@
 using System.Text.RegularExpressions;
 using Xunit;
 
-// The start, as the player sees it: logo, loading, sign-in (offline), then the tutorial battle or the main frame.
-// The runs that must start as a new app does are the player's own process.
+// The start, as the player sees it: logo, loading, sign-in (or, without network, the offline choice), then the
+// tutorial battle or the main frame. The runs that must start as a new app does are the player's own process.
 public class StartTests
 {
-	// Through the logo and the loading to the title, a tap on it, and the offline choice.
-	static readonly string[] ToOffline = { "wait 7", "tap 320 300", "wait 1", "tap 450 360" };
-
 	static int Count(string screen, string pattern)
 	{
 		return Regex.Matches(screen, pattern).Count;
@@ -31,7 +28,7 @@ public class StartTests
 	[Fact]
 	public void FirstRunSignsInOfflineAfterARetryAndStartsTheTutorialBattle()
 	{
-		using GameRun run = new GameRun();
+		using GameRun run = new GameRun(offline: true);
 		run.Do("wait 7", "tap 320 300", "wait 1");
 		string box = run.Screen();
 		Assert.Contains("UIMessageBox", box);
@@ -46,9 +43,9 @@ public class StartTests
 		Assert.Equal(18u, UserData.Instance.data.currentLevel);
 		Assert.Equal("Season 7", UserData.Instance.data.selectedSeason);
 
-		// App pause and resume reach the level: on resume it signs in again (offline here).
+		// App pause and resume reach the level: on resume it signs in again (offline here), answered the next frame.
 		LoginManager.Instance.IsGetBonusData = true;
-		run.Do("pause", "resume");
+		run.Do("pause", "resume", "wait 0.1");
 		Assert.False(LoginManager.Instance.IsGetBonusData);
 	}
 
@@ -56,14 +53,14 @@ public class StartTests
 	public void SecondRunPastTheTutorialOpensTheMainFrameWhoseDrawerTheBackKeyCloses()
 	{
 		using GameRun run = new GameRun();
-		run.Do(ToOffline);
+		run.Do(GameRun.SignIn);
 		run.Do("wait 8");
 		UserData.Instance.data.UITutorialState = 7;
 		UserData.Instance.data.dailyBonus.TakeBonus(1);
 		UserData.Instance.Save(false);
 		run.Do("quit");
 
-		string[] screens = PlayerProcess.Screens(run.DataPath, new[] { "wait 0" }, ToOffline, new[] { "wait 3", "screen", "tap 15 480", "wait 1", "screen", "back", "wait 1", "screen" });
+		string[] screens = PlayerProcess.Screens(run.DataPath, new[] { "wait 0" }, GameRun.SignIn, new[] { "wait 3", "screen", "tap 15 480", "wait 1", "screen", "back", "wait 1", "screen" });
 		Assert.Contains("MainFrameScene", screens[1]);
 		Assert.Contains("NewsMenu", screens[1]);
 		Assert.DoesNotContain("SlidingMenu", screens[1]);

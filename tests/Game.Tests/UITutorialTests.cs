@@ -6,8 +6,6 @@ using Xunit;
 // used; the step reached is saved.
 public class UITutorialTests
 {
-	static readonly string[] ToOffline = { "wait 7", "tap 320 300", "wait 1", "tap 450 360", "wait 3" };
-
 	static System.Type Page()
 	{
 		return ((MainFrameScene)SceneManager.instance.currentScene).GetContentViewType();
@@ -66,7 +64,7 @@ public class UITutorialTests
 
 		// Started again, the guide goes on at the TARDIS.
 		run.Do("quit");
-		string[] screens = PlayerProcess.Screens(run.DataPath, ToOffline, new[] { "wait 2", "screen" });
+		string[] screens = PlayerProcess.Screens(run.DataPath, GameRun.SignIn, new[] { "wait 3", "wait 2", "screen" });
 		Assert.Contains("TeamEnterSelectManu", screens[1]);
 		Assert.Contains("text=\"Now visit the TARDIS.\\n\"", screens[1]);
 	}
@@ -81,7 +79,7 @@ public class UITutorialTests
 		Assert.DoesNotContain("Tutorial", run.Screen());
 
 		run.Do("quit");
-		string[] screens = PlayerProcess.Screens(run.DataPath, ToOffline, new[] { "screen" });
+		string[] screens = PlayerProcess.Screens(run.DataPath, GameRun.SignIn, new[] { "wait 3", "screen" });
 		Assert.Contains("NewsMenu", screens[1]);
 		Assert.DoesNotContain("Tutorial", screens[1]);
 	}

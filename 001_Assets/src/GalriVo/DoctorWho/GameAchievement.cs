@@ -8,7 +8,8 @@ namespace GalriVo.DoctorWho
 {
 	// The maker's wrapper of the platform's achievements (Google Play Games on Android). The player's progress is
 	// counted here and kept in PlayerPrefs (Save); it goes to the platform when the player is signed in
-	// (SyncAchievementServer). The reports that take a level's ReportAchievementData are in GameAchievement.Level.cs.
+	// (SyncAchievementServer, at each start and each Save). The reports that take a level's ReportAchievementData are
+	// in GameAchievement.Level.cs.
 	public static partial class GameAchievement
 	{
 		const string PrefsKey = "DWACHIEVEMENT";
@@ -107,6 +108,7 @@ namespace GalriVo.DoctorWho
 		public static void Save()
 		{
 			PlayerPrefs.SetString(PrefsKey, JsonWriter.Serialize(Progress));
+			SyncAchievementServer();
 		}
 
 		// Hands the progress to the platform; a player who is not signed in has nothing to sync with.
@@ -118,7 +120,7 @@ namespace GalriVo.DoctorWho
 			}
 			foreach (KeyValuePair<string, int> progress in Progress)
 			{
-				Debug.Log("[GameAchievement] " + GetPlatform() + " progress " + progress.Key + ": " + progress.Value);
+				Social.ReportProgress(progress.Key, progress.Value, null);
 			}
 		}
 	}

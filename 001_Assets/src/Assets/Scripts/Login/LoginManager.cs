@@ -6,12 +6,19 @@ using GalriVo.DoctorWho.Config;
 using GalriVo.Text;
 using GalriVo.UIFramework;
 using GalriVo.Utility;
-using LoginService;
+using JsonFx.Json;
 
-// Signs the player in to the maker's account service with the save's LoginData. Without the service (its stand-in
-// answers "offline") the game runs in its offline mode, under a self-generated player id (EnsurePlayerID).
+// Signs the player in on the service server (AppInformation.SERVICE_SERVER_IP) with the save's LoginData; the server
+// answers with the player's id and secret key, kept in the save. Without the server the game runs in its offline mode,
+// under a self-generated player id (EnsurePlayerID).
 public class LoginManager
 {
+	// The server was not reached.
+	const int ErrorNoConnection = 1;
+
+	// The service requests' key, as Promotion's and LogData's.
+	static readonly byte[] pk = new byte[8];
+
 	static LoginManager s_Instance;
 
 	int m_LastError;
@@ -41,12 +48,20 @@ public class LoginManager
 	{
 		RequestServerTime();
 		LoginData login = UserData.Instance.data.loginData;
-		SignInService.SignIn(login.PlayerId, login.SecretKey, delegate(SignInResult result)
+		Dictionary<string, string> request = new Dictionary<string, string>();
+		request.Add("PlayerID", login.PlayerId);
+		request.Add("SecretKey", login.SecretKey);
+		request.Add("Platform", AppInformation.ClientPlatform);
+		byte[] iv = EncryptUtil.generateIV();
+		string encrypted = Convert.ToBase64String(EncryptUtil.encrypt(JsonWriter.Serialize(request), pk, iv));
+		string url = AppInformation.SERVICE_SERVER_IP + "/Login?d1=" + WWW.EscapeURL(Convert.ToBase64String(iv)) + "&d2=" + WWW.EscapeURL(encrypted);
+		new SimpleDownloader(url, delegate(string text, string error)
 		{
-			if (result.Success)
+			Dictionary<string, string> account = string.IsNullOrEmpty(error) ? ReadAccount(text, out error) : null;
+			if (account != null)
 			{
-				login.PlayerId = result.PlayerId;
-				login.SecretKey = result.SecretKey;
+				login.PlayerId = account["PlayerId"];
+				login.SecretKey = account["SecretKey"];
 				DidLogin = true;
 				IsGetBonusData = true;
 				loginTimeByPlaytime = Time.realtimeSinceStartup;
@@ -60,14 +75,32 @@ public class LoginManager
 			else
 			{
 				DidLogin = false;
-				m_LastError = result.ErrorCode;
-				m_LastErrorString = result.ErrorCode + ":" + result.Error;
+				m_LastErrorString = error;
+				if (!int.TryParse(error, out m_LastError))
+				{
+					m_LastError = ErrorNoConnection;
+					m_LastErrorString = ErrorNoConnection + ":" + error;
+				}
 				if (onFail != null)
 				{
 					onFail();
 				}
 			}
 		});
+	}
+
+	// The server's answer: {"d1": IV, "d2": the account {"PlayerId", "SecretKey"} enciphered}, or {"error": its code}.
+	static Dictionary<string, string> ReadAccount(string text, out string error)
+	{
+		Dictionary<string, string> answer = JsonReader.Deserialize<Dictionary<string, string>>(text);
+		string d1, d2;
+		if (answer.TryGetValue("d1", out d1) && answer.TryGetValue("d2", out d2))
+		{
+			error = null;
+			return JsonReader.Deserialize<Dictionary<string, string>>(EncryptUtil.decrypt(Convert.FromBase64String(d2), pk, Convert.FromBase64String(d1)));
+		}
+		answer.TryGetValue("error", out error);
+		return null;
 	}
 
 	// The time server's clock (UTC seconds, UserData.GetDailyMissionServer): while it answers, the daily missions run

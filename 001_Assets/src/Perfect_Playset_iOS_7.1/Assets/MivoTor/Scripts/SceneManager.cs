@@ -8,7 +8,8 @@ using GalriVo.MonkeyFramework;
 /// <summary>
 /// The game's start component, on the only GameObject of the game. It measures the screen, loads the save and shows
 /// LogoScene; then it swaps the scenes on Futile's stage, places them by the alignment the scenes ask for, runs the
-/// back key each frame and hands the scenes the application's pause/resume and GUI calls.
+/// back key each frame and hands the scenes the application's pause/resume and GUI calls; a pause saves to the cloud
+/// when the last such save is old enough (UserData.ShouldPerformCloudSaveOnPause).
 /// Scenes update themselves (they hook Futile's SignalUpdate): the manager never calls their Update.
 /// </summary>
 public class SceneManager : MonoBehaviour
@@ -123,6 +124,7 @@ public class SceneManager : MonoBehaviour
 	void Update()
 	{
 		UIBackButtonManager.Update();
+		UserData.DelayBeforeNextCloudSaveOnPause -= Time.deltaTime;
 	}
 
 	void OnGUI()
@@ -149,6 +151,7 @@ public class SceneManager : MonoBehaviour
 		if (paused)
 		{
 			m_CurrentScene.Pause();
+			UserData.ShouldPerformCloudSaveOnPause();
 		}
 		else
 		{
