@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using Newtonsoft.Json;
 
 namespace GalriVo.Text
@@ -68,17 +69,34 @@ namespace GalriVo.Text
 			Version = content.version;
 		}
 
-		// Until a language is loaded, the strings come from the Localization content as soon as ContentManager holds it.
+		// Until a language is loaded, the strings come from the Localization content ContentManager holds, else from its
+		// local copy (the downloaded one, else the shipped one): the loading screen speaks before the contents are loaded.
 		private static Dictionary<string, string> Table
 		{
 			get
 			{
 				if (m_Strings == null)
 				{
-					Load(ContentManager.instance.findContent(ContentType.Localization) as LocContent, LanguageManager.Language);
+					Load(ContentManager.instance.findContent(ContentType.Localization) as LocContent ?? ReadLocalCopy(), LanguageManager.Language);
 				}
 				return m_Strings;
 			}
+		}
+
+		private static LocContent ReadLocalCopy()
+		{
+			uint type = (uint)ContentType.Localization;
+			string path = ContentHelper.getDocumentPathWithJson(ContentManager.SINGLE_CONTENT_ID, type);
+			if (!ContentHelper.isExist(path))
+			{
+				path = ContentHelper.getSystemPathWithJson(ContentManager.SINGLE_CONTENT_ID, type);
+			}
+			if (!ContentHelper.isExist(path))
+			{
+				return null;
+			}
+			string json = ContentHelper.decodeText(File.ReadAllText(path), ContentHelper.getContentKey(ContentManager.SINGLE_CONTENT_ID, type));
+			return JsonConvert.DeserializeObject<LocContent>(json);
 		}
 	}
 }

@@ -8,7 +8,8 @@ using UnityEngine;
 // The game's client of its patch server. It keeps the local patch state (SaveConfigData: the content catalog, the
 // patch version, the file sizes to verify, the broken contents) in the documents path, starting from the shipped
 // one. start() asks the server (ContentConfig.PATCH_URL_PHP) what changed since LocalVersion (PatchData) and
-// downloads those contents through ContentLoader; notifyProgress reports (loaded, total, file) and total 0 at the end.
+// downloads those contents one after another through ContentLoader; notifyProgress reports (loaded, total, file) after
+// each and total 0 at the end.
 public class ContentPatchProxy
 {
     public delegate void NotifyProgress(int progressLoaded, int progressTotal, string file);
@@ -21,10 +22,12 @@ public class ContentPatchProxy
 
     SaveConfigData m_Config;
     string m_ConfigFolder;
+    bool m_ConfigSaved;
 
     WWW m_PatchRequest;
     PatchData m_PatchData;
     readonly Dictionary<string, ContentLoader> m_Loaders = new Dictionary<string, ContentLoader>();
+    Queue<BaseContentInfo> m_Waiting;
     // The JSON of the contents patched in this run.
     readonly Dictionary<string, string> m_ContentJson = new Dictionary<string, string>();
     int m_Loaded;
@@ -72,17 +75,20 @@ public class ContentPatchProxy
         get { return config.verify_list; }
     }
 
-    // The patch state of the current documents path: the downloaded one, or the shipped one when that is newer.
+    // The patch state of the current documents path: the downloaded one, or the shipped one when that is newer; read
+    // again once the downloaded one is deleted (PatchConfigScene's Delete patch).
     SaveConfigData config
     {
         get
         {
-            if (m_Config == null || m_ConfigFolder != ContentHelper.documentDataPath)
+            if (m_Config == null || m_ConfigFolder != ContentHelper.documentDataPath ||
+                (m_ConfigSaved && !File.Exists(Path.Combine(m_ConfigFolder, CONFIG_FILE))))
             {
                 m_ConfigFolder = ContentHelper.documentDataPath;
                 SaveConfigData shipped = readConfig(Path.Combine(ContentHelper.systemDataPath, CONFIG_FILE));
                 SaveConfigData downloaded = readConfig(Path.Combine(m_ConfigFolder, CONFIG_FILE));
-                if (downloaded != null && (shipped == null || downloaded.version >= shipped.version))
+                m_ConfigSaved = downloaded != null && (shipped == null || downloaded.version >= shipped.version);
+                if (m_ConfigSaved)
                 {
                     m_Config = downloaded;
                 }
@@ -108,6 +114,7 @@ public class ContentPatchProxy
     {
         Directory.CreateDirectory(m_ConfigFolder);
         File.WriteAllText(Path.Combine(m_ConfigFolder, CONFIG_FILE), JsonConvert.SerializeObject(config));
+        m_ConfigSaved = true;
     }
 
     public void start()
@@ -241,17 +248,20 @@ public class ContentPatchProxy
         {
             notifyProgress(0, m_Total, string.Empty);
         }
-        foreach (BaseContentInfo info in files)
-        {
-            ContentLoader loader = new ContentLoader();
-            loader.id = info.id;
-            loader.type = info.type;
-            loader.isPatchRequest = true;
-            BaseContentInfo patched = info;
-            loader.notifyComplete += (id, type, content, error) => onContentPatched(loader, patched, error);
-            m_Loaders[info.key] = loader;
-            loader.start();
-        }
+        m_Waiting = new Queue<BaseContentInfo>(files);
+        startNextContent();
+    }
+
+    void startNextContent()
+    {
+        BaseContentInfo info = m_Waiting.Dequeue();
+        ContentLoader loader = new ContentLoader();
+        loader.id = info.id;
+        loader.type = info.type;
+        loader.isPatchRequest = true;
+        loader.notifyComplete += (id, type, content, error) => onContentPatched(loader, info, error);
+        m_Loaders[info.key] = loader;
+        loader.start();
     }
 
     void onContentPatched(ContentLoader loader, BaseContentInfo info, ErrorContentInfo error)
@@ -274,12 +284,13 @@ public class ContentPatchProxy
             }
         }
 
-        if (m_Loaders.Count > 0)
+        if (notifyProgress != null)
         {
-            if (notifyProgress != null)
-            {
-                notifyProgress(m_Loaded, m_Total, ContentHelper.getContentJsonFileName(info.id, info.type));
-            }
+            notifyProgress(m_Loaded, m_Total, ContentHelper.getContentJsonFileName(info.id, info.type));
+        }
+        if (m_Waiting.Count > 0)
+        {
+            startNextContent();
         }
         else
         {
