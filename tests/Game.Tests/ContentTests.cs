@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using GalriVo.Text;
 using Xunit;
 
-// Issue 5: the shipped content through ContentManager; a downloaded copy in the documents path wins.
+// Issue 5: the shipped content through ContentManager; a downloaded copy in the documents path wins. Issue 23: the
+// patch server's updates are downloaded at the first start.
 public class ContentTests
 {
 	[Fact]
@@ -47,6 +49,39 @@ public class ContentTests
 		Assert.Empty(Load());
 		Assert.Equal("The Patched Archivist", ContentManager.instance.findContent(16, ContentType.Unit).name);
 		Assert.Equal("The Patched Archivist", ContentManager.instance.getUnitInfo(16).name);
+	}
+
+	[Fact]
+	public void FirstStartDownloadsTheServersUpdatesWhichTheGameShowsAndTheNextStartDownloadsNothing()
+	{
+		using GameRun first = new GameRun();
+		Assert.Equal(new[] { "Downloading 1 of 2", "Downloading 2 of 2", "Download complete" }, Loading(first));
+		first.Do("tap 320 300", "wait 1", "tap 450 360", "wait 8");
+		UserData.Instance.data.UITutorialState = 7;
+		UserData.Instance.data.dailyBonus.TakeBonus(1);
+		UserData.Instance.Save(false);
+		first.Do("quit");
+
+		using GameRun next = new GameRun(first.DataPath);
+		Assert.Empty(Loading(next));
+		// The Kids' level, changed by the update.
+		next.Do("tap 320 300", "wait 1", "tap 450 360", "wait 3", "tap 15 480", "wait 1", "tap 120 580", "wait 2", "tap 320 710", "wait 2");
+		Assert.Contains("text=\"Moonlit Playground\"", next.Screen());
+	}
+
+	// The loading screen's download messages, each once, from the logo to the title.
+	static List<string> Loading(GameRun run)
+	{
+		List<string> shown = new List<string>();
+		run.Do("wait 5");
+		for (int frame = 0; frame < 90 && !run.Screen().Contains("Tap to start"); frame++)
+		{
+			run.Do("wait 0.034");
+			foreach (Match message in Regex.Matches(run.Screen(), "text=\"(Download[^\".]*)"))
+				if (!shown.Contains(message.Groups[1].Value))
+					shown.Add(message.Groups[1].Value);
+		}
+		return shown;
 	}
 
 	// Loads the queued contents, running frames until notifyProgress reports none left; returns the load's errors.

@@ -102,6 +102,9 @@ public class DeveloperTests
 		File.WriteAllText(Path.Combine(data, "T21N16.json"), "{}");
 		run.Do("tap 170 650");
 		Assert.False(Directory.Exists(data));
+		// The start had downloaded the patch: deleted, the next Patch fetches it again.
+		run.Do("tap 470 650", "wait 2");
+		Assert.Contains("text=\"File downloaded: 2\"", run.Screen());
 		run.Do("tap 320 200", "wait 1");
 		Assert.Contains("MainFrameScene", run.Screen());
 	}
