@@ -22,9 +22,9 @@ public sealed class GameRun : IDisposable
 		UnityEngine.Debug.output = line => Log.AppendLine(line);
 		EndScene();
 		Reset(typeof(UserData), "_instance", null);
+		Reset(typeof(GalriVo.Text.Localization), "m_Strings", null);
 		// The content load of an earlier run: its requests belonged to that run's frames and would hold up every later load.
 		ContentManager.instance.release();
-		Reset(typeof(GalriVo.Text.Localization), "m_Strings", null);
 		DownloadWorker.workList.Clear();
 		DownloadWorker.executeList.Clear();
 		GalriVo.UIFramework.UIDialog.DialogStack.Clear();

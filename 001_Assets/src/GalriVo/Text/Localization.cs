@@ -91,10 +91,6 @@ namespace GalriVo.Text
 			{
 				path = ContentHelper.getSystemPathWithJson(ContentManager.SINGLE_CONTENT_ID, type);
 			}
-			if (!ContentHelper.isExist(path))
-			{
-				return null;
-			}
 			string json = ContentHelper.decodeText(File.ReadAllText(path), ContentHelper.getContentKey(ContentManager.SINGLE_CONTENT_ID, type));
 			return JsonConvert.DeserializeObject<LocContent>(json);
 		}
