@@ -31,6 +31,7 @@ public sealed class GameRun : IDisposable
 		UnityEngine.Debug.output = line => Log.AppendLine(line);
 		EndScene();
 		Reset(typeof(UserData), "_instance", null);
+		Reset(typeof(GalriVo.Text.Localization), "m_Strings", null);
 		// The content load of an earlier run: its requests belonged to that run's frames and would hold up every later load.
 		ContentManager.instance.release();
 		DownloadWorker.workList.Clear();
