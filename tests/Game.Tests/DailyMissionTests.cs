@@ -38,11 +38,13 @@ public class DailyMissionTests
 		Assert.Equal(19u, UserData.Instance.data.currentLevel);
 		Assert.True(Counted("19"));
 		Assert.False(UserData.Instance.HasDailyMissionSeasonLevel("Season 7"));
-		run.Do(Pause, "wait 1", Yes, "wait 4");
+		run.Do(Pause, "wait 1", Yes, "wait 4", Back, "wait 2");
+		// Every season (Season 6 too, locked) has none left: the Season tab's "new daily" marker is gone.
+		Assert.DoesNotContain("tab_season_new_daily", run.Screen());
 
 		// A day later by the time server, the app comes back (and signs in again): the new day's missions are open.
 		TimeServer.Now = TimeServer.Now.AddDays(1);
-		run.Do("pause", "resume", "wait 1", Back, "wait 2", Season7, "wait 2");
+		run.Do("pause", "resume", "wait 1", Season7, "wait 2");
 		Assert.Equal(new[] { "The Clock Heart", "Static Corridors" }, DailyLevels(run.Screen()));
 		Assert.False(Counted("19"));
 		Assert.True(UserData.Instance.HasDailyMissionSeasonLevel("Season 7"));
