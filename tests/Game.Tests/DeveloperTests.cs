@@ -222,30 +222,85 @@ public class DeveloperTests
 		}
 	}
 
+	// The player's move turns the monkey on; with no more input it plays on, wins, the result goes on by itself to the
+	// episodes, and the monkey from there into a level again.
+	static void MonkeyWinsAndPlaysOn(GameRun run)
+	{
+		run.Do(Move(run.Screen()), "wait 2");
+		Assert.True(MonkeyController.IsEnabled);
+		bool result = false;
+		for (int i = 0; i < 40 && !(result && SceneManager.instance.currentScene is LevelScene); i++)
+		{
+			run.Do("wait 3");
+			result |= run.Screen().Contains("ResultMenu");
+		}
+		Assert.True(result);
+		Assert.IsType<LevelScene>(SceneManager.instance.currentScene);
+	}
+
 	[Fact]
-	public void MonkeyTurnedOnByItsGmCommandPlaysTheLevelAndTheResultGoesOnByItself()
+	public void MonkeyTurnedOnByItsGmCommandPlaysTheLevelAndGoesOnToTheNextOpenLevel()
 	{
 		using GameRun run = MainFrameTests.MainFrame(7);
 		MatchEvents(run, "enablemonkey 1");
 		ToLevel(run);
 		try
 		{
-			run.Do(Move(run.Screen()), "wait 2");
-			Assert.True(MonkeyController.IsEnabled);
-
-			// No more input: the monkey plays on, wins, and the result goes on to the episodes.
-			bool result = false;
-			for (int i = 0; i < 40 && !(SceneManager.instance.currentScene is MainFrameScene && run.Screen().Contains("EpisodeMenu")); i++)
-			{
-				run.Do("wait 3");
-				result |= run.Screen().Contains("ResultMenu");
-			}
-			Assert.True(result);
-			Assert.Contains("EpisodeMenu", run.Screen());
+			// The monkey goes on from the episodes to the next open level with the team in use.
+			MonkeyWinsAndPlaysOn(run);
+			Assert.Equal(19u, UserData.Instance.data.currentLevel);
+			Assert.Equal(UserData.Instance.data.team_data.GetSelectTeam(), UserData.Instance.data.team_data.SpecialTeam);
 		}
 		finally
 		{
 			MonkeyController.IsEnabled = false;
+		}
+	}
+
+	[Fact]
+	public void MonkeyOptionsReplayTheSameLevelWithATeamPickedAtRandomFromTheBag()
+	{
+		// The player comes back to a GemsConfig whose matches turn the monkey on.
+		GameRun saved = MainFrameTests.SavedPlayer(7, data => data.levelProgressData.progress["Season 7"] = new[] { 0, 2 });
+		MatchEvents(saved, "enablemonkey 1");
+		using GameRun run = new GameRun(saved.DataPath);
+		string[] toOffline = { "wait 7", "tap 320 300", "wait 1", "tap 450 360", "wait 3" };
+		run.Do(toOffline);
+		// All companions, then all doctors, each with its reload to the main frame.
+		ToDebugMenu(run);
+		run.Do("tap 320 850", "wait 1", "tap 475 520", "wait 1", "tap 320 360");
+		run.Do(toOffline);
+		ToDebugMenu(run);
+		run.Do("tap 320 850", "wait 1", "tap 165 520", "wait 1", "tap 320 360");
+		run.Do(toOffline);
+		// Monkey doctors, companions, same level: Yes to each.
+		ToDebugMenu(run);
+		run.Do("tap 320 850", "wait 1", "tap 165 760", "wait 1", "tap 190 360", "wait 1", "tap 475 760", "wait 1", "tap 190 360",
+			"wait 1", "tap 165 680", "wait 1", "tap 190 360", "wait 1", "tap 110 850", "wait 1", "tap 165 600", "wait 3");
+		BagData bag = UserData.Instance.data.bag_data;
+		Assert.Equal(3, bag.DoctorUnit.Count);
+		Assert.Equal(3, bag.CompanionUnit.Count);
+
+		// Static Corridors with the team in use (the Wanderer, Mira Holt), a move, then the monkey plays on.
+		run.Do("tap 15 480", "wait 1", "tap 120 780", "wait 2", "tap 320 710", "wait 2", "tap 320 600", "wait 2", "tap 550 40", "wait 8");
+		UnityEngine.Random.seed = 3;
+		try
+		{
+			MonkeyWinsAndPlaysOn(run);
+			Assert.Equal(19u, UserData.Instance.data.currentLevel);
+			uint[] team = UserData.Instance.data.team_data.SpecialTeam;
+			Assert.Equal(new uint[] { 15, 29, 0, 0, 0, 0 }, UserData.Instance.data.team_data.GetSelectTeam());
+			// Another doctor and another companion of the bag (as this seed draws them); the empty slots stay empty.
+			Assert.NotEqual(15u, team[0]);
+			Assert.Contains(bag.DoctorUnit, unit => unit.id == team[0]);
+			Assert.NotEqual(29u, team[1]);
+			Assert.Contains(bag.CompanionUnit, unit => unit.id == team[1]);
+			Assert.Equal(new uint[] { 0, 0, 0, 0 }, team[2..]);
+		}
+		finally
+		{
+			MonkeyController.IsEnabled = false;
+			MonkeyController.RandomizeDoctors = MonkeyController.RandomizeCompanions = MonkeyController.PlaySameLevel = false;
 		}
 	}
 

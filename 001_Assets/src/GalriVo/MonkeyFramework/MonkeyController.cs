@@ -103,6 +103,45 @@ namespace GalriVo.MonkeyFramework
 			dialogStory.HandleTouch(touch);
 		}
 
+		// From the episode list a monkey-played win comes back to: the next open level (the same one when PlaySameLevel),
+		// the doctor and the companions of its team picked at random from the bag where set, then Play.
+		public static void PlayNext(EpisodeMenu menu)
+		{
+			if (!PlaySameLevel)
+			{
+				UserData.Instance.data.currentLevel = menu.GetLatestUnlockedLevel();
+			}
+			menu.SwitchToTeamSelectionMenu(true);
+
+			uint[] team = UserData.Instance.data.team_data.SpecialTeam;
+			BagData bag = UserData.Instance.data.bag_data;
+			if (RandomizeDoctors)
+			{
+				PickAtRandom(team, 0, 1, bag.DoctorUnit);
+			}
+			if (RandomizeCompanions)
+			{
+				PickAtRandom(team, 1, team.Length, bag.CompanionUnit);
+			}
+			TeamSelectionMenu teamMenu = ((MainFrameScene)SceneManager.instance.currentScene).ActiveContentView as TeamSelectionMenu;
+			teamMenu.OnPlay(null);
+		}
+
+		// The team's filled slots from first to end (not included) get units of the list, each once.
+		private static void PickAtRandom(uint[] team, int first, int end, List<UnitData> units)
+		{
+			List<UnitData> left = new List<UnitData>(units);
+			for (int i = first; i < end && left.Count > 0; i++)
+			{
+				if (team[i] != 0)
+				{
+					int pick = Random.Range(0, left.Count);
+					team[i] = left[pick].id;
+					left.RemoveAt(pick);
+				}
+			}
+		}
+
 		private void StartDrag(LevelScene scene)
 		{
 			monkeydata.isDirty = false;

@@ -71,6 +71,15 @@ public class EpisodeMenu : ContentView
 		base.End();
 	}
 
+	// A monkey-played win comes back here: the monkey goes on by itself.
+	public override void Update()
+	{
+		if (GalriVo.MonkeyFramework.MonkeyController.IsEnabled && !MainFrameScene.IsContentViewAnimating)
+		{
+			GalriVo.MonkeyFramework.MonkeyController.PlayNext(this);
+		}
+	}
+
 	// The unlocked levels of the selected season or pack, in the order they are played.
 	static List<LevelFlowContent.Level> GetUnlockedLevels()
 	{
