@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using Newtonsoft.Json;
 
 namespace GalriVo.Text
@@ -68,17 +69,33 @@ namespace GalriVo.Text
 			Version = content.version;
 		}
 
-		// Until a language is loaded, the strings come from the Localization content as soon as ContentManager holds it.
+		// Until a language is loaded, the strings come from the Localization content ContentManager holds, or before it
+		// holds it (the first screens of a start), from the content's file: the downloaded copy, else the shipped one.
 		private static Dictionary<string, string> Table
 		{
 			get
 			{
 				if (m_Strings == null)
 				{
-					Load(ContentManager.instance.findContent(ContentType.Localization) as LocContent, LanguageManager.Language);
+					Load(ContentManager.instance.findContent(ContentType.Localization) as LocContent ?? ReadContent(), LanguageManager.Language);
 				}
 				return m_Strings;
 			}
+		}
+
+		private static LocContent ReadContent()
+		{
+			uint type = (uint)ContentType.Localization;
+			string path = ContentHelper.getDocumentPathWithJson(1, type);
+			if (!ContentHelper.isExist(path))
+			{
+				path = ContentHelper.getSystemPathWithJson(1, type);
+			}
+			if (!ContentHelper.isExist(path))
+			{
+				return null;
+			}
+			return JsonConvert.DeserializeObject<LocContent>(ContentHelper.decodeText(File.ReadAllText(path), "T" + type + "N1"));
 		}
 	}
 }
