@@ -34,6 +34,8 @@ public sealed class GameRun : IDisposable
 		Reset(typeof(GalriVo.Text.Localization), "m_Strings", null);
 		// The content load of an earlier run: its requests belonged to that run's frames and would hold up every later load.
 		ContentManager.instance.release();
+		// So would the resource loads of an earlier run, still waiting on that run's frames.
+		Reset(typeof(ResourceManager), "s_Instance", null);
 		DownloadWorker.workList.Clear();
 		DownloadWorker.executeList.Clear();
 		GalriVo.UIFramework.UIDialog.DialogStack.Clear();
