@@ -11,42 +11,44 @@ using Xunit;
 
 // The tutorial battle as the player's first run starts it (title, "Play offline", LoadingScene.StartTutorial): level
 // 18, the Wanderer (red, attack 11) and Mira Holt (yellow, 7), 180 HP, against a red Clockwork Drone (40 HP, attack 5
-// every 3 turns) and a blue Static Wisp (30 HP, attack 4 every 2 turns). Random is seeded before the board is dealt, so
-// the board, and the gems that fill it after a move, are the same each run (the moves the tests need are found on it).
+// every 3 turns) and a blue Static Wisp (30 HP, attack 4 every 2 turns). The story deals the board of testGemdata and
+// opens the guided first move, which the player makes (unless guide is false); Random is seeded once the board is
+// dealt, so the gems that fill it after a move are the same each run (the moves the tests need are found on it).
 // Moves are the player's drags.
 public sealed class TutorialBattle : IDisposable
 {
 	public static readonly uint Cols = DWGemManager.BOARD_COLUMNS, Rows = DWGemManager.BOARD_ROWS;
-	const int Seed = 13;
-	// The tutorial level's story: a tap on its dialog for each of its three lines.
+	const int Seed = 2;
+	// The tutorial level's story: a tap on its dialog for each of its three lines. Guided: the first move it then shows,
+	// the red gem at (0,1) dragged along its arrow to (2,1).
 	public static readonly string[] ThroughStory = { "tap 320 150", "wait 0.5", "tap 320 150", "wait 0.5", "tap 320 150", "wait 1" };
+	public static readonly (uint col, uint row)[] Guided = { (0, 1), (1, 1), (2, 1) };
+	// Through the title to "Play offline": a new player goes into this battle.
+	public static readonly string[] ToOffline = { "wait 7", "tap 320 300", "wait 1", "tap 450 360" };
 
 	public readonly GameRun Run;
 	public readonly LevelScene Scene;
 	public readonly MonsterObject Drone, Wisp;
 
 	// beforeStart: what the player's data folder and save hold before the game loads its content.
-	public TutorialBattle(Action<string> beforeStart = null)
+	public TutorialBattle(Action<string> beforeStart = null, bool guide = true)
 	{
 		Run = new GameRun();
 		beforeStart?.Invoke(Run.DataPath);
-		Run.Do("wait 7", "tap 320 300", "wait 1", "tap 450 360");
+		Run.Do(ToOffline);
+		Run.Do("wait 5");
 		Scene = (LevelScene)SceneManager.instance.currentScene;
-		// Seeded once the level enters FirstInGame, whose next frame deals the board: what ran before (the HP bar's
-		// effect plays on the first level of the process only) then leaves no trace on the gems.
-		for (int frame = 0; Scene.lsFiniteStatMachine?.CurrentStateID != LSGameStateMachine.StateID.FirstInGame; frame++)
-		{
-			Assert.True(frame < 300, "the level does not start");
-			UnityEngine.PlayerLoop.Frame();
-		}
+		// Seeded once the story has dealt its board (whose fall seeds Random with the time): what ran before then leaves
+		// no trace on the gems that fill it.
 		UnityEngine.Random.seed = Seed;
 		// The level's story (its three lines) holds the board until the player has tapped through it.
-		Run.Do("wait 5");
 		Run.Do(ThroughStory);
 		Assert.False(GalriVo.Utility.Tools.Singleton<GalriVo.DialogStoryFramework.DialogStorySys>.Instance.isLockGamePlayTouch);
 		Assert.Equal(LSGameStateMachine.StateID.WaveInMoveTouch, Scene.lsFiniteStatMachine.CurrentStateID);
 		Drone = DWMonsterManager.Instance.monsterObjects.Single(m => Hp(m) == 40);
 		Wisp = DWMonsterManager.Instance.monsterObjects.Single(m => Hp(m) == 30);
+		if (guide)
+			Drag(Guided);
 	}
 
 	public static int Hp(MonsterObject monster)
@@ -68,7 +70,7 @@ public sealed class TutorialBattle : IDisposable
 	public int[] Drag((uint col, uint row)[] cells)
 	{
 		var machine = Scene.lsFiniteStatMachine;
-		Run.Do("drag" + string.Concat(cells.Select(cell => $" {70 + 100 * cell.col} {50 + 100 * cell.row}")));
+		Run.Do(DragAlong(cells));
 		List<int> states = new List<int> { machine.CurrentStateID };
 		for (int frame = 0; states.Last() != LSGameStateMachine.StateID.WaveInMoveTouch && states.Last() != LSGameStateMachine.StateID.GameOver; frame++)
 		{
@@ -78,6 +80,11 @@ public sealed class TutorialBattle : IDisposable
 				states.Add(machine.CurrentStateID);
 		}
 		return states.ToArray();
+	}
+
+	public static string DragAlong((uint col, uint row)[] cells)
+	{
+		return "drag" + string.Concat(cells.Select(cell => $" {70 + 100 * cell.col} {50 + 100 * cell.row}"));
 	}
 
 	// The gems on the board (col, row) by EID, and by colour.
@@ -198,10 +205,10 @@ public class BattleTests
 	[Fact]
 	public void TeamHitCountsColourRelationOfTarget()
 	{
-		using var level = new TutorialBattle();
-		// A run of three red: the Wanderer's 11 on the red drone; on the blue wisp, half.
+		using var level = new TutorialBattle(guide: false);
+		// A run of three red (the guided first move): the Wanderer's 11 on the red drone; on the blue wisp, half.
 		level.Pick(level.Drone);
-		Assert.Equal(OneRunRound, level.Drag(TutorialBattle.FindMove(Red)));
+		Assert.Equal(OneRunRound, level.Drag(TutorialBattle.Guided));
 		Assert.Equal(29, TutorialBattle.Hp(level.Drone));
 		Assert.Equal(30, TutorialBattle.Hp(level.Wisp));
 		level.Pick(level.Wisp);
@@ -219,8 +226,9 @@ public class BattleTests
 	{
 		using var level = new TutorialBattle();
 		Assert.Equal(180, level.Scene.playerHp);
-		// Moves that match nothing: the wisp attacks (4) every 2nd round, the drone (5) every 3rd.
-		foreach (int hp in new[] { 180, 176, 171 })
+		// After the guided first move, moves that match nothing: the wisp attacks (4) every 2nd round, the drone (5)
+		// every 3rd.
+		foreach (int hp in new[] { 176, 171 })
 		{
 			Assert.Equal(new[] { 13, 6, 19, 5, 22, 3 }, level.Drag(TutorialBattle.FindMove()));
 			Assert.Equal(hp, level.Scene.playerHp);

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -152,7 +151,7 @@ public class DeveloperTests
 	}
 
 	// Through the level picker, whose check for updates reloads the contents, into level 18 (the tutorial level), past
-	// its story, until it waits for a move.
+	// its story, until it waits for the guided first move (a run of three).
 	static void ToLevel(GameRun run)
 	{
 		ToDebugMenu(run);
@@ -160,34 +159,6 @@ public class DeveloperTests
 		run.Do(TutorialBattle.ThroughStory);
 		for (int i = 0; i < 20 && (SceneManager.instance.currentScene as LevelScene)?.lsFiniteStatMachine?.CurrentStateID != GalriVo.GameStateFramework.LSGameStateMachine.StateID.WaveInMoveTouch; i++)
 			run.Do("wait 1");
-	}
-
-	// Reads the board off the screen and drags one gem onto a neighbour so that three of a colour line up.
-	static string Move(string screen)
-	{
-		Dictionary<(int, int), int> board = new Dictionary<(int, int), int>();
-		foreach (Match m in Regex.Matches(screen, @"GemSprite \[(\d+),(\d+) 64x64\]\n\s*FSprite element=T3N1/gem(\d)"))
-			board[((int.Parse(m.Groups[1].Value) - 38) / 100, (int.Parse(m.Groups[2].Value) - 18) / 100)] = int.Parse(m.Groups[3].Value);
-		foreach ((int c, int r) cell in board.Keys)
-		{
-			foreach ((int c, int r) other in new[] { (cell.c + 1, cell.r), (cell.c, cell.r + 1) })
-			{
-				if (!board.ContainsKey(other))
-					continue;
-				Dictionary<(int, int), int> swapped = new Dictionary<(int, int), int>(board);
-				swapped[cell] = board[other];
-				swapped[other] = board[cell];
-				foreach (KeyValuePair<(int, int), int> gem in swapped)
-				{
-					(int c, int r) = gem.Key;
-					int g;
-					if ((swapped.TryGetValue((c + 1, r), out g) && g == gem.Value && swapped.TryGetValue((c + 2, r), out g) && g == gem.Value) ||
-						(swapped.TryGetValue((c, r + 1), out g) && g == gem.Value && swapped.TryGetValue((c, r + 2), out g) && g == gem.Value))
-						return string.Format("drag {0} {1} {2} {3}", 70 + 100 * cell.c, 50 + 100 * cell.r, 70 + 100 * other.c, 50 + 100 * other.r);
-				}
-			}
-		}
-		return "wait 0";
 	}
 
 	[Fact]
@@ -198,7 +169,7 @@ public class DeveloperTests
 		ToLevel(run);
 		try
 		{
-			run.Do(Move(run.Screen()), "wait 2");
+			run.Do(TutorialBattle.DragAlong(TutorialBattle.Guided), "wait 2");
 			string panel = run.Screen();
 			Assert.Contains("GUI Box \"Moneky Data\"", panel);
 			Assert.Contains("GUI TextField \"0.05\" [190,540 50x20]", panel);
@@ -230,7 +201,7 @@ public class DeveloperTests
 		ToLevel(run);
 		try
 		{
-			run.Do(Move(run.Screen()), "wait 2");
+			run.Do(TutorialBattle.DragAlong(TutorialBattle.Guided), "wait 2");
 			Assert.True(MonkeyController.IsEnabled);
 
 			// No more input: the monkey plays on, wins, and the result goes on to the episodes.

@@ -1,16 +1,21 @@
+using System.Linq;
 using System.Text.RegularExpressions;
 using GalriVo.DialogStoryComponents;
 using GalriVo.DialogStoryFramework;
 using GalriVo.GameStateFramework;
+using GalriVo.MonsterFramework;
 using GalriVo.Utility.Tools;
 using Xunit;
 
 // The story of the tutorial level, named by its content (LevelContent.script), plays as the level starts: the
 // Wanderer comes in over the board dealt for the first wave, its lines go on with a tap on the dialog (the window's
-// DialogStoryTouch), a goto skips the line meant for a lone enemy, Skip (and Yes) goes to the end the story tags 0.
+// DialogStoryTouch), a goto skips the line meant for a lone enemy, Skip (and Yes) goes to the guided first move the
+// story tags 0.
 public class DialogStoryTests
 {
-	const string Dialog = "tap 320 150", SkipButton = "tap 580 315", Yes = "tap 190 360", Swap = "drag 70 450 170 450";
+	const string Dialog = "tap 320 150", SkipButton = "tap 580 315", Yes = "tap 190 360", Swap = "drag 70 450 170 450",
+		Arrow = "FSprite element=tutorial_arrow [38,118 264x64]";
+	static readonly string Guided = TutorialBattle.DragAlong(TutorialBattle.Guided);
 
 	static DialogStorySys Story
 	{
@@ -19,7 +24,8 @@ public class DialogStoryTests
 
 	static LevelScene StartTutorial(GameRun run)
 	{
-		run.Do("wait 7", "tap 320 300", "wait 1", "tap 450 360", "wait 6");
+		run.Do(TutorialBattle.ToOffline);
+		run.Do("wait 6");
 		return (LevelScene)SceneManager.instance.currentScene;
 	}
 
@@ -45,21 +51,23 @@ public class DialogStoryTests
 		run.Do(Dialog, "wait 0.5");
 		Assert.Equal("Two of them! Tap one\\nto aim your strikes at it.", Line(run.Screen()));
 
-		// Skip asks; Yes ends the story: the Wanderer fades out, the dialog and its button go, the board plays.
+		// Skip asks; Yes ends the talk: the Wanderer fades out, the dialog and its button go, the guided move is open.
 		run.Do(SkipButton, "wait 0.5");
 		Assert.Contains("Do you really want to skip", run.Screen());
 		run.Do(Yes, "wait 1");
 		screen = run.Screen();
 		Assert.Null(Line(screen));
 		Assert.DoesNotContain("text=\"Skip\"", screen);
+		Assert.Contains(Arrow, screen);
 		Assert.Equal(0f, wanderer.alpha);
 		Assert.False(Story.isLockGamePlayTouch);
-		run.Do(Swap);
+		run.Do(Guided);
 		Assert.Equal(LSGameStateMachine.StateID.GemMove, scene.lsFiniteStatMachine.CurrentStateID);
 	}
 
-	// The story holds the board while it talks the player through the first move, then lets the move and the
-	// monsters' turns go on.
+	// The story holds the board while it talks the player through the first move on its scripted board (testGemdata's
+	// "tutorial"), then shows the move with its arrow and waits (checkgettoend) until the player has dragged the gem
+	// along it; then the board fills at random again and the move and the monsters' turns go on.
 	[Fact]
 	public void TheTutorialsStoryGuidesTheFirstMoveThenLetsItPlay()
 	{
@@ -72,10 +80,32 @@ public class DialogStoryTests
 		run.Do(Dialog, "wait 0.5", Dialog, "wait 0.5");
 		Assert.Equal("Drag a gem across the board:\\nline up three of one colour\\nto strike.", Line(run.Screen()));
 		Assert.True(Story.isWaitEnemyAttack);
+		Assert.DoesNotContain(Arrow, run.Screen());
 		run.Do(Dialog, "wait 1");
 		Assert.Null(Line(run.Screen()));
 		Assert.False(Story.isWaitEnemyAttack);
-		run.Do(Swap);
+		Assert.False(Story.isLockGamePlayTouch);
+
+		// The arrow from the red gem at (0,1) to (2,1); no other gem moves, and a drag short of its end puts the gems back.
+		Assert.Contains(Arrow, run.Screen());
+		uint[,] board = TutorialBattle.Board();
+		Assert.Empty(TutorialBattle.Runs(TutorialBattle.Colours(board)));
+		Assert.Equal(1u, TutorialBattle.Colours(board)[0, 1]);
+		Assert.Equal(new[] { (2u, 1u), (2u, 2u), (2u, 3u) }, TutorialBattle.Runs(TutorialBattle.Colours(TutorialBattle.Moved(board, TutorialBattle.Guided))).Single());
+		run.Do(Swap, "wait 0.5", "drag 70 150 170 150", "wait 0.5");
+		Assert.Equal(board, TutorialBattle.Board());
+		Assert.Equal(LSGameStateMachine.StateID.WaveInMoveTouch, scene.lsFiniteStatMachine.CurrentStateID);
+
+		// Along it to its end: three red line up, the Wanderer strikes; the story goes on, the arrow goes and the board's
+		// refills are random again.
+		int hp = DWMonsterManager.Instance.monsterObjects.Sum(TutorialBattle.Hp);
+		run.Do(Guided);
 		Assert.Equal(LSGameStateMachine.StateID.GemMove, scene.lsFiniteStatMachine.CurrentStateID);
+		run.Do("wait 6");
+		Assert.True(DWMonsterManager.Instance.monsterObjects.Sum(TutorialBattle.Hp) < hp);
+		Assert.DoesNotContain(Arrow, run.Screen());
+		Assert.False(scene.gemMatchBuilder.isRunGemBoardData);
+		Assert.Equal(LSGameStateMachine.StateID.WaveInMoveTouch, scene.lsFiniteStatMachine.CurrentStateID);
+		Assert.False(Story.isWaitEnemyAttack);
 	}
 }

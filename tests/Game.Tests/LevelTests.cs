@@ -111,7 +111,7 @@ public class LevelTests
 	}
 
 	// One move, then the level plays it out until it waits for the next one (or leaves it).
-	static void Play(GameRun run, bool match, int[] colours = null)
+	public static void Play(GameRun run, bool match, int[] colours = null)
 	{
 		run.Do(Move(match, colours) ?? Move(match) ?? Move(!match));
 		for (int frames = 0; frames < 600 && Scene != null && State != LSGameStateMachine.StateID.WaveInMoveTouch && State != LSGameStateMachine.StateID.GameOver; frames++)
@@ -140,12 +140,13 @@ public class LevelTests
 	[Fact]
 	public void AMoveThatMatchesHitsTheMonstersByColourAndOneThatDoesNotStillEndsTheTurn()
 	{
-		using GameRun run = Tutorial();
+		using TutorialBattle level = new TutorialBattle(guide: false);
+		GameRun run = level.Run;
 		Assert.Equal(30, Regex.Matches(run.Screen(), "GemSprite").Count);
 		int monstersHp = MonstersHp();
 
-		// The team is red (the doctor) and yellow.
-		Play(run, true, new[] { 1, 3 });
+		// The team is red (the doctor) and yellow: the guided first move lines up three red.
+		level.Drag(TutorialBattle.Guided);
 		Assert.True(MonstersHp() < monstersHp);
 		Assert.True(Scene.inLevelTotalCombo >= 1);
 		Assert.True(BoardIsFull());
@@ -267,33 +268,6 @@ public class LevelTests
 		Assert.Contains("text=\"Time Fragments\"", run.Screen());
 		run.Do("tap 320 50", "wait 2");
 		Assert.Contains("EpisodeMenu", run.Screen());
-	}
-
-	[Fact]
-	public void TheTutorialBattleGuidesItsGemPathAndItsVictoryLeadsToTheUITutorial()
-	{
-		using GameRun run = Tutorial();
-		// The tutorial's story calls it so: the gem at (0,1) goes to (2,1), nothing else may be picked.
-		GMTool.HandleSingleCommand("tutorialGem", "0", "1", "2", "1");
-		uint guided = DWGemManager.Instance.gemBoard.GetGemAtColRow(0, 1);
-		run.Do("drag 270 250 370 250", "wait 1");
-		run.Do("drag 70 150 170 150", "wait 1");
-		Assert.Equal(LSGameStateMachine.StateID.WaveInMoveTouch, State);
-		Assert.Equal(guided, DWGemManager.Instance.gemBoard.GetGemAtColRow(0, 1));
-		run.Do("drag 70 150 170 150 270 150");
-		Assert.NotEqual(LSGameStateMachine.StateID.WaveInMoveTouch, State);
-		Assert.Equal(guided, DWGemManager.Instance.gemBoard.GetGemAtColRow(2, 1));
-
-		for (int move = 0; Scene != null; move++)
-		{
-			Play(run, true);
-			Assert.True(move < 40);
-		}
-		Assert.Equal(2, UserData.Instance.data.UITutorialState);
-		run.Do("wait 10");
-		Assert.Contains("text=\"Arrival\"", run.Screen());
-		run.Do("tap 320 50", "wait 2", "tap 320 50", "wait 2");
-		Assert.Contains("WelcomeTutorial", run.Screen());
 	}
 
 	[Fact]

@@ -6,7 +6,7 @@ public class PerkSkillTests
 {
 	// A perk of the perk content (here a downloaded PerkConfig, the shipped one has no perks) chosen by the player:
 	// its function 2 (colour damage: colour 1, +50%) is put in play at the level's start and the team's turn adds it
-	// to the red hit: 11 + 5 on the drone.
+	// to the red hit (the guided first move): 11 + 5 on the drone.
 	[Fact]
 	public void ChosenPerkRaisesItsColoursHit()
 	{
@@ -18,9 +18,9 @@ public class PerkSkillTests
 				+ "[{\"skill_id\":3,\"skill_name\":\"Red+\",\"function_list\":[{\"function_id\":2,\"function_name\":\"COLOR_DAMAGE\","
 				+ "\"function_parameters\":[\"1\",\"0.5\"]}]}]}]}],\"perk_function_config_list\":[]}");
 			UserData.Instance.data.ChosePerk.ListData.Add(new ChosePerkList.SavePerkData(1, 1, 3));
-		});
+		}, guide: false);
 		level.Pick(level.Drone);
-		level.Drag(TutorialBattle.FindMove(1));
+		level.Drag(TutorialBattle.Guided);
 		Assert.Equal(40 - 16, TutorialBattle.Hp(level.Drone));
 	}
 

@@ -18,10 +18,26 @@ public class UITutorialTests
 		return ((MainFrameScene)SceneManager.instance.currentScene).UITutorialContext.State;
 	}
 
+	// A new player from the title: the tutorial battle (the guided first move, then any moves) is won; the Static Wisp
+	// has dropped Jonah Reyes, the third character the team step asks for.
 	[Fact]
-	public void TheGuideLeadsFromTheWelcomeThroughEpisodesAndTheTeamToTheTardis()
+	public void TheGuideLeadsANewPlayerFromTheFirstVictoryThroughEpisodesTheTeamAndTheTardisToTheNews()
 	{
-		using GameRun run = MainFrameTests.MainFrame((int)TutorialStateType.WELCOME, data => data.bag_data.AddNewUnit(30, false, true));
+		using TutorialBattle level = new TutorialBattle();
+		GameRun run = level.Run;
+		for (int move = 0; SceneManager.instance.currentScene is LevelScene; move++)
+		{
+			LevelTests.Play(run, true);
+			Assert.True(move < 40);
+		}
+		Assert.Equal((int)TutorialStateType.WELCOME, UserData.Instance.data.UITutorialState);
+		Assert.NotNull(UserData.Instance.data.bag_data.GetUnitByID(30));
+		run.Do("wait 10");
+		Assert.Contains("text=\"Arrival\"", run.Screen());
+		run.Do("tap 320 50", "wait 2");
+		Assert.Contains("text=\"Characters\"", run.Screen());
+		Assert.Contains("element=T25N104/square_icon.png", run.Screen());
+		run.Do("tap 320 50", "wait 2");
 		Assert.IsType<WelcomeTutorial>(Step());
 		Assert.Contains("text=\"Welcome aboard, traveller!\\n\"", run.Screen());
 
@@ -64,11 +80,32 @@ public class UITutorialTests
 		Assert.Contains("UISprite \"left\" [0,287 109x200]", run.Screen());
 		Assert.Empty(UnityEngine.PlayerLoop.exceptions);
 
-		// Started again, the guide goes on at the TARDIS.
+		// Started again, the guide goes on at the TARDIS: the TARDIS, its companions, one of them, its profile, OK.
 		run.Do("quit");
+		using GameRun again = new GameRun(run.DataPath);
+		again.Do(ToOffline);
+		again.Do("wait 2");
+		Assert.Equal(typeof(TeamEnterSelectManu), Page());
+		Assert.Contains("text=\"Now visit the TARDIS.\\n\"", again.Screen());
+		again.Do("tap 320 387", "wait 2");
+		Assert.Equal(typeof(BagDoctorMenu), Page());
+		again.Do("tap 320 865", "wait 2");
+		Assert.Contains("text=\"Tap a companion.\\n\"", again.Screen());
+		again.Do("tap 246 370", "wait 1", "tap 246 370", "wait 2");
+		Assert.Equal(typeof(BagUnitBackgroundLayout), Page());
+		again.Do("tap 320 860", "wait 2");
+		Assert.Contains("text=\"That's all! Enjoy your\\ntravels.\\n\"", again.Screen());
+		again.Do("tap 320 145", "wait 2");
+		Assert.Equal(typeof(NewsMenu), Page());
+		Assert.Equal((int)TutorialStateType.COMPLETE, UserData.Instance.data.UITutorialState);
+		Assert.DoesNotContain("Tutorial", again.Screen());
+		Assert.Empty(UnityEngine.PlayerLoop.exceptions);
+
+		// And not again at the next start.
+		again.Do("quit");
 		string[] screens = PlayerProcess.Screens(run.DataPath, ToOffline, new[] { "wait 2", "screen" });
-		Assert.Contains("TeamEnterSelectManu", screens[1]);
-		Assert.Contains("text=\"Now visit the TARDIS.\\n\"", screens[1]);
+		Assert.Contains("NewsMenu", screens[1]);
+		Assert.DoesNotContain("Tutorial", screens[1]);
 	}
 
 	[Fact]
