@@ -40,6 +40,8 @@ public class LevelTests
 		SceneManager.instance.goScene(new LevelScene());
 		run.Do("wait 8");
 		Assert.Equal(LSGameStateMachine.StateID.WaveInMoveTouch, State);
+		// Its XML assets (testGemdata, DialogStoryData for a level whose content has no story) are there.
+		Assert.DoesNotContain("no XML asset", run.Log.ToString());
 		return run;
 	}
 
