@@ -152,7 +152,7 @@ public class DeveloperTests
 	}
 
 	// Through the level picker, whose check for updates reloads the contents, into level 18 (the tutorial level), past
-	// its story, until it waits for a move.
+	// its story, until it waits for the guided first move (a run of three).
 	static void ToLevel(GameRun run)
 	{
 		ToDebugMenu(run);
@@ -198,7 +198,7 @@ public class DeveloperTests
 		ToLevel(run);
 		try
 		{
-			run.Do(Move(run.Screen()), "wait 2");
+			run.Do(TutorialBattle.DragAlong(TutorialBattle.Guided), "wait 2");
 			string panel = run.Screen();
 			Assert.Contains("GUI Box \"Moneky Data\"", panel);
 			Assert.Contains("GUI TextField \"0.05\" [190,540 50x20]", panel);
@@ -224,9 +224,9 @@ public class DeveloperTests
 
 	// The player's move turns the monkey on; with no more input it plays on, wins, the result goes on by itself to the
 	// episodes, and the monkey from there into a level again.
-	static void MonkeyWinsAndPlaysOn(GameRun run)
+	static void MonkeyWinsAndPlaysOn(GameRun run, string move)
 	{
-		run.Do(Move(run.Screen()), "wait 2");
+		run.Do(move, "wait 2");
 		Assert.True(MonkeyController.IsEnabled);
 		bool result = false;
 		for (int i = 0; i < 40 && !(result && SceneManager.instance.currentScene is LevelScene); i++)
@@ -253,8 +253,8 @@ public class DeveloperTests
 		ToLevel(run);
 		try
 		{
-			// The monkey goes on from the episodes to the next open level with the team in use.
-			MonkeyWinsAndPlaysOn(run);
+			// The guided move turns the monkey on; it goes on from the episodes to the next open level with the team in use.
+			MonkeyWinsAndPlaysOn(run, TutorialBattle.DragAlong(TutorialBattle.Guided));
 			Assert.Equal(19u, UserData.Instance.data.currentLevel);
 			Assert.Equal(UserData.Instance.data.team_data.GetSelectTeam(), UserData.Instance.data.team_data.SpecialTeam);
 		}
@@ -292,7 +292,7 @@ public class DeveloperTests
 		run.Do("tap 15 480", "wait 1", "tap 120 780", "wait 2", "tap 320 710", "wait 2", "tap 320 600", "wait 2", "tap 550 40", "wait 8");
 		try
 		{
-			MonkeyWinsAndPlaysOn(run);
+			MonkeyWinsAndPlaysOn(run, Move(run.Screen()));
 			Assert.Equal(19u, UserData.Instance.data.currentLevel);
 			uint[] team = UserData.Instance.data.team_data.SpecialTeam;
 			Assert.Equal(new uint[] { 15, 29, 0, 0, 0, 0 }, UserData.Instance.data.team_data.GetSelectTeam());
