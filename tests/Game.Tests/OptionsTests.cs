@@ -168,7 +168,17 @@ public class OptionsTests
 	[Fact]
 	public void SignedInTheCloudSaveKeepsTheSaveAndTheNextStartRestoresItOnceTheDeviceLostIt()
 	{
-		using GameRun run = Options();
+		// A new player wins the tutorial battle (its victory reports the achievements' progress), goes through its results,
+		// skips the guide and opens the options.
+		using TutorialBattle level = new TutorialBattle();
+		GameRun run = level.Run;
+		for (int move = 0; SceneManager.instance.currentScene is LevelScene; move++)
+		{
+			LevelTests.Play(run, true);
+			Assert.True(move < 40);
+		}
+		run.Do("wait 10", "tap 320 50", "wait 2", "tap 320 50", "wait 2", "tap 430 520", "wait 2");
+		run.Do(ToOptions.Skip(1).ToArray());
 		string screen = run.Screen();
 		Assert.Contains("\"sync\"", screen);
 		Assert.Contains("\"google_signout\"", screen);
@@ -176,9 +186,7 @@ public class OptionsTests
 		Assert.Contains("\"restore_purchased_level\"", screen);
 		Assert.DoesNotContain("\"google_signin\"", screen);
 
-		// What a won level reports (Victorystate) goes to Google Play Games, whose page lists it.
-		GalriVo.DoctorWho.GameAchievement.ReportMatches(1);
-		GalriVo.DoctorWho.GameAchievement.Save();
+		// What the won level reported (Victorystate) went to Google Play Games, whose page lists it.
 		Assert.Contains("  Matches 1", Printed(run, "tap 470 300", "wait 0.5"));
 
 		// The store finds nothing of the player's to restore: nothing is said.
