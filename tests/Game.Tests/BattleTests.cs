@@ -80,6 +80,16 @@ public sealed class TutorialBattle : IDisposable
 		return states.ToArray();
 	}
 
+	// Matching moves, played out, until the level is won.
+	public void Win()
+	{
+		for (int move = 0; SceneManager.instance.currentScene is LevelScene; move++)
+		{
+			LevelTests.Play(Run, true);
+			Assert.True(move < 40);
+		}
+	}
+
 	public static string DragAlong((uint col, uint row)[] cells)
 	{
 		return "drag" + string.Concat(cells.Select(cell => $" {70 + 100 * cell.col} {50 + 100 * cell.row}"));

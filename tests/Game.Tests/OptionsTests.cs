@@ -172,11 +172,7 @@ public class OptionsTests
 		// skips the guide and opens the options.
 		using TutorialBattle level = new TutorialBattle();
 		GameRun run = level.Run;
-		for (int move = 0; SceneManager.instance.currentScene is LevelScene; move++)
-		{
-			LevelTests.Play(run, true);
-			Assert.True(move < 40);
-		}
+		level.Win();
 		run.Do("wait 10", "tap 320 50", "wait 2", "tap 320 50", "wait 2", "tap 430 520", "wait 2");
 		run.Do(ToOptions.Skip(1).ToArray());
 		string screen = run.Screen();

@@ -23,11 +23,7 @@ public class UITutorialTests
 	{
 		using TutorialBattle level = new TutorialBattle();
 		GameRun run = level.Run;
-		for (int move = 0; SceneManager.instance.currentScene is LevelScene; move++)
-		{
-			LevelTests.Play(run, true);
-			Assert.True(move < 40);
-		}
+		level.Win();
 		Assert.Equal((int)TutorialStateType.WELCOME, UserData.Instance.data.UITutorialState);
 		Assert.NotNull(UserData.Instance.data.bag_data.GetUnitByID(30));
 		run.Do("wait 10");
