@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using GalriVo.MonkeyFramework;
 using Newtonsoft.Json.Linq;
@@ -271,7 +272,7 @@ public class DeveloperTests
 		GameRun saved = MainFrameTests.SavedPlayer(7, data => data.levelProgressData.progress["Season 7"] = new[] { 0, 2 });
 		MatchEvents(saved, "enablemonkey 1");
 		using GameRun run = new GameRun(saved.DataPath);
-		string[] toMainFrame = { "wait 7", "tap 320 300", "wait 3" };
+		string[] toMainFrame = GameRun.SignIn.Append("wait 3").ToArray();
 		run.Do(toMainFrame);
 		// All companions, then all doctors, each with its reload to the main frame.
 		ToDebugMenu(run);
