@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using GalriVo.PerkSkillFrameWork.Input;
 using GalriVo.PerkSkillFrameWork.Output;
 using GalriVo.Utility;
+using System.Globalization;
 
 namespace GalriVo.PerkSkillFrameWork
 {
@@ -23,7 +24,7 @@ namespace GalriVo.PerkSkillFrameWork
             DebugUtils.Assert(cmd_input != null, "input type should equal ADD_BASE_ATTR_IPT type");
             DebugUtils.Assert(cmd_input.parameters.Count >= 2 , "Not enough parameters");
 
-            float inputvalue = float.Parse(cmd_input.parameters[1]);
+            float inputvalue = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
             
             
             //return output
@@ -59,7 +60,7 @@ namespace GalriVo.PerkSkillFrameWork
 
             int inputcolor = int.Parse(cmd_input.parameters[0]);
             
-            float inputvalue = float.Parse(cmd_input.parameters[1]);
+            float inputvalue = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
             
             COLOR_DAMAGE_OPT cmd_output = new COLOR_DAMAGE_OPT();
             if (inputcolor == cmd_input.color)
@@ -79,7 +80,7 @@ namespace GalriVo.PerkSkillFrameWork
 
             int inputcolor = int.Parse(cmd_input.parameters[0]);
             
-            float inputvalue = float.Parse(cmd_input.parameters[1]);
+            float inputvalue = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
             
             COLOR_HURT_DAMAGE_OPT cmd_output = new COLOR_HURT_DAMAGE_OPT();
             if (inputcolor == cmd_input.color)
@@ -97,7 +98,7 @@ namespace GalriVo.PerkSkillFrameWork
             DebugUtils.Assert(cmd_input != null, "input type should equal POISON_RESISTANCE_IPT type");
             DebugUtils.Assert(cmd_input.parameters.Count >= 1 , "Not enough parameters");
 
-            float inputvalue = float.Parse(cmd_input.parameters[0]);
+            float inputvalue = float.Parse(cmd_input.parameters[0], CultureInfo.InvariantCulture);
             
             //return output
             POISON_RESISTANCE_OPT cmd_output = new POISON_RESISTANCE_OPT();
@@ -112,7 +113,7 @@ namespace GalriVo.PerkSkillFrameWork
             DebugUtils.Assert(cmd_input != null, "input type should equal TIME_BOMB_RESISTANCE_IPT type");
             DebugUtils.Assert(cmd_input.parameters.Count >= 1 , "Not enough parameters");
 
-            float inputvalue = float.Parse(cmd_input.parameters[0]);
+            float inputvalue = float.Parse(cmd_input.parameters[0], CultureInfo.InvariantCulture);
             //return output
             TIME_BOMB_RESISTANCE_OPT cmd_output = new TIME_BOMB_RESISTANCE_OPT();
             cmd_output.totalpercentage = inputvalue;
@@ -177,7 +178,7 @@ namespace GalriVo.PerkSkillFrameWork
 
             int incolor1 = int.Parse(cmd_input.parameters[0]);
             int incolor2 = int.Parse(cmd_input.parameters[1]);
-            float inputvalue = float.Parse(cmd_input.parameters[2]);
+            float inputvalue = float.Parse(cmd_input.parameters[2], CultureInfo.InvariantCulture);
             if (incolor1 != cmd_input.AttackColor)
             {
                 inputvalue = 0;
@@ -200,7 +201,7 @@ namespace GalriVo.PerkSkillFrameWork
             DebugUtils.Assert(cmd_input != null, "input type should equal ADD_DOCTOR_SKILL_CD_IPT type");
             DebugUtils.Assert(cmd_input.parameters.Count >= 1 , "Not enough parameters");
 
-            float inputvalue = float.Parse(cmd_input.parameters[0]);
+            float inputvalue = float.Parse(cmd_input.parameters[0], CultureInfo.InvariantCulture);
 
             ADD_DOCTOR_SKILL_CD_OPT cmd_output = new ADD_DOCTOR_SKILL_CD_OPT();
             cmd_output.ADD_SkillCD = (int)((float)cmd_input.SkillCD * inputvalue);
@@ -262,7 +263,7 @@ namespace GalriVo.PerkSkillFrameWork
 
 
             int incolor = int.Parse(cmd_input.parameters[0]);
-            float inputvalue = float.Parse(cmd_input.parameters[1]);
+            float inputvalue = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
 
                  
             DEFENCE_PENETRATION_OPT cmd_output = new DEFENCE_PENETRATION_OPT();
@@ -284,8 +285,8 @@ namespace GalriVo.PerkSkillFrameWork
             DebugUtils.Assert(cmd_input.parameters.Count >= 3 , "Not enough parameters");
 
             int incolor = int.Parse(cmd_input.parameters[0]);
-            float inputvalueforAtk =  float.Parse(cmd_input.parameters[1]);
-            float inputvalueforHurt = float.Parse(cmd_input.parameters[2]); 
+            float inputvalueforAtk =  float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
+            float inputvalueforHurt = float.Parse(cmd_input.parameters[2], CultureInfo.InvariantCulture); 
             
             STORE_SKILL_TO_STRONG_COMMAND_OPT cmd_output = new STORE_SKILL_TO_STRONG_COMMAND_OPT();
             float percentage = 0;
@@ -314,8 +315,8 @@ namespace GalriVo.PerkSkillFrameWork
             DebugUtils.Assert(cmd_input != null, "input type should equal AUTO_HEAL_HP_OR_LESS_IPT type");
             DebugUtils.Assert(cmd_input.parameters.Count >= 2 , "Not enough parameters");
 
-            float inputvalueForHpPercentage = float.Parse(cmd_input.parameters[0]);
-            float inputvalueForHealPercentage = float.Parse(cmd_input.parameters[1]);
+            float inputvalueForHpPercentage = float.Parse(cmd_input.parameters[0], CultureInfo.InvariantCulture);
+            float inputvalueForHealPercentage = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
                         
             
             AUTO_HEAL_HP_OR_LESS_OPT cmd_output = new AUTO_HEAL_HP_OR_LESS_OPT();
@@ -334,8 +335,8 @@ namespace GalriVo.PerkSkillFrameWork
         DebugUtils.Assert(cmd_input != null, "input type should equal ADD_DAMAGE_HP_OR_LESS_IPT type");
         DebugUtils.Assert(cmd_input.parameters.Count >= 2 , "Not enough parameters");
             
-        float inputvalueForHpPercentage = float.Parse(cmd_input.parameters[0]);
-        float inputvalueForDamagePercentage = float.Parse(cmd_input.parameters[1]);
+        float inputvalueForHpPercentage = float.Parse(cmd_input.parameters[0], CultureInfo.InvariantCulture);
+        float inputvalueForDamagePercentage = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
                         
             
         ADD_DAMAGE_HP_OR_LESS_OPT cmd_output = new ADD_DAMAGE_HP_OR_LESS_OPT();
@@ -354,8 +355,8 @@ namespace GalriVo.PerkSkillFrameWork
             DebugUtils.Assert(cmd_input != null, "input type should equal HURT_HP_OR_LESS_IPT type");
             DebugUtils.Assert(cmd_input.parameters.Count >= 2 , "Not enough parameters");
             
-            float inputvalueForHpPercentage = float.Parse(cmd_input.parameters[0]);
-            float inputvalueForDamagePercentage = float.Parse(cmd_input.parameters[1]);
+            float inputvalueForHpPercentage = float.Parse(cmd_input.parameters[0], CultureInfo.InvariantCulture);
+            float inputvalueForDamagePercentage = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
                         
             
             HURT_HP_OR_LESS_OPT cmd_output = new HURT_HP_OR_LESS_OPT();
@@ -376,7 +377,7 @@ namespace GalriVo.PerkSkillFrameWork
 
              
             int inputcolorForWave = int.Parse(cmd_input.parameters[0]);
-            float inputvalueForAdditionalPercetage = float.Parse(cmd_input.parameters[1]);
+            float inputvalueForAdditionalPercetage = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
                         
             
             
@@ -399,7 +400,7 @@ namespace GalriVo.PerkSkillFrameWork
 
 
             int inputcomboCount = int.Parse(cmd_input.parameters[0]);
-            float inputvalueFordamagePercent = float.Parse(cmd_input.parameters[1]);
+            float inputvalueFordamagePercent = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
                         
             
             COMBO_STRONG_OPT cmd_output = new COMBO_STRONG_OPT();
@@ -426,7 +427,7 @@ namespace GalriVo.PerkSkillFrameWork
             DebugUtils.Assert(cmd_input.parameters.Count >= 1 , "Not enough parameters");
             
             
-            float inputvalueForAddHpPrecent = float.Parse(cmd_input.parameters[0]);
+            float inputvalueForAddHpPrecent = float.Parse(cmd_input.parameters[0], CultureInfo.InvariantCulture);
             
             
             AUTO_HEAL_OPT cmd_output = new AUTO_HEAL_OPT();
@@ -446,7 +447,7 @@ namespace GalriVo.PerkSkillFrameWork
             DebugUtils.Assert(cmd_input.parameters.Count >= 1 , "Not enough parameters");
 
 
-            float inputvalueForAddHpPrecent = float.Parse(cmd_input.parameters[0]);
+            float inputvalueForAddHpPrecent = float.Parse(cmd_input.parameters[0], CultureInfo.InvariantCulture);
 
             HEAL_IN_CAST_SKILL_OPT cmd_output = new HEAL_IN_CAST_SKILL_OPT();
             cmd_output.addhp = (int)((float)cmd_input.playerMaxHp * inputvalueForAddHpPrecent); 
@@ -500,7 +501,7 @@ namespace GalriVo.PerkSkillFrameWork
 
             int incolor = int.Parse(cmd_input.parameters[0]);
             int incount = int.Parse(cmd_input.parameters[1]);
-            float inPercent = float.Parse(cmd_input.parameters[2]);
+            float inPercent = float.Parse(cmd_input.parameters[2], CultureInfo.InvariantCulture);
             
             MATCH_GEM_STRONG_OPT cmd_output = new MATCH_GEM_STRONG_OPT();
             if (incolor == cmd_input.color && cmd_input.matchgemcount >= incount)
@@ -525,7 +526,7 @@ namespace GalriVo.PerkSkillFrameWork
 
 
             int incolor = int.Parse(cmd_input.parameters[0]);
-            float addpercentage = float.Parse(cmd_input.parameters[1]);
+            float addpercentage = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
             
             MATCH_GEM_ADDITIONAL_OPT cmd_output = new MATCH_GEM_ADDITIONAL_OPT();
             if (incolor == cmd_input.color && cmd_input.gemcount > 3)
@@ -548,7 +549,7 @@ namespace GalriVo.PerkSkillFrameWork
             DebugUtils.Assert(cmd_input.parameters.Count >= 2 , "Not enough parameters");
             
             string inputshape = cmd_input.parameters[0];
-            float inputvalue = float.Parse(cmd_input.parameters[1]);
+            float inputvalue = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
             
             SHAPE_DAMAGE_OPT cmd_output = new SHAPE_DAMAGE_OPT();
             if(cmd_input.shapename.ContainsKey(inputshape.ToLower()) == true)
@@ -570,7 +571,7 @@ namespace GalriVo.PerkSkillFrameWork
 
             
             int inputcolor = int.Parse(cmd_input.parameters[0]);
-            float addreate = float.Parse(cmd_input.parameters[1]);
+            float addreate = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
             
             
             
@@ -592,7 +593,7 @@ namespace GalriVo.PerkSkillFrameWork
             DebugUtils.Assert(cmd_input.parameters.Count >= 2 , "Not enough parameters");
             
             string inputshape = cmd_input.parameters[0];
-            float inputvalue = float.Parse(cmd_input.parameters[1]);
+            float inputvalue = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
             
             SHAPE_CURE_RATE_OPT cmd_output = new SHAPE_CURE_RATE_OPT();
             if(cmd_input.shapename.ContainsKey(inputshape.ToLower()) == true)
@@ -616,10 +617,10 @@ namespace GalriVo.PerkSkillFrameWork
             switch (cmd_input.commandtype)
             {
             case LEECH_COMMAND_ID_IPT.CommandType.HP:
-                cmd_output.totoalrate = float.Parse(cmd_input.parameters[0]);
+                cmd_output.totoalrate = float.Parse(cmd_input.parameters[0], CultureInfo.InvariantCulture);
                 break;
             case LEECH_COMMAND_ID_IPT.CommandType.ATTACK:
-                cmd_output.totoalrate = float.Parse(cmd_input.parameters[1]);
+                cmd_output.totoalrate = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
                 break;
             } 
             
