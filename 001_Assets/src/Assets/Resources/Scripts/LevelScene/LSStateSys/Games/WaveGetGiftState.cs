@@ -11,6 +11,7 @@ namespace GalriVo.GameStateFramework.LevelSceneState
     public class WaveGetGiftState : LSGameState
     {
         private float startTime;
+        private bool scaleTweenStarted;
 
         public WaveGetGiftState() { }
 
@@ -34,6 +35,7 @@ namespace GalriVo.GameStateFramework.LevelSceneState
             }
 
             startTime = Time.time;
+            scaleTweenStarted = false;
 
             return true;
         }
@@ -54,8 +56,9 @@ namespace GalriVo.GameStateFramework.LevelSceneState
 
                         p.Sprite.SetPosition(po.x, po.y);
 
-                        if (i == (count - 1))
+                        if (i == (count - 1) && !scaleTweenStarted)
                         {
+                            scaleTweenStarted = true;
                             var config = Factory.PopConfig().floatProp("scale", 0.1f, false).setEaseType(GoEaseType.ExpoIn);
                             Factory.CreateGoTo(p.Sprite, 0.5f, config.onComplete(scene.lsFiniteStatMachine.onComplete));
                             Factory.PushConfig(config);
