@@ -174,6 +174,9 @@ public class GemBoard {
 			if (colA < NumCols && colB < NumCols && Math.Abs((long)colA - colB) == 1) return true;
 		}
 
+		if (!includeDiagonal)
+			return false;
+
 		uint[] diagonal = {
 			indexA - NumRows + 1,
 			indexA - NumRows - 1, 
@@ -181,7 +184,9 @@ public class GemBoard {
 			indexA + NumRows + 1
 		};
 		for (int i = 0; i < diagonal.Length; i++) {
-			if (diagonal[i] == indexB) return true;
+			if (diagonal[i] == indexB
+				&& Math.Abs((long)(indexA / NumRows) - (indexB / NumRows)) == 1
+				&& Math.Abs((long)(indexA % NumRows) - (indexB % NumRows)) == 1) return true;
 		}
 		return false;
 	}
