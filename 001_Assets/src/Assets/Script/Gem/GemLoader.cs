@@ -112,6 +112,7 @@ namespace GalriVo.GemFramework {
 				if (!Futile.atlasManager.DoesContainAtlas(pair.Value.textureName))
 				{
 					GalriVo.Utility.DebugUtils.LogError("Could not find atlas for gem texture: " + pair.Value.textureName);
+					continue;
 				}
 
 				textureArray[i] = Futile.atlasManager.GetAtlasWithName(pair.Value.textureName).texture as UnityEngine.Texture2D;
@@ -120,6 +121,7 @@ namespace GalriVo.GemFramework {
 				GalriVo.Utility.DebugUtils.Log("To pack: " + textureArray[i].width + ", " + textureArray[i].height);
 				i++;
 			}
+			Array.Resize(ref textureArray, i);
 		
 			UnityEngine.Texture2D packed = new UnityEngine.Texture2D(1024, 1024);
 			
