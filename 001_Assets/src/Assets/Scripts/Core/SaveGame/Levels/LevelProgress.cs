@@ -152,7 +152,7 @@ public class LevelProgress
             for (num2 = 0; num2 < level.levels[num].levels.Count; num2++)
             {
                 list.Add(level.levels[num].levels[num2]);
-                if (num == num3)
+                if (num == array[0])
                 {
                     if (num2 >= array[1])
                     {
