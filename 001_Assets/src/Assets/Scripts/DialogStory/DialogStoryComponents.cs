@@ -62,6 +62,7 @@ namespace GalriVo.DialogStoryComponents
 			}
 			else
 			{
+				Sprites[name].RemoveFromContainer();
 				Sprites[name] = ns;
 			}
 			LevelScene lscene = SceneManager.instance.currentScene as LevelScene;
