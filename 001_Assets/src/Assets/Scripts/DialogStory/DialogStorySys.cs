@@ -118,6 +118,10 @@ namespace GalriVo.DialogStoryFramework
 
 		public void UninstallDialogStory()
 		{
+			if (null != _currRunAction)
+			{
+				_currRunAction.Leave();
+			}
 			DialogStoryManager.Instance.DestroyDialogStory(_currDialogStoryEID);
 			_isSetupStory = false;
 			_currScriptIndex = -1;
@@ -175,6 +179,7 @@ namespace GalriVo.DialogStoryFramework
 					isLockGamePlayTouch = false;
 					CloseDialogStoryWnd();
 					CloseSkipButton();
+					CheckDialogStoryClosed();
 					return false;
 				}
 			}
