@@ -19,6 +19,7 @@ namespace GalriVo.UIFramework
 	
 			public ButtonImage (ButtonImage rhs) : base (rhs)
 			{
+				size = rhs.size;
 				clicked = rhs.clicked;
 				based = rhs.based;
 				disabled = rhs.disabled;
@@ -194,6 +195,7 @@ namespace GalriVo.UIFramework
 		// Copy Constructor
 		public UISimpleButton (UISimpleButton rhs) : base(rhs)
 		{
+			m_IsHiddenOnDisabled = rhs.m_IsHiddenOnDisabled;
 			if(rhs.m_Image != null)
 			{
 				m_Image = new ButtonImage(rhs.m_Image);
