@@ -23,6 +23,7 @@ namespace GalriVo.UIFramework
         {
             this.m_FontName = rhs.m_FontName;
             this.m_AutoWrapWidth = rhs.m_AutoWrapWidth;
+            this.m_LocIDString = rhs.m_LocIDString;
             
             if (rhs.m_TextNode != null)
             {
@@ -32,6 +33,7 @@ namespace GalriVo.UIFramework
                     m_TextNode.x = rhs.m_TextNode.x;
                     m_TextNode.y = rhs.m_TextNode.y;
                     m_TextNode.alpha = rhs.m_TextNode.alpha;
+                    m_TextNode.alignment = rhs.m_TextNode.alignment;
                     m_TextNode.anchorY = rhs.m_TextNode.anchorY;
                     m_TextNode.anchorX = rhs.m_TextNode.anchorX;
                     m_TextNode.scale = rhs.m_TextNode.scale;
