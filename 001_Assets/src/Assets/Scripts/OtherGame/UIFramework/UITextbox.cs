@@ -25,7 +25,15 @@ namespace GalriVo.UIFramework
         public UITextbox(UITextbox rhs)
             : base(rhs)
         {
-
+            m_Textbox = new FTextbox("textbox_active", "textbox_active", "textbox_caret", "FontDroid32", Color.white, 64.0f, 64.0f, 0, 0, 0.0f, 0.0f);
+            if (rhs.m_Textbox != null)
+            {
+                m_Textbox.SetTextboxSize(rhs.m_Textbox.GetTextboxWidth(), rhs.m_Textbox.GetTextboxHeight());
+                m_Textbox.SetInset(rhs.m_Textbox.GetInset().x, rhs.m_Textbox.GetInset().y, rhs.m_Textbox.GetInset().width, rhs.m_Textbox.GetInset().height);
+                m_Textbox.MaxLength = rhs.m_Textbox.MaxLength;
+                m_Textbox.SetCaretSize(rhs.m_Textbox.GetCaretWidth(), rhs.m_Textbox.GetCaretHeight());
+            }
+            AddChild(m_Textbox);
         }
 
         protected static string FocusTextboxName = string.Empty;
@@ -213,7 +221,11 @@ namespace GalriVo.UIFramework
                     inFocus.Unfocus();     //This is necessary, otherwise the tab will insert an actual tab and then change focus.                    
                 }
                 
-                int pos = int.Parse(FocusTextboxName.Remove(0, TEXTBOX_PREFIX.Length));
+                int pos;
+                if (!FocusTextboxName.StartsWith(TEXTBOX_PREFIX) || !int.TryParse(FocusTextboxName.Substring(TEXTBOX_PREFIX.Length), out pos))
+                {
+                    return;
+                }
                 
                 int newpos = pos + 1;
                 if (newpos >= NAME_FIELD)
