@@ -519,6 +519,12 @@ public class MainFrameScene : Scene {
 			
 			EnableSlidingMenu(false);
 			SwichViewAnimation = SwichViewAnimationType.NONE;
+		} else {
+			if (content != null) {
+				content.RemoveObject(pre_view);
+			}
+			IsContentViewAnimating = false;
+			SwichViewAnimation = SwichViewAnimationType.NONE;
 		}
 	}
 	
