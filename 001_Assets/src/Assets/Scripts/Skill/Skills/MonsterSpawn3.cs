@@ -36,7 +36,9 @@ namespace GalriVo.SkillFrameWork.Skills
                 MonsterObject mObj = DWMonsterManager.Instance.GetMonsterObjByEID(seat.MonsterEID);
                 if (mObj != null) continue;
                 {
-                    DWMonsterManager.Instance.GetEnitybyEID<Monster>(TriggerEID).state = Monster.State.UseAbility;
+                    Monster triggerMonster = DWMonsterManager.Instance.GetEnitybyEID<Monster>(TriggerEID);
+                    if (triggerMonster == null || monsterObject == null) return false;
+                    triggerMonster.state = Monster.State.UseAbility;
                     LockSeat = seat;
                     effect.EffectPosition = monsterObject.Position;
                     effect.EffectColor = GemType.GetGemColorByType(1);
