@@ -17,9 +17,9 @@ namespace GalriVo.SkillFrameWork.Skills
         [GmMethod("MonsterStunColor")]
         public override bool Run(string[] parameters)
         {
-            if (parameters.Length < 3)
+            if (parameters.Length < 4)
             {
-                DebugUtils.LogWarning("Not enough parameters. usage MonsterStunColor <MonsterEID><turntime><color>");
+                DebugUtils.LogWarning("Not enough parameters. usage MonsterStunColor <MonsterEID><turntime><color><abilityID>");
                 return false;
             }
 
