@@ -56,7 +56,7 @@ namespace GalriVo.SkillFrameWork.Skills
                 {
                     uint characterEnityEID = cObj.EID;
                     levelscene.GMTimeBombToCharacter(new string[] { characterEnityEID.ToString(), parameters[1], parameters[2] });
-                    int imageIndex = DWMonsterManager.Instance.GetEnitybyEID<MonsterAbility>(uint.Parse(parameters[0])).GetImageByID(int.Parse(parameters[3]));
+                    int imageIndex = parameters.Length > 3 ? DWMonsterManager.Instance.GetEnitybyEID<MonsterAbility>(uint.Parse(parameters[0])).GetImageByID(int.Parse(parameters[3])) : -1;
                     int deBuffIndex = TimeBombState.entities[characterEnityEID].spriteIndex;
                     if (deBuffIndex == -1)
                     {
