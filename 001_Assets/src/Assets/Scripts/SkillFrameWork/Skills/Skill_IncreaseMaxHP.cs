@@ -14,9 +14,9 @@ namespace GalriVo.SkillFrameWork.Skills
         [GmMethod("IncreaseMaxHP")]
         public override bool Run(params string[] parameters)
         {
-            if (parameters.Length < 3)
+            if (parameters.Length < 4)
             {
-                DebugUtils.LogWarning("Not enough parameters. usage IncreaseMaxHP <EID><percetage><turn>");
+                DebugUtils.LogWarning("Not enough parameters. usage IncreaseMaxHP <EID><percetage><turn><abilityID>");
                 return false;
             }
 
