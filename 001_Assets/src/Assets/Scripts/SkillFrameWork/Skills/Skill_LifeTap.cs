@@ -19,9 +19,9 @@ namespace GalriVo.SkillFrameWork.Skills
         [GmMethod("LifeTap")]
         public override bool Run(params string[] parameters)
         {
-            if (parameters.Length < 2)
+            if (parameters.Length < 4)
             {
-                DebugUtils.LogWarning("Not enough parameters. usage LifeTap <EID><turn><Damage>");
+                DebugUtils.LogWarning("Not enough parameters. usage LifeTap <EID><turn><Damage><abilityID>");
                 return false;
             }
 
