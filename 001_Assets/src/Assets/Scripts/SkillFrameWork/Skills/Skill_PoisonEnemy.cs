@@ -21,9 +21,9 @@ namespace GalriVo.SkillFrameWork.Skills
         [GmMethod("PoisonEnemy")]
         public override bool Run(params string[] parameters)
         {
-            if (parameters.Length < 3)
+            if (parameters.Length < 4)
             {
-                DebugUtils.LogWarning("Not enough parameters. usage PoisonEnemy <EID><turn><percentage>");
+                DebugUtils.LogWarning("Not enough parameters. usage PoisonEnemy <EID><turn><percentage><abilityID>");
                 return false;
             }
 
