@@ -24,9 +24,9 @@ namespace GalriVo.SkillFrameWork.Skills
 		[GmMethod("MonsterAllStun")]
 		public override bool   Run( string[] parameters )
 		{
-			if ( parameters.Length < 2 )
+			if ( parameters.Length < 3 )
 			{
-				DebugUtils.LogWarning( "Not enough parameters. usage MonsterAllStun <MonsterEID><turntime>" );
+				DebugUtils.LogWarning( "Not enough parameters. usage MonsterAllStun <MonsterEID><turntime><abilityID>" );
 				return false;
 			}
 			uint TriggerEID = GetEID( parameters[0] );
@@ -229,7 +229,7 @@ namespace GalriVo.SkillFrameWork.Skills
 		[GmMethod("MonsterChangeGem")]
 		public override bool   Run( string[] parameters )
 		{
-			if ( parameters.Length < 1 )
+			if ( parameters.Length < 3 )
 			{
 				DebugUtils.LogWarning( "Not enough parameters. usage MonsterChangeGem <MonsterEID><typeA><typeB><typeC><typeD>" );
 				return false;
