@@ -52,9 +52,9 @@ namespace GalriVo.SkillFrameWork.Skills
 		[GmMethod("StunAllEnemy")]
 		public override bool   Run( string[] parameters )
 		{
-			if ( parameters.Length < 2 )
+			if ( parameters.Length < 3 )
 			{
-				DebugUtils.LogWarning( "Not enough parameters. usage StunAllEnemy <EID><stuntime>" );
+				DebugUtils.LogWarning( "Not enough parameters. usage StunAllEnemy <EID><stuntime><abilityID>" );
 				return false;
 			}
 
@@ -102,9 +102,9 @@ namespace GalriVo.SkillFrameWork.Skills
 		[GmMethod("StunEnemy")]
 		public override bool   Run( string[] parameters )
 		{
-			if ( parameters.Length < 2 )
+			if ( parameters.Length < 3 )
 			{
-				DebugUtils.LogWarning( "Not enough parameters. usage StunEnemy <EID><stuntime>" );
+				DebugUtils.LogWarning( "Not enough parameters. usage StunEnemy <EID><stuntime><abilityID>" );
 				return false;
 			}
 
@@ -173,9 +173,9 @@ namespace GalriVo.SkillFrameWork.Skills
 		[GmMethod("TimeBombToEnemy")]
 		public override bool   Run( string[] parameters )
 		{
-			if ( parameters.Length < 3 )
+			if ( parameters.Length < 4 )
 			{
-				DebugUtils.LogWarning( "Not enough parameters. usage TimeBombToEnemy <EID><turn><damage>" );
+				DebugUtils.LogWarning( "Not enough parameters. usage TimeBombToEnemy <EID><turn><damage><abilityID>" );
 				return false;
 			}
 
@@ -194,6 +194,11 @@ namespace GalriVo.SkillFrameWork.Skills
 			else
 			{
 				monster = DWMonsterManager.Instance.GetMonsterObjByEID( levelscene.battleSys.pickedMonsterEID );
+			}
+
+			if ( monster == null )
+			{
+				return false;
 			}
 
 			int turn = int.Parse( parameters[1] );
