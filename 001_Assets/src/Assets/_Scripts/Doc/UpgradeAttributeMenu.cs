@@ -1113,6 +1113,7 @@ public class UpgradeAttributeMenu : ContentView
 				}
 			} else if (m_UpgradeItemPairList != null)
 			{
+				m_IsEvolveItemsReady = true;
 				int count = 0;
 				foreach (UpgradeItemPair itemPair in m_UpgradeItemPairList)
 				{
