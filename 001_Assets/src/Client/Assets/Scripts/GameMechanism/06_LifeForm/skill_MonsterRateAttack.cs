@@ -27,7 +27,7 @@ namespace GalriVo.SkillFrameWork.Skills
         [GmMethod("MonsterRateAttack")]
         public override bool Run(string[] parameters)
         {
-            if (parameters.Length < 1)
+            if (parameters.Length < 2)
             {
                 GalriVo.Utility.DebugUtils.LogWarning("Not enough parameters. usage MonsterRateAttack <MonsterEID><Percentage><fortest>");
                 return false;
