@@ -63,8 +63,12 @@ namespace GalriVo.SkillFrameWork.Skills
                     monster.RemoveDeBuffByIndex(LifeTapState.entities[monster_EID].spriteIndex);
                     LifeTapState.Destroy(monster_EID);
                 }
-                int AbilityID = DWMonsterManager.Instance.GetEnitybyEID<MonsterAbility>(monster_EID).GetImageByID(int.Parse(parameters[2]));
-                var info = ContentManager.instance.findContent((uint)AbilityID, ContentType.AbilityImage) as AbilityImageContent;
+                AbilityImageContent info = null;
+                if (parameters.Length > 2)
+                {
+                    int AbilityID = DWMonsterManager.Instance.GetEnitybyEID<MonsterAbility>(monster_EID).GetImageByID(int.Parse(parameters[2]));
+                    info = ContentManager.instance.findContent((uint)AbilityID, ContentType.AbilityImage) as AbilityImageContent;
+                }
                 string image_name = "skill_temp_attack";
                 if (info != null)
                 {
