@@ -24,7 +24,7 @@ namespace GalriVo.GeneralComponents
             {
                 // Switch to the largest value.
                 entities[EID].turnsRemaining = entities[EID].turnsRemaining < turnsRemaining ? turnsRemaining : entities[EID].turnsRemaining;
-                entities[EID].isImmuneked = turnsRemaining < 0 ? true : false;
+                entities[EID].isImmuneked = entities[EID].isImmuneked || turnsRemaining < 0;
                 entities[EID].imagename = imagename;
                 return entities[EID];
             }
