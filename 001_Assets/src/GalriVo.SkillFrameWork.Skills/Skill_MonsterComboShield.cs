@@ -33,11 +33,11 @@ namespace GalriVo.SkillFrameWork.Skills
 
             levelscene.GMApplyEffect(new string[] { "DazeSmoke", index.ToString() });
 
-            int abilityImage = DWMonsterManager.Instance.GetEnitybyEID<MonsterAbility>(id).GetImageByID(int.Parse(parameters[4]));
+            int abilityImage = parameters.Length > 4 ? DWMonsterManager.Instance.GetEnitybyEID<MonsterAbility>(id).GetImageByID(int.Parse(parameters[4])) : 0;
 
             ComboShieldState.Create(id, int.Parse(parameters[1]), int.Parse(parameters[2]), float.Parse(parameters[3]), "skill_temp_attack");
 
-            AbilityImageContent content=(AbilityImageContent)ContentManager.instance.findContent((uint)abilityImage, ContentType.AbilityImage);
+            AbilityImageContent content = parameters.Length > 4 ? (AbilityImageContent)ContentManager.instance.findContent((uint)abilityImage, ContentType.AbilityImage) : null;
             if (content != null)
             {
                 int imageIndex = ComboShieldState.entities[id].spriteIndex;
