@@ -49,7 +49,7 @@ namespace GalriVo.SkillFrameWork.Skills
                 if (characterIndex == 0)
                 {
                     levelscene.GMDecreaseMoveTimeCharacter(new string[] { eid.ToString(), parameters[1], parameters[2] });
-                    int image = DWMonsterManager.Instance.GetEnitybyEID<MonsterAbility>(uint.Parse(parameters[0])).GetImageByID(int.Parse(parameters[3]));
+                    int image = parameters.Length > 3 ? DWMonsterManager.Instance.GetEnitybyEID<MonsterAbility>(uint.Parse(parameters[0])).GetImageByID(int.Parse(parameters[3])) : -1;
                     int imageIndex = GeneralComponents.MoveTimeState.entities[eid].spriteIndex;
 
                     if (imageIndex==-1)
