@@ -29,7 +29,7 @@ namespace GalriVo.SkillFrameWork.Skills
                 return false;
             }
 
-            int abilityImage = DWMonsterManager.Instance.GetEnitybyEID<MonsterAbility>(id).GetImageByID(int.Parse(parameters[2]));
+            int abilityImage = parameters.Length > 2 ? DWMonsterManager.Instance.GetEnitybyEID<MonsterAbility>(id).GetImageByID(int.Parse(parameters[2])) : 0;
 
             ImmuneState.Create(id, int.Parse(parameters[1]), "skill_temp_attack"); 
 
@@ -41,7 +41,7 @@ namespace GalriVo.SkillFrameWork.Skills
 
             if (imageIndex == -1)
             {
-                AbilityImageContent content = (AbilityImageContent)ContentManager.instance.findContent((uint)abilityImage, ContentType.AbilityImage);
+                AbilityImageContent content = parameters.Length > 2 ? (AbilityImageContent)ContentManager.instance.findContent((uint)abilityImage, ContentType.AbilityImage) : null;
                 if (content != null)
                 {
                     if (PoisonState.IsPoison(id)){
