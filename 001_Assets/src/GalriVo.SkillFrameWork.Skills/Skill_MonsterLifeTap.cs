@@ -51,11 +51,11 @@ namespace GalriVo.SkillFrameWork.Skills
                 {
                     uint eid = cobj.EID;
                     levelscene.GMLifeTapToCharacter(new string[] { eid.ToString(), parameters[1], parameters[2] });
-                    int image = DWMonsterManager.Instance.GetEnitybyEID<MonsterAbility>(TriggerEID).GetImageByID(int.Parse(parameters[3]));
                     int imageIndex = GeneralComponents.LifeTapState.entities[eid].spriteIndex;
 
-                    if (imageIndex==-1)
+                    if (imageIndex==-1 && parameters.Length > 3)
                     {
+                        int image = DWMonsterManager.Instance.GetEnitybyEID<MonsterAbility>(TriggerEID).GetImageByID(int.Parse(parameters[3]));
                         AbilityImageContent content = (AbilityImageContent)ContentManager.instance.findContent((uint)image, ContentType.AbilityImage);
                         if (content != null)
                         {
