@@ -96,7 +96,7 @@ namespace GalriVo.SkillFrameWork.Skills
                     if (DWGemManager.Instance.FindGemWithEID(eids[i]) == null)
                     {
                         DebugUtils.LogWarning("no found eid of gem");
-                        return;
+                        continue;
                     }
 
                     DWGemManager.Instance.gemStates[eids[i]].stateType = (GemState.StateType)state;
