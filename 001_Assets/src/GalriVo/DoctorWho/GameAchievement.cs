@@ -120,7 +120,8 @@ namespace GalriVo.DoctorWho
 			}
 			foreach (KeyValuePair<string, int> progress in Progress)
 			{
-				Social.ReportProgress(progress.Key, progress.Value, null);
+				double percent = progress.Key.StartsWith(CompleteSeason) && progress.Value > 0 ? 100.0 : progress.Value;
+				Social.ReportProgress(progress.Key, percent, null);
 			}
 		}
 	}
