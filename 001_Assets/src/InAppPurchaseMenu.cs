@@ -1046,7 +1046,9 @@ public class InAppPurchaseMenu : ContentView
                     {
                         string enablelistKey = rolledItem.id.ToString() + "##" + rolledItem.mainType.ToString();
                         UserData.Instance.droppableList[seasonKey].enableList.Remove(enablelistKey);
+                        chanceitems.Clear();
                         GenerateRandomList(seasonKey, chanceitems);
+                        rolledItem = null;
                     }
                     else
                         break;
