@@ -401,7 +401,7 @@ public class BagDoctorInfoView : ContentView
 
                 if (data != null)
                 {
-                    wordWrappedText = wordWrappedText.Remove(firstEnterIndex, contentText.Length - firstEnterIndex + 1);
+                    wordWrappedText = wordWrappedText.Remove(firstEnterIndex, wordWrappedText.Length - firstEnterIndex);
 
 
 
