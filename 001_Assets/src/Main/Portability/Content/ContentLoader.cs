@@ -725,6 +725,12 @@ public class ContentLoader
             return;
         }
 
+        if (contentInfo == null)
+        {
+            onErrorProcessing(ErrorContentCode.InfoNotFound);
+            return;
+        }
+
         downloadRetryCurrCount++;
 
         content = null; // init
@@ -863,7 +869,14 @@ public class ContentLoader
                     if ((contentInfo.hasRelease) && isPatchRequest)
                     {
                         contentInfo.state = 3;
-                        changeState(EState.DownloadPatching);
+                        if (currState == (int)EState.DownloadPatching)
+                        {
+                            onDownloadPatching();
+                        }
+                        else
+                        {
+                            changeState(EState.DownloadPatching);
+                        }
                         return;
                     }
                 }
