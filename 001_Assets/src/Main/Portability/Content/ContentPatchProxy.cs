@@ -107,7 +107,14 @@ public class ContentPatchProxy
         {
             return null;
         }
-        return JsonConvert.DeserializeObject<SaveConfigData>(File.ReadAllText(path));
+        try
+        {
+            return JsonConvert.DeserializeObject<SaveConfigData>(File.ReadAllText(path));
+        }
+        catch (JsonException)
+        {
+            return null;
+        }
     }
 
     void saveConfig()
