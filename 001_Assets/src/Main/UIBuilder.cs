@@ -101,7 +101,7 @@ namespace GalriVo.UIFramework
                 window.y                  = float.Parse(windowNode.Attributes["y"].Value);
                 window.width              = (windowNode.Attributes["width"] != null) ? uint.Parse(windowNode.Attributes["width"].Value) : 0;
                 window.height             = (windowNode.Attributes["height"] != null) ? uint.Parse(windowNode.Attributes["height"].Value) : 0;
-				window.alpha              = (windowNode.Attributes["alpha"] != null) ? (float)uint.Parse(windowNode.Attributes["alpha"].Value) : 1f;
+				window.alpha              = (windowNode.Attributes["alpha"] != null) ? float.Parse(windowNode.Attributes["alpha"].Value) : 1f;
 				window.anx                = (windowNode.Attributes["anx"]   != null) ? float.Parse(windowNode.Attributes["anx"].Value) : 0.5f;
 				window.any                = (windowNode.Attributes["any"]   != null) ? float.Parse(windowNode.Attributes["any"].Value) : 0.5f;                
                 window.scaleX = (windowNode.Attributes["scaleX"] != null) ? float.Parse(windowNode.Attributes["scaleX"].Value) : 1;
