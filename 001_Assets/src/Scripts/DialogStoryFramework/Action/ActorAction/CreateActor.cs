@@ -392,7 +392,7 @@ namespace GalriVo.DialogStoryFramework.Action
                         }
                         else
                         {
-                            ContentManager.instance.addLoadFile(sourceValue, ContentType.Suit, true);
+                            ContentManager.instance.addLoadFile(suitid, ContentType.Suit, true);
                             ContentManager.instance.load(false, true);
                             ContentManager.notifyProgress += LoadingProgressCallBack;
                             return false;
@@ -403,7 +403,7 @@ namespace GalriVo.DialogStoryFramework.Action
                         LevelContent c = (LevelContent)ContentManager.instance.findContent(UserData.Instance.data.currentLevel, ContentType.Level);
                         if (c == null)
                         {
-                            ContentManager.instance.addLoadFile(sourceValue, ContentType.Level, true);
+                            ContentManager.instance.addLoadFile(UserData.Instance.data.currentLevel, ContentType.Level, true);
                             ContentManager.instance.load(false, true);
                             ContentManager.notifyProgress += LoadingProgressCallBack;
                             return false;
@@ -420,7 +420,7 @@ namespace GalriVo.DialogStoryFramework.Action
 
                         if (ec == null)
                         {
-                            ContentManager.instance.addLoadFile(sourceValue, ContentType.Enemy, true);
+                            ContentManager.instance.addLoadFile(enemy.enemy_id, ContentType.Enemy, true);
                             ContentManager.instance.load(false, true);
                             ContentManager.notifyProgress += LoadingProgressCallBack;
                             return false;
@@ -483,7 +483,7 @@ namespace GalriVo.DialogStoryFramework.Action
                         }
                         else
                         {
-                            ContentManager.instance.addLoadFile(sourceValue, ContentType.Suit, true);
+                            ContentManager.instance.addLoadFile(defSuit, ContentType.Suit, true);
                             ContentManager.instance.load(false, true);
                             ContentManager.notifyProgress += LoadingProgressCallBack;
                             return false;
