@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Globalization;
 using System.Collections.Generic;
 using UnityEngine;
 using GalriVo.Utility.GoKitTween;
@@ -256,8 +257,8 @@ namespace GalriVo.Effects
 								FloatConfig conf = animConfig as FloatConfig;
 								if(conf != null)
 								{
-									conf.From = float.Parse(fromValueAttribute.Value);
-									conf.To = float.Parse(toValueAttribute.Value);
+									conf.From = float.Parse(fromValueAttribute.Value, CultureInfo.InvariantCulture);
+									conf.To = float.Parse(toValueAttribute.Value, CultureInfo.InvariantCulture);
 								}
 							}
 							else if(valueTypeAttribute.Value == "color")
@@ -288,7 +289,7 @@ namespace GalriVo.Effects
 							animConfig.VariableName = varibleNameAttribute.Value;
 							if(durationAttribute != null)
 							{
-								animConfig.Duration = float.Parse(durationAttribute.Value);
+								animConfig.Duration = float.Parse(durationAttribute.Value, CultureInfo.InvariantCulture);
 							}
 							
 							if (repeatCountAttribute != null)
@@ -312,7 +313,7 @@ namespace GalriVo.Effects
 							
 							if (delayAttribute != null)
 							{
-								animConfig.Delay = Mathf.Max(float.Parse(delayAttribute.Value), 0.001f);
+								animConfig.Delay = Mathf.Max(float.Parse(delayAttribute.Value, CultureInfo.InvariantCulture), 0.001f);
 							}
 							
 							GenerateTweenConfig(animConfig);
@@ -397,6 +398,10 @@ namespace GalriVo.Effects
 			}
 			
 			Go.killAllTweensWithTarget(this);
+			foreach (VariableValue variable in VariableList.Values)
+			{
+				Go.killAllTweensWithTarget(variable);
+			}
 		}
 
 		public void Update()
