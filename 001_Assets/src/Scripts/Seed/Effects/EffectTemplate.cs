@@ -20,7 +20,7 @@ namespace GalriVo.Effects
 		    XmlDocument doc = new XmlDocument();
 		    doc.Load(new StringReader(configText.text));
 
-		    XmlNode root = doc.FirstChild;
+		    XmlNode root = doc.DocumentElement;
 
 			if (root.HasChildNodes)
 			{	
@@ -33,6 +33,8 @@ namespace GalriVo.Effects
 						foreach (XmlNode node in effectListNode)
 						{
 							Type theType = Type.GetType("GalriVo.Effects." + node.Name + "Effect");
+							if (theType == null)
+								continue;
 							object obj = Activator.CreateInstance(theType);
 							SeedEffect newEffect = (SeedEffect)obj;
 							if (newEffect != null) 
