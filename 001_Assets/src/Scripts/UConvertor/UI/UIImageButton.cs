@@ -123,7 +123,7 @@ namespace GalriVo.UIFramework
 					m_ImageDisabled = s;
 				}
 				
-				if (!this.isEnable)
+				if (!this.isEnable && !string.IsNullOrEmpty(m_ImageDisabled))
 				{
 					m_Sprite.ImageSource = m_ImageDisabled;
 				}
