@@ -389,7 +389,10 @@ namespace GalriVo.UIFramework
 					
 					m_startMomentum = false;
 
-					m_Renderer.OnTouchDown(uiEvent.MousePoint);
+					if (m_Renderer != null)
+					{
+						m_Renderer.OnTouchDown(uiEvent.MousePoint);
+					}
 					break;
 				case UIMouseEvent.MouseStates.TouchMoved:
 					if (m_Renderer != null && IsActiveSlide)
@@ -424,7 +427,10 @@ namespace GalriVo.UIFramework
 					}
 					m_TouchCancelled = false;
 
-					m_Renderer.OnTouchUp(uiEvent.MousePoint);
+					if (m_Renderer != null)
+					{
+						m_Renderer.OnTouchUp(uiEvent.MousePoint);
+					}
 					break;
 				}
 			}
