@@ -39,6 +39,7 @@ namespace GalriVo.UIFramework
 		public UIObject ( UIObject rhs ) : base ( rhs ) 
 		{
 			Name = rhs.Name;
+			m_IsPickable = rhs.m_IsPickable;
 			
 			rotation = rhs.rotation;
 			
