@@ -184,6 +184,7 @@ namespace GalriVo.UIFramework
 					if ( m_Children.Remove ( obj.Name ) )
 					{
 						obj.Parent = null;
+						OnObjectRemoved ( obj );
 	
 						return true;
 					}
