@@ -179,6 +179,7 @@ public partial class LevelScene:Scene ,FSingleTouchableInterface ,GemComboDestro
                 GMChangeGemsOfType(new[] { parameters[0], parameters[1] });
                 break;
             case GrabGemMode.RemoveSelectedSapLock:
+                if (parameters.Length < 4) { DebugUtils.LogWarning("Not enough parameters for RemoveSelectedSapLock mode, expecting 4"); break; }
                 GMRemoveGemsOfSapLocke(new[] { parameters[0], parameters[1], parameters[2], parameters[3] });
                 break;
             default:
