@@ -207,7 +207,8 @@ public class SelectLevelScene : Scene, FMultiTouchableInterface
 			if(p.y < 0 || p.y > Futile.screen.height)
 			{
 				levelsRoot.RemoveChild(label);
-				levelLabels.Add(label);
+				if(!levelLabels.Contains(label))
+					levelLabels.Add(label);
 			}
 		}
 
