@@ -88,7 +88,7 @@ namespace GalriVo
 					// debug stuff
 					float distance = touch.deltaPosition.magnitude;
 				
-					fingerDebug [fingDir] = "Index: " +
+					fingerDebug [Mathf.Min (fingDir, fingerDebug.Length - 1)] = "Index: " +
                         fingerTouchId [0] + ", " + fingerTouchId [1] +
                         " -- Finger ID: " + touch.fingerId +
                         ", delta: " + distance + (touch.deltaPosition.x > 0 ? "++++" : "----");
