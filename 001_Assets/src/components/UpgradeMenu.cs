@@ -713,8 +713,8 @@ public class UpgradeMenu : ContentView
 		tweenChain1.appendDelay(0.5f);
 		tweenChain1.setOnCompleteHandler((tween) =>
 		{
-			PlayDeductMaterialEffects();
             PlayCharacterRankUpEffect();
+			PlayDeductMaterialEffects();
 	    });
 		tweenChain1.play();
 
@@ -757,6 +757,13 @@ public class UpgradeMenu : ContentView
 	protected void PlayDeductMaterialEffects()
 	{
 		IsAnimating = true;
+
+		if (m_UpgradeItemPairList.Count == 0)
+		{
+			CurrentState = State.PlayStarRankUpEffect;
+			IsAnimating = false;
+			return;
+		}
 	
 		foreach (UpgradeItemPair item in m_UpgradeItemPairList)
 		{
