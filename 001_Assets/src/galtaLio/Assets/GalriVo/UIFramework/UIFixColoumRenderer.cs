@@ -172,11 +172,11 @@ namespace GalriVo.UIFramework
 		{			
 			if ( steps > 0 )	//	Show it's low content
 			{				
-				ShowsLowerContent( steps * ( ItemRect.height + GapSize.y ) );
+				for ( int i = 0; i < steps; ++i ) ShowsLowerContent( ItemRect.height + GapSize.y );
 			}
 			else if ( steps < 0 )	//	shows it's upper content
 			{			
-				ShowsUpperContent( steps * ( ItemRect.height + GapSize.y ) );
+				for ( int i = 0; i > steps; --i ) ShowsUpperContent( -( ItemRect.height + GapSize.y ) );
 			}
 			UpdateScroll();
 		}
