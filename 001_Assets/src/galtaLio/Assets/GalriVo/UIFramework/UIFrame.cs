@@ -123,6 +123,7 @@ namespace GalriVo.UIFramework
 					
 					outputStream.Write( xmlWriter.ToString( xmlRoot, 0 ) );
 					outputStream.Close();					
+					return true;
 				}	
 			}
 			
@@ -333,8 +334,11 @@ namespace GalriVo.UIFramework
 		
 		public UIAnimation GetAnimationFromTemplate( string name )
 		{
-			UIAnimation anim;
-			m_AnimationTemplate.TryGetValue( name, out anim );
+			UIAnimation anim = null;
+			if ( m_AnimationTemplate != null )
+			{
+				m_AnimationTemplate.TryGetValue( name, out anim );
+			}
 			return anim;
 		}
 		
