@@ -13,7 +13,7 @@ namespace GalriVo.SkillFrameWork.Skills
         [GmMethod("MonsterEndGame")]
         public override bool Run(string[] parameters)
         {
-            if (parameters.Length < 1)
+            if (parameters.Length < 3)
             {
                 Utility.DebugUtils.LogWarning("Not enough parameters. usage MonsterEndGame <MonsterEID><EnemyID><EnemyID2>");
                 return false;
