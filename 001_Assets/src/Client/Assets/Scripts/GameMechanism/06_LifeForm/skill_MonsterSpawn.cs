@@ -33,6 +33,11 @@ namespace GalriVo.SkillFrameWork.Skills
 
             uint monster_EID = GetEID(parameters[0]);
             MonsterObject monster = DWMonsterManager.Instance.GetMonsterObjByEID(monster_EID);
+            if (monster == null)
+            {
+                GalriVo.Utility.DebugUtils.LogWarning("Invalid EID");
+                return false;
+            }
 
             BattleSeat LockSeat = null;
             PathParticleEffect effect = EffectManager.Instance.CreateEffectByName("Comet") as PathParticleEffect;
