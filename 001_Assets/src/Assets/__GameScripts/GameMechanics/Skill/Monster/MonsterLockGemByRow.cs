@@ -100,9 +100,9 @@ namespace GalriVo.SkillFrameWork.Skills
                 {
                     if (DWGemManager.Instance.FindGemWithEID(eids[i]) == null)
                     {
-                        // stop if can't find Gem with this EID. This should never happen...
+                        // skip if can't find Gem with this EID. This should never happen...
                         DebugUtils.LogWarning("no found eid of gem");
-                        return;
+                        continue;
                     }
 
                     //if crackintimegem  not do  turn changed
