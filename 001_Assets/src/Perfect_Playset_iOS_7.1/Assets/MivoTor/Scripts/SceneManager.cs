@@ -102,6 +102,9 @@ public class SceneManager : MonoBehaviour
 	{
 		m_Instance = this;
 
+		// The game's data and layouts write decimals with a dot, whatever the language the phone is set to.
+		System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+
 		// Futile sets itself up on first use: the stage is the screen, origin bottom-left, in points.
 		FScreen screen = Futile.screen;
 		m_DeviceScreenWidth = screen.width;
