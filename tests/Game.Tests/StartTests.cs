@@ -49,6 +49,28 @@ public class StartTests
 		Assert.False(LoginManager.Instance.IsGetBonusData);
 	}
 
+	// A phone set to German, whose decimal point is a comma: the layouts' and contents' dot decimals read as written,
+	// so the battle's labels keep their size and place.
+	[Fact]
+	public void PhoneSetToGermanLaysOutTheBattleAsWritten()
+	{
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			using GameRun run = new GameRun();
+			run.Do(GameRun.SignIn);
+			run.Do("wait 8");
+			string level = run.Screen();
+			Assert.Contains("FLabel text=\"Pause\" [-10,918 60x24]", level);
+			Assert.Contains("FLabel text=\"180/180\" [278,508 84x24]", level);
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+	}
+
 	[Fact]
 	public void SecondRunPastTheTutorialOpensTheMainFrameWhoseDrawerTheBackKeyCloses()
 	{
