@@ -137,6 +137,18 @@ public class MainFrameTests
 		Assert.Empty(UnityEngine.PlayerLoop.exceptions);
 	}
 
+	// A season whose last level is won, its progress past its last chapter (the next season's opening is told first),
+	// opens every level of that chapter.
+	[Fact]
+	public void AFinishedSeasonOpensAllItsLevels()
+	{
+		using GameRun run = MainFrame(7, data => data.levelProgressData.progress["Season 7"] = new[] { 1, 0 });
+		run.Do(MessageOK, "wait 1", Nub, "wait 1", Episodes, "wait 2", "tap 320 710", "wait 2");
+		string levels = run.Screen();
+		Assert.Contains("text=\"Static Corridors\"", levels);
+		Assert.Contains("text=\"The Clock Heart\"", levels);
+	}
+
 	[Fact]
 	public void TheFanAreaOnceUnlockedOpensItsLevels()
 	{
