@@ -2,7 +2,7 @@ using System;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Issue 13: the collection reached from the team hub (drawer "Team"): doctors, companions and items, upgrades,
+// The collection reached from the team hub (drawer "Team"): doctors, companions and items, upgrades,
 // attribute and bonus points, profile and outfit, perks. Each job runs through the player's taps.
 public class CollectionTests
 {

@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using GalriVo.Text;
 using Xunit;
 
-// Issue 5: the shipped content through ContentManager; a downloaded copy in the documents path wins. Issue 23: the
+// The shipped content through ContentManager; a downloaded copy in the documents path wins. The
 // patch server's updates are downloaded at the first start.
 public class ContentTests
 {

@@ -6,7 +6,7 @@ using GalriVo.UIFramework;
 using GalriVo.Utility.Tools;
 using Xunit;
 
-// Issue 3: a layout's button reaches its [UIMethod] through a real tap; a GM line reaches its [GmMethod].
+// A layout's button reaches its [UIMethod] through a real tap; a GM line reaches its [GmMethod].
 public class CoreTests
 {
 	[Fact]

@@ -7,7 +7,7 @@ using GalriVo.MonkeyFramework;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-// Issue 17: the developer and QA tools, reached as the code reaches them: the debug menu from the drawer's Tardis held
+// The developer and QA tools, reached as the code reaches them: the debug menu from the drawer's Tardis held
 // 3 s (the Debug build is the maker's development build), the level picker, the patch and promotion-code scenes, GM
 // commands run by a content's match events and the monkey bot.
 public class DeveloperTests

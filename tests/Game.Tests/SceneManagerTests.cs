@@ -1,6 +1,6 @@
 using Xunit;
 
-// Issue 4: the start shows LogoScene; goScene swaps real scenes on the stage.
+// The start shows LogoScene; goScene swaps real scenes on the stage.
 public class SceneManagerTests
 {
 	[Fact]
