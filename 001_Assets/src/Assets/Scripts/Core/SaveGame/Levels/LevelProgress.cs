@@ -54,29 +54,29 @@ public class LevelProgress
                 DebugUtils.LogError("StartAtHighestSeason-NULL Content");
                 return;
             }
-            int num = -1;
-            int num2 = -1;
+            int highestSeasonNumber = -1;
+            int highestSeasonIndex = -1;
             for (int i = 0; i < levelFlowContent.level_flow.levels.Count; i++)
             {
-                string[] array = levelFlowContent.level_flow.levels[i].name.Split(new string[1]
+                string[] nameParts = levelFlowContent.level_flow.levels[i].name.Split(new string[1]
                 {
                 " "
                 }, StringSplitOptions.RemoveEmptyEntries);
-                int result;
-                if (array.Length == 2 && array[0].CompareTo("Season") == 0 && int.TryParse(array[1], out result) && result > num)
+                int seasonNumber;
+                if (nameParts.Length == 2 && nameParts[0].CompareTo("Season") == 0 && int.TryParse(nameParts[1], out seasonNumber) && seasonNumber > highestSeasonNumber)
                 {
-                    num = result;
-                    num2 = i;
+                    highestSeasonNumber = seasonNumber;
+                    highestSeasonIndex = i;
                 }
             }
-            if (num == -1 || num2 == -1)
+            if (highestSeasonNumber == -1 || highestSeasonIndex == -1)
             {
                 DebugUtils.LogError("Could not find the start of the season. Default to season 7");
                 FlurryBindings.LogError("StartAtHighstSeason", "Error-001");
                 LogData.LogMessageKVP("StartAtHighstSeason", "Error-001", false);
-                num2 = 0;
+                highestSeasonIndex = 0;
             }
-            UserData.Instance.data.levelProgressData.StartSeason(levelFlowContent.level_flow.levels[num2].name, true);
+            UserData.Instance.data.levelProgressData.StartSeason(levelFlowContent.level_flow.levels[highestSeasonIndex].name, true);
             UserData.Instance.data.levelProgressData.Print();
         }
         if (!HasSeason(FAN_LEVELS))
@@ -97,7 +97,7 @@ public class LevelProgress
 
     public List<string> GetLevelNames(string seasonName, int levelDirIndex, int levelFileIndex)
     {
-        List<string> list = new List<string>();
+        List<string> levelNames = new List<string>();
         LevelFlowContent levelFlowContent = ContentManager.instance.findContent(1u, ContentType.LevelFlow) as LevelFlowContent;
         if (levelFlowContent == null)
         {
@@ -109,26 +109,26 @@ public class LevelProgress
             return null;
         }
         int i = 0;
-        int num = 0;
+        int levelIndex = 0;
         while (i < level.levels.Count)
         {
-            for (; num < level.levels[i].levels.Count; num++)
+            for (; levelIndex < level.levels[i].levels.Count; levelIndex++)
             {
-                list.Add(level.levels[i].levels[num].name);
+                levelNames.Add(level.levels[i].levels[levelIndex].name);
             }
             i++;
-            num = 0;
+            levelIndex = 0;
             if (i >= levelDirIndex)
             {
                 break;
             }
         }
-        return list;
+        return levelNames;
     }
 
     public List<LevelFlowContent.Level> GetUnlockedLevels(string seasonName)
     {
-        List<LevelFlowContent.Level> list = new List<LevelFlowContent.Level>();
+        List<LevelFlowContent.Level> unlockedLevels = new List<LevelFlowContent.Level>();
         LevelFlowContent levelFlowContent = ContentManager.instance.findContent(1u, ContentType.LevelFlow) as LevelFlowContent;
         if (levelFlowContent == null)
         {
@@ -143,28 +143,28 @@ public class LevelProgress
         {
             return null;
         }
-        int[] array = progress[seasonName];
-        int num = 0;
-        int num2 = 0;
-        int num3 = (array[0] >= level.levels.Count) ? (level.levels.Count - 1) : array[0];
+        int[] seasonProgress = progress[seasonName];
+        int chapterIndex = 0;
+        int levelIndex = 0;
+        int lastChapterIndex = (seasonProgress[0] >= level.levels.Count) ? (level.levels.Count - 1) : seasonProgress[0];
         do
         {
-            for (num2 = 0; num2 < level.levels[num].levels.Count; num2++)
+            for (levelIndex = 0; levelIndex < level.levels[chapterIndex].levels.Count; levelIndex++)
             {
-                list.Add(level.levels[num].levels[num2]);
-                if (num == array[0])
+                unlockedLevels.Add(level.levels[chapterIndex].levels[levelIndex]);
+                if (chapterIndex == seasonProgress[0])
                 {
-                    if (num2 >= array[1])
+                    if (levelIndex >= seasonProgress[1])
                     {
                         break;
                     }
                 }
             }
-            num++;
+            chapterIndex++;
         }
-        while (num <= num3);
-        DebugUtils.Log("Unlocked levels for [" + seasonName + "] count:" + list.Count);
-        return list;
+        while (chapterIndex <= lastChapterIndex);
+        DebugUtils.Log("Unlocked levels for [" + seasonName + "] count:" + unlockedLevels.Count);
+        return unlockedLevels;
     }
 
     public int[] StartSeason(string seasonName, bool overwrite)
@@ -174,13 +174,13 @@ public class LevelProgress
             return null;
         }
         progress.Remove(seasonName);
-        int[] array = new int[2];
-        progress.Add(seasonName, array);
+        int[] seasonProgress = new int[2];
+        progress.Add(seasonName, seasonProgress);
         if (seasonName.StartsWith("Season"))
         {
             CurrentSeason = seasonName;
         }
-        return array;
+        return seasonProgress;
     }
 
     public LevelFlowContent.Level GetCurrentProgress(string seasonName)
@@ -199,20 +199,20 @@ public class LevelProgress
         {
             return null;
         }
-        int[] array = progress[seasonName];
-        if (array.Length < 2)
+        int[] seasonProgress = progress[seasonName];
+        if (seasonProgress.Length < 2)
         {
             return null;
         }
-        if (array[0] >= level.levels.Count)
+        if (seasonProgress[0] >= level.levels.Count)
         {
             return null;
         }
-        if (array[1] >= level.levels[array[0]].levels.Count)
+        if (seasonProgress[1] >= level.levels[seasonProgress[0]].levels.Count)
         {
-            array[1] = level.levels[array[0]].levels.Count - 1;
+            seasonProgress[1] = level.levels[seasonProgress[0]].levels.Count - 1;
         }
-        level = level.levels[array[0]].levels[array[1]];
+        level = level.levels[seasonProgress[0]].levels[seasonProgress[1]];
         return level;
     }
 
@@ -228,20 +228,20 @@ public class LevelProgress
         {
             return;
         }
-        int[] array = progress[seasonName];
-        array[1]++;
-        if (array[1] >= level.levels[array[0]].levels.Count)
+        int[] seasonProgress = progress[seasonName];
+        seasonProgress[1]++;
+        if (seasonProgress[1] >= level.levels[seasonProgress[0]].levels.Count)
         {
-            array[1] = 0;
-            array[0]++;
-            if (array[0] >= level.levels.Count)
+            seasonProgress[1] = 0;
+            seasonProgress[0]++;
+            if (seasonProgress[0] >= level.levels.Count)
             {
-                array[0] = level.levels.Count;
+                seasonProgress[0] = level.levels.Count;
                 DebugUtils.LogAlways("End of season reached!");
                 return;
             }
         }
-        DebugUtils.Log("Level now unlocked: " + level.levels[array[0]].levels[array[1]].name);
+        DebugUtils.Log("Level now unlocked: " + level.levels[seasonProgress[0]].levels[seasonProgress[1]].name);
     }
 
     public void CheckSeasonAchievement()
@@ -252,10 +252,10 @@ public class LevelProgress
             LevelFlowContent levelFlowContent = ContentManager.instance.findContent(1u, ContentType.LevelFlow) as LevelFlowContent;
             if (!(levelFlowContent == null))
             {
-                bool flag = false;
-                foreach (SeasonConfigContent.Season item in seasonConfigContent.season_data)
+                bool reported = false;
+                foreach (SeasonConfigContent.Season seasonConfig in seasonConfigContent.season_data)
                 {
-                    SeasonConfigContent.Season season = item;
+                    SeasonConfigContent.Season season = seasonConfig;
                     if (season.available_play != 1)
                     {
                         continue;
@@ -263,15 +263,15 @@ public class LevelProgress
                     LevelFlowContent.Level level = levelFlowContent.level_flow.levels.Find((LevelFlowContent.Level lvl) => lvl.name == season.bind_season);
                     if (level != null && progress.ContainsKey(season.bind_season))
                     {
-                        int[] array = progress[season.bind_season];
-                        if (array != null && array.Length >= 2 && array[0] >= level.levels.Count)
+                        int[] seasonProgress = progress[season.bind_season];
+                        if (seasonProgress != null && seasonProgress.Length >= 2 && seasonProgress[0] >= level.levels.Count)
                         {
                             GalriVo.DoctorWho.GameAchievement.ReportCompleteSeason(season.bind_season);
-                            flag = true;
+                            reported = true;
                         }
                     }
                 }
-                if (flag)
+                if (reported)
                 {
                     GalriVo.DoctorWho.GameAchievement.Save();
                 }
@@ -303,45 +303,45 @@ public class LevelProgress
         {
             return string.Empty;
         }
-        int[] array = progress[CurrentSeason];
-        if (array == null || array.Length < 2)
+        int[] seasonProgress = progress[CurrentSeason];
+        if (seasonProgress == null || seasonProgress.Length < 2)
         {
             return string.Empty;
         }
-        if (array[0] < level.levels.Count)
+        if (seasonProgress[0] < level.levels.Count)
         {
             return string.Empty;
         }
-        int result;
-        string[] array2 = CurrentSeason.Split(new string[1]
+        int currentSeasonNumber;
+        string[] currentNameParts = CurrentSeason.Split(new string[1]
         {
         " "
         }, StringSplitOptions.RemoveEmptyEntries);
-        if (array2.Length != 2 || array2[0].CompareTo("Season") != 0)
+        if (currentNameParts.Length != 2 || currentNameParts[0].CompareTo("Season") != 0)
         {
             return string.Empty;
         }
-        int.TryParse(array2[1], out result);
-        int num = -1;
+        int.TryParse(currentNameParts[1], out currentSeasonNumber);
+        int nextSeasonIndex = -1;
         for (int i = 0; i < levelFlowContent.level_flow.levels.Count; i++)
         {
-            string[] array3 = levelFlowContent.level_flow.levels[i].name.Split(new string[1]
+            string[] nameParts = levelFlowContent.level_flow.levels[i].name.Split(new string[1]
             {
             " "
             }, StringSplitOptions.RemoveEmptyEntries);
-            int result2;
-            if (array3.Length == 2 && array3[0].CompareTo("Season") == 0 && int.TryParse(array3[1], out result2) && result2 == result - 1)
+            int seasonNumber;
+            if (nameParts.Length == 2 && nameParts[0].CompareTo("Season") == 0 && int.TryParse(nameParts[1], out seasonNumber) && seasonNumber == currentSeasonNumber - 1)
             {
                 SeasonConfigContent seasonConfigContent = ContentManager.instance.findContent(ContentType.SeasonConfig) as SeasonConfigContent;
-                if (seasonConfigContent == null || !seasonConfigContent.isAvailableSeason(array3[0] + " " + array3[1]))
+                if (seasonConfigContent == null || !seasonConfigContent.isAvailableSeason(nameParts[0] + " " + nameParts[1]))
                 {
                     continue;
                 }
-                num = i;
+                nextSeasonIndex = i;
                 break;
             }
         }
-        if (num == -1)
+        if (nextSeasonIndex == -1)
         {
             DebugUtils.Log("Could not find the next of the season.");
             if (!IsCompleteMessageShown)
@@ -351,23 +351,23 @@ public class LevelProgress
             }
             return string.Empty;
         }
-        if (UserData.Instance.data.levelProgressData.StartSeason(levelFlowContent.level_flow.levels[num].name, false) == null)
+        if (UserData.Instance.data.levelProgressData.StartSeason(levelFlowContent.level_flow.levels[nextSeasonIndex].name, false) == null)
         {
-            CurrentSeason = levelFlowContent.level_flow.levels[num].name;
+            CurrentSeason = levelFlowContent.level_flow.levels[nextSeasonIndex].name;
         }
         else
         {
             string bind = string.Empty;
-            LevelFlowContent.Level level2 = levelFlowContent.level_flow.levels.Find((LevelFlowContent.Level lvl) => lvl.name == CurrentSeason);
-            if (level2 != null && level2.levels != null && level2.levels.Count > 0)
+            LevelFlowContent.Level nextSeason = levelFlowContent.level_flow.levels.Find((LevelFlowContent.Level lvl) => lvl.name == CurrentSeason);
+            if (nextSeason != null && nextSeason.levels != null && nextSeason.levels.Count > 0)
             {
-                LevelFlowContent.Level level3 = level2.levels[0];
-                if (level3 != null && level3.levels != null && level3.levels.Count > 0)
+                LevelFlowContent.Level firstChapter = nextSeason.levels[0];
+                if (firstChapter != null && firstChapter.levels != null && firstChapter.levels.Count > 0)
                 {
-                    LevelFlowContent.Level level4 = level3.levels[0];
-                    if (level4 != null)
+                    LevelFlowContent.Level firstLevel = firstChapter.levels[0];
+                    if (firstLevel != null)
                     {
-                        bind = "\"" + level4.getDisplayName() + "\"";
+                        bind = "\"" + firstLevel.getDisplayName() + "\"";
                     }
                 }
             }
@@ -388,11 +388,11 @@ public class LevelProgress
         if (level != null)
         {
             int count = level.levels.Count;
-            int num = count - 1;
+            int lastChapterIndex = count - 1;
             progress[seasonName] = new int[2]
             {
-       num,
-       level.levels[num].levels.Count - 1
+       lastChapterIndex,
+       level.levels[lastChapterIndex].levels.Count - 1
             };
         }
     }
@@ -409,18 +409,18 @@ public class LevelProgress
         {
             return false;
         }
-        int[] value;
-        bool result = false;
-        if (progress.TryGetValue(seasonName, out value) && value != null && level.levels != null && value[0] >= level.levels.Count)
+        int[] seasonProgress;
+        bool finished = false;
+        if (progress.TryGetValue(seasonName, out seasonProgress) && seasonProgress != null && level.levels != null && seasonProgress[0] >= level.levels.Count)
         {
-            result = true;
+            finished = true;
         }
-        return result;
+        return finished;
     }
 
     public List<string> GetPassedSeason()
     {
-        List<string> list = new List<string>();
+        List<string> passedSeasons = new List<string>();
         LevelFlowContent levelFlowContent = ContentManager.instance.findContent(1u, ContentType.LevelFlow) as LevelFlowContent;
         if (levelFlowContent != null)
         {
@@ -429,11 +429,11 @@ public class LevelProgress
                 LevelFlowContent.Level level = levelFlowContent.level_flow.levels.Find((LevelFlowContent.Level lvl) => lvl.name == seasondata.Key);
                 if (level != null && seasondata.Value != null && seasondata.Value.Length == 2 && seasondata.Value[0] == level.levels.Count)
                 {
-                    list.Add(seasondata.Key);
+                    passedSeasons.Add(seasondata.Key);
                 }
             }
         }
-        return list;
+        return passedSeasons;
     }
 
     public static LevelProgress Merge(LevelProgress basedata, LevelProgress mergedata)
@@ -444,25 +444,25 @@ public class LevelProgress
         }
         else if (mergedata != null && mergedata.progress != null)
         {
-            foreach (KeyValuePair<string, int[]> item in mergedata.progress)
+            foreach (KeyValuePair<string, int[]> entry in mergedata.progress)
             {
-                if (basedata.progress.ContainsKey(item.Key))
+                if (basedata.progress.ContainsKey(entry.Key))
                 {
-                    int[] array = basedata.progress[item.Key];
-                    int[] array2 = mergedata.progress[item.Key];
-                    if (array[0] < array2[0])
+                    int[] baseProgress = basedata.progress[entry.Key];
+                    int[] mergeProgress = mergedata.progress[entry.Key];
+                    if (baseProgress[0] < mergeProgress[0])
                     {
-                        array[0] = array2[0];
-                        array[1] = array2[1];
+                        baseProgress[0] = mergeProgress[0];
+                        baseProgress[1] = mergeProgress[1];
                     }
-                    else if (array[0] == array2[0] && array[1] < array2[1])
+                    else if (baseProgress[0] == mergeProgress[0] && baseProgress[1] < mergeProgress[1])
                     {
-                        array[1] = array2[1];
+                        baseProgress[1] = mergeProgress[1];
                     }
                 }
                 else
                 {
-                    basedata.progress.Add(item.Key, item.Value);
+                    basedata.progress.Add(entry.Key, entry.Value);
                 }
             }
         }
@@ -498,64 +498,64 @@ public class LevelProgress
             return null;
         }
         List<LevelFlowContent.Level> levelsInSeason = GetLevelsInSeason(seasonName);
-        int num = 0;
-        bool flag = false;
+        int levelIndex = 0;
+        bool found = false;
         for (int i = 0; i < levelsInSeason.Count; i++)
         {
             if (levelsInSeason[i].id == levelId)
             {
-                flag = true;
+                found = true;
                 break;
             }
-            num++;
+            levelIndex++;
         }
-        if (!flag)
+        if (!found)
         {
             newSeason = string.Empty;
             return null;
         }
-        int num2 = num + 1;
-        if (num2 >= levelsInSeason.Count)
+        int nextLevelIndex = levelIndex + 1;
+        if (nextLevelIndex >= levelsInSeason.Count)
         {
             if (seasonName.StartsWith("Season "))
             {
-                int result;
-                if (!int.TryParse(seasonName.Replace("Season ", string.Empty).Trim(), out result))
+                int seasonNumber;
+                if (!int.TryParse(seasonName.Replace("Season ", string.Empty).Trim(), out seasonNumber))
                 {
                     DebugUtils.LogWarning("Could not parses season string --> " + seasonName);
                     return null;
                 }
-                result--;
-                if (result <= 0)
+                seasonNumber--;
+                if (seasonNumber <= 0)
                 {
                     DebugUtils.LogWarning("Reached the end of the series.");
                     return null;
                 }
-                string nextseasonname = "Season " + result;
-                LevelFlowContent.Level level2 = levelFlowContent.level_flow.levels.Find((LevelFlowContent.Level lvl) => lvl.name == nextseasonname);
-                if (level2 == null)
+                string nextseasonname = "Season " + seasonNumber;
+                LevelFlowContent.Level nextSeason = levelFlowContent.level_flow.levels.Find((LevelFlowContent.Level lvl) => lvl.name == nextseasonname);
+                if (nextSeason == null)
                 {
                     DebugUtils.LogWarning("Not found next season and nextseasonname --> " + nextseasonname);
                     return null;
                 }
-                if (level2.levels.Count <= 0)
+                if (nextSeason.levels.Count <= 0)
                 {
                     DebugUtils.LogWarning("Found next season but found no levels inside --> " + nextseasonname);
                     return null;
                 }
                 newSeason = nextseasonname;
-                return level2.levels[0].levels[0];
+                return nextSeason.levels[0].levels[0];
             }
             DebugUtils.LogWarning("Not dealing with real season --> " + seasonName);
             return null;
         }
         newSeason = seasonName;
-        return levelsInSeason[num2];
+        return levelsInSeason[nextLevelIndex];
     }
 
     public static List<LevelFlowContent.Level> GetLevelsInSeason(string seasonName)
     {
-        List<LevelFlowContent.Level> list = new List<LevelFlowContent.Level>();
+        List<LevelFlowContent.Level> levelsInSeason = new List<LevelFlowContent.Level>();
         LevelFlowContent levelFlowContent = ContentManager.instance.findContent(1u, ContentType.LevelFlow) as LevelFlowContent;
         if (levelFlowContent == null)
         {
@@ -570,10 +570,10 @@ public class LevelProgress
         {
             for (int j = 0; j < level.levels[i].levels.Count; j++)
             {
-                list.Add(level.levels[i].levels[j]);
+                levelsInSeason.Add(level.levels[i].levels[j]);
             }
         }
-        return list;
+        return levelsInSeason;
     }
 
     public List<LevelFlowContent.Level> GetUnlockedLevelsWithSpecial(string spName)
@@ -597,13 +597,13 @@ public class LevelProgress
         {
             return null;
         }
-        List<LevelFlowContent.Level> list = new List<LevelFlowContent.Level>();
-        int num = spName.IndexOf("##");
-        if (num == -1)
+        List<LevelFlowContent.Level> unlockedLevels = new List<LevelFlowContent.Level>();
+        int separatorIndex = spName.IndexOf("##");
+        if (separatorIndex == -1)
         {
             return null;
         }
-        string spGroupName = spName.Substring(0, num);
+        string spGroupName = spName.Substring(0, separatorIndex);
         LevelFlowContent levelFlowContent = ContentManager.instance.findContent(1u, ContentType.LevelFlow) as LevelFlowContent;
         if (levelFlowContent == null)
         {
@@ -614,9 +614,9 @@ public class LevelProgress
         {
             return null;
         }
-        string spPackName = spName.Substring(num + 2, spName.Length - (num + 2));
-        LevelFlowContent.Level level2 = level.levels.Find((LevelFlowContent.Level n) => n.name == spPackName);
-        if (level2 == null)
+        string spPackName = spName.Substring(separatorIndex + 2, spName.Length - (separatorIndex + 2));
+        LevelFlowContent.Level spPack = level.levels.Find((LevelFlowContent.Level n) => n.name == spPackName);
+        if (spPack == null)
         {
             return null;
         }
@@ -633,12 +633,12 @@ public class LevelProgress
         LevelPackConfigContent.LevelPack_Data levelPack_Data = levelPackData.packArc.Find((LevelPackConfigContent.LevelPack_Data n) => n.bind == spName);
         if (levelPack_Data != null && levelPack_Data.open_all == 1)
         {
-            level2.levels.ForEach(delegate (LevelFlowContent.Level n)
+            spPack.levels.ForEach(delegate (LevelFlowContent.Level n)
             {
-                list.Add(n);
+                unlockedLevels.Add(n);
             });
-            list.Reverse();
-            return list;
+            unlockedLevels.Reverse();
+            return unlockedLevels;
         }
         if (!HasSeason(spName))
         {
@@ -648,24 +648,24 @@ public class LevelProgress
         {
             progress[spName] = new int[2];
         }
-        int[] array = progress[spName];
-        int count = level2.levels.Count;
-        int num2 = (array[0] >= count) ? (count - 1) : array[0];
-        for (int i = 0; i <= num2; i++)
+        int[] packProgress = progress[spName];
+        int count = spPack.levels.Count;
+        int lastUnlockedIndex = (packProgress[0] >= count) ? (count - 1) : packProgress[0];
+        for (int i = 0; i <= lastUnlockedIndex; i++)
         {
-            list.Add(level2.levels[level2.levels.Count - 1 - i]);
+            unlockedLevels.Add(spPack.levels[spPack.levels.Count - 1 - i]);
         }
-        return list;
+        return unlockedLevels;
     }
 
     public static LevelFlowContent.Level GetNextLevelWithSpecial(string spName, uint levelId)
     {
-        int num = spName.IndexOf("##");
-        if (num == -1)
+        int separatorIndex = spName.IndexOf("##");
+        if (separatorIndex == -1)
         {
             return null;
         }
-        string spGroupName = spName.Substring(0, num);
+        string spGroupName = spName.Substring(0, separatorIndex);
         LevelFlowContent levelFlowContent = ContentManager.instance.findContent(1u, ContentType.LevelFlow) as LevelFlowContent;
         if (levelFlowContent == null)
         {
@@ -676,19 +676,19 @@ public class LevelProgress
         {
             return null;
         }
-        string spPackName = spName.Substring(num + 2, spName.Length - (num + 2));
-        LevelFlowContent.Level level2 = level.levels.Find((LevelFlowContent.Level n) => n.name == spPackName);
-        if (level2 == null)
+        string spPackName = spName.Substring(separatorIndex + 2, spName.Length - (separatorIndex + 2));
+        LevelFlowContent.Level spPack = level.levels.Find((LevelFlowContent.Level n) => n.name == spPackName);
+        if (spPack == null)
         {
             return null;
         }
-        for (int num2 = level2.levels.Count - 1; num2 >= 0; num2--)
+        for (int levelIndex = spPack.levels.Count - 1; levelIndex >= 0; levelIndex--)
         {
-            if (level2.levels[num2].id == levelId)
+            if (spPack.levels[levelIndex].id == levelId)
             {
-                if (num2 > 0)
+                if (levelIndex > 0)
                 {
-                    return level2.levels[num2 - 1];
+                    return spPack.levels[levelIndex - 1];
                 }
                 return null;
             }
@@ -706,10 +706,10 @@ public class LevelProgress
         {
             progress[spName] = new int[2];
         }
-        int[] array = progress[spName];
-        if (array[1] == 0)
+        int[] packProgress = progress[spName];
+        if (packProgress[1] == 0)
         {
-            array[1] = levelId;
+            packProgress[1] = levelId;
         }
         if (unlockNext)
         {
@@ -734,23 +734,23 @@ public class LevelProgress
                 {
                     return;
                 }
-                LevelPackConfigContent.LevelPackData levelPackData2 = levelPackConfigContent.level_pack_list.Find((LevelPackConfigContent.LevelPackData n) => n.level_pack_name == PREMIUM);
-                if (levelPackData2 == null)
+                LevelPackConfigContent.LevelPackData premiumPackData = levelPackConfigContent.level_pack_list.Find((LevelPackConfigContent.LevelPackData n) => n.level_pack_name == PREMIUM);
+                if (premiumPackData == null)
                 {
                     return;
                 }
-                levelPack_Data = levelPackData2.packArc.Find((LevelPackConfigContent.LevelPack_Data n) => n.bind == spName);
+                levelPack_Data = premiumPackData.packArc.Find((LevelPackConfigContent.LevelPack_Data n) => n.bind == spName);
             }
             if (levelPack_Data == null || levelPack_Data.open_all == 1)
             {
                 return;
             }
-            int num = spName.IndexOf("##");
-            if (num == -1)
+            int separatorIndex = spName.IndexOf("##");
+            if (separatorIndex == -1)
             {
                 return;
             }
-            string spGroupName = spName.Substring(0, num);
+            string spGroupName = spName.Substring(0, separatorIndex);
             LevelFlowContent levelFlowContent = ContentManager.instance.findContent(1u, ContentType.LevelFlow) as LevelFlowContent;
             if (levelFlowContent == null)
             {
@@ -761,26 +761,26 @@ public class LevelProgress
             {
                 return;
             }
-            string spPackName = spName.Substring(num + 2, spName.Length - (num + 2));
-            LevelFlowContent.Level level2 = level.levels.Find((LevelFlowContent.Level n) => n.name == spPackName);
-            if (level2 == null || level2.levels.Count <= array[0])
+            string spPackName = spName.Substring(separatorIndex + 2, spName.Length - (separatorIndex + 2));
+            LevelFlowContent.Level spPack = level.levels.Find((LevelFlowContent.Level n) => n.name == spPackName);
+            if (spPack == null || spPack.levels.Count <= packProgress[0])
             {
                 return;
             }
-            int num2 = (int)level2.levels[level2.levels.Count - 1 - array[0]].id;
-            if (array[1] == 0 || num2 == levelId)
+            int lastUnlockedId = (int)spPack.levels[spPack.levels.Count - 1 - packProgress[0]].id;
+            if (packProgress[1] == 0 || lastUnlockedId == levelId)
             {
-                int num3 = array[0] + 1;
-                if (num3 < level2.levels.Count)
+                int nextUnlockedIndex = packProgress[0] + 1;
+                if (nextUnlockedIndex < spPack.levels.Count)
                 {
-                    array[1] = levelId;
-                    array[0] = num3;
+                    packProgress[1] = levelId;
+                    packProgress[0] = nextUnlockedIndex;
                 }
-                else if (num3 == level2.levels.Count)
+                else if (nextUnlockedIndex == spPack.levels.Count)
                 {
-                    if (array[1] != (int)level2.levels[0].id && levelId == (int)level2.levels[0].id)
+                    if (packProgress[1] != (int)spPack.levels[0].id && levelId == (int)spPack.levels[0].id)
                     {
-                        array[1] = levelId;
+                        packProgress[1] = levelId;
                         if (spPackName.CompareTo(PACK_KIDS_FREE) == 0)
                         {
                             UserData.Instance.data.PassKidsFreeLevel = true;
@@ -790,7 +790,7 @@ public class LevelProgress
                             UserData.Instance.data.PassSonicAdventureFreeLevel = true;
                         }
                     }
-                    else if (levelId == (int)level2.levels[0].id)
+                    else if (levelId == (int)spPack.levels[0].id)
                     {
                         if (spPackName.CompareTo(PACK_KIDS_FREE) == 0)
                         {
@@ -816,10 +816,10 @@ public class LevelProgress
         {
             progress[spName] = new int[2];
         }
-        int[] array = progress[spName];
-        if (array[1] == 0)
+        int[] packProgress = progress[spName];
+        if (packProgress[1] == 0)
         {
-            array[1] = levelId;
+            packProgress[1] = levelId;
         }
         if (!unlockNext)
         {
@@ -840,12 +840,12 @@ public class LevelProgress
         {
             return;
         }
-        int num = spName.IndexOf("##");
-        if (num == -1)
+        int separatorIndex = spName.IndexOf("##");
+        if (separatorIndex == -1)
         {
             return;
         }
-        string spGroupName = spName.Substring(0, num);
+        string spGroupName = spName.Substring(0, separatorIndex);
         LevelFlowContent levelFlowContent = ContentManager.instance.findContent(1u, ContentType.LevelFlow) as LevelFlowContent;
         if (levelFlowContent == null)
         {
@@ -856,24 +856,24 @@ public class LevelProgress
         {
             return;
         }
-        string spPackName = spName.Substring(num + 2, spName.Length - (num + 2));
-        LevelFlowContent.Level level2 = level.levels.Find((LevelFlowContent.Level n) => n.name == spPackName);
-        if (level2 == null)
+        string spPackName = spName.Substring(separatorIndex + 2, spName.Length - (separatorIndex + 2));
+        LevelFlowContent.Level spPack = level.levels.Find((LevelFlowContent.Level n) => n.name == spPackName);
+        if (spPack == null)
         {
             return;
         }
-        int num2 = (int)level2.levels[level2.levels.Count - 1 - array[0]].id;
-        if (array[1] == 0 || num2 == levelId)
+        int lastUnlockedId = (int)spPack.levels[spPack.levels.Count - 1 - packProgress[0]].id;
+        if (packProgress[1] == 0 || lastUnlockedId == levelId)
         {
-            int num3 = array[0] + 1;
-            if (num3 < level2.levels.Count)
+            int nextUnlockedIndex = packProgress[0] + 1;
+            if (nextUnlockedIndex < spPack.levels.Count)
             {
-                array[1] = levelId;
-                array[0] = num3;
+                packProgress[1] = levelId;
+                packProgress[0] = nextUnlockedIndex;
             }
-            else if (num3 == level2.levels.Count && array[1] != (int)level2.levels[0].id && levelId == (int)level2.levels[0].id)
+            else if (nextUnlockedIndex == spPack.levels.Count && packProgress[1] != (int)spPack.levels[0].id && levelId == (int)spPack.levels[0].id)
             {
-                array[1] = levelId;
+                packProgress[1] = levelId;
                 UserData.Instance.data.PassSpeicalLevel = true;
                 UserData.Instance.data.PassSpeicalLevelName = "id_msgbox_complete_special_" + spPackName.Replace(" ", "_").ToLower();
             }
@@ -890,8 +890,8 @@ public class LevelProgress
         {
             progress[spName] = new int[2];
         }
-        int[] array = progress[spName];
-        if (array[1] == 0)
+        int[] packProgress = progress[spName];
+        if (packProgress[1] == 0)
         {
             return false;
         }
@@ -936,14 +936,14 @@ public class LevelProgress
         {
             return true;
         }
-        foreach (KeyValuePair<string, int[]> item in progressA.progress)
+        foreach (KeyValuePair<string, int[]> entry in progressA.progress)
         {
-            int[] value;
-            if (!progressB.progress.TryGetValue(item.Key, out value))
+            int[] otherProgress;
+            if (!progressB.progress.TryGetValue(entry.Key, out otherProgress))
             {
                 return true;
             }
-            if (item.Value[0] != value[0] || item.Value[1] != value[1])
+            if (entry.Value[0] != otherProgress[0] || entry.Value[1] != otherProgress[1])
             {
                 return true;
             }
