@@ -129,69 +129,69 @@ public class LevelPackConfigContent : BaseContent
 
         private bool checkVersion(string version1, string version2)
         {
-            string text = version1;
-            string text2 = version2;
-            int num = 0;
-            int num2 = 0;
-            bool flag = false;
-            string text3 = string.Empty;
-            string text4 = string.Empty;
-            while ((num = text.IndexOf(".")) != -1)
+            string rest1 = version1;
+            string rest2 = version2;
+            int dot1 = 0;
+            int dot2 = 0;
+            bool equalSoFar = false;
+            string part1 = string.Empty;
+            string part2 = string.Empty;
+            while ((dot1 = rest1.IndexOf(".")) != -1)
             {
-                text3 = text.Substring(0, num);
-                text = text.Substring(num + 1, text.Length - (num + 1));
-                num2 = text2.IndexOf(".");
-                if (num2 != -1)
+                part1 = rest1.Substring(0, dot1);
+                rest1 = rest1.Substring(dot1 + 1, rest1.Length - (dot1 + 1));
+                dot2 = rest2.IndexOf(".");
+                if (dot2 != -1)
                 {
-                    text4 = text2.Substring(0, num2);
-                    text2 = text2.Substring(num2 + 1, text2.Length - (num2 + 1));
+                    part2 = rest2.Substring(0, dot2);
+                    rest2 = rest2.Substring(dot2 + 1, rest2.Length - (dot2 + 1));
                 }
                 else
                 {
-                    text4 = text2;
-                    text2 = string.Empty;
+                    part2 = rest2;
+                    rest2 = string.Empty;
                 }
-                if (System.Convert.ToInt32(text3) > System.Convert.ToInt32(text4))
+                if (System.Convert.ToInt32(part1) > System.Convert.ToInt32(part2))
                 {
                     return true;
                 }
-                if (System.Convert.ToInt32(text3) == System.Convert.ToInt32(text4))
+                if (System.Convert.ToInt32(part1) == System.Convert.ToInt32(part2))
                 {
-                    flag = true;
+                    equalSoFar = true;
                 }
                 else
                 {
-                    if (System.Convert.ToInt32(text3) < System.Convert.ToInt32(text4))
+                    if (System.Convert.ToInt32(part1) < System.Convert.ToInt32(part2))
                     {
                         return false;
                     }
                 }
-                if (text2 == string.Empty)
+                if (rest2 == string.Empty)
                 {
                     break;
                 }
             }
-            if (flag && text2 == string.Empty)
+            if (equalSoFar && rest2 == string.Empty)
             {
                 return true;
             }
-            if ((num2 = text2.IndexOf(".")) != -1)
+            if ((dot2 = rest2.IndexOf(".")) != -1)
             {
-                text2 = text2.Substring(0, num2);
+                rest2 = rest2.Substring(0, dot2);
             }
-            return System.Convert.ToInt32(text) >= System.Convert.ToInt32(text2);
+            return System.Convert.ToInt32(rest1) >= System.Convert.ToInt32(rest2);
         }
 
         public string GetValue(string str, out string first)
         {
             first = string.Empty;
-            int num = str.IndexOf(".");
-            if (num == -1)
+            int dotIndex = str.IndexOf(".");
+            if (dotIndex == -1)
             {
                 return string.Empty;
             }
-            first = str.Substring(num);
-            return str.Substring(num + 1, str.Length - (num + 1));
+            first = str.Substring(dotIndex);
+            return str.Substring(dotIndex + 1, str.Length - (dotIndex + 1));
         }
     }
 
