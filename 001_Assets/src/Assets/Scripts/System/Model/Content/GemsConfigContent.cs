@@ -131,17 +131,17 @@ public class GemsConfigContent : BaseContent
         GemsConfigContent.Gem gemData2 = this.getGemData(gemId2);
         if (gemData != null && gemData2 != null)
         {
-            List<int> list = new List<int>(gemData.attribute);
-            List<int> list2 = new List<int>(gemData2.attribute);
-            while (list.Count > 0)
+            List<int> attributes1 = new List<int>(gemData.attribute);
+            List<int> attributes2 = new List<int>(gemData2.attribute);
+            while (attributes1.Count > 0)
             {
-                int num = list[0];
+                int attribute = attributes1[0];
                 int i = 0;
-                while (i < list.Count)
+                while (i < attributes1.Count)
                 {
-                    if (list[i] == num)
+                    if (attributes1[i] == attribute)
                     {
-                        list.RemoveAt(i);
+                        attributes1.RemoveAt(i);
                     }
                     else
                     {
@@ -149,11 +149,11 @@ public class GemsConfigContent : BaseContent
                     }
                 }
                 i = 0;
-                while (i < list2.Count)
+                while (i < attributes2.Count)
                 {
-                    if (list2[i] == num)
+                    if (attributes2[i] == attribute)
                     {
-                        list2.RemoveAt(i);
+                        attributes2.RemoveAt(i);
                     }
                     else
                     {
@@ -161,7 +161,7 @@ public class GemsConfigContent : BaseContent
                     }
                 }
             }
-            if (list2.Count == 0)
+            if (attributes2.Count == 0)
             {
                 return true;
             }
