@@ -33,38 +33,38 @@ public class LevelFlowContent : BaseContent
 
         public string getDisplayName()
         {
-            string text = ContentManager.instance.getLevelName(this.id);
-            if (string.IsNullOrEmpty(text))
+            string levelName = ContentManager.instance.getLevelName(this.id);
+            if (string.IsNullOrEmpty(levelName))
             {
-                text = string.Empty;
+                levelName = string.Empty;
             }
-            int num = text.IndexOf("##");
-            if (num == -1)
+            int separatorIndex = levelName.IndexOf("##");
+            if (separatorIndex == -1)
             {
-                return text;
+                return levelName;
             }
-            return text.Substring(num + 2, text.Length - (num + 2));
+            return levelName.Substring(separatorIndex + 2, levelName.Length - (separatorIndex + 2));
         }
 
         public List<LevelFlowContent.Level> getAllChildLevels()
         {
-            List<LevelFlowContent.Level> list = new List<LevelFlowContent.Level>();
-            foreach (LevelFlowContent.Level current in this.levels)
+            List<LevelFlowContent.Level> childLevels = new List<LevelFlowContent.Level>();
+            foreach (LevelFlowContent.Level child in this.levels)
             {
-                if (current.id != 0u)
+                if (child.id != 0u)
                 {
-                    list.Add(current);
+                    childLevels.Add(child);
                 }
                 else
                 {
-                    List<LevelFlowContent.Level> list2 = current.getAllChildLevels();
-                    foreach (LevelFlowContent.Level current2 in list2)
+                    List<LevelFlowContent.Level> subLevels = child.getAllChildLevels();
+                    foreach (LevelFlowContent.Level subLevel in subLevels)
                     {
-                        list.Add(current2);
+                        childLevels.Add(subLevel);
                     }
                 }
             }
-            return list;
+            return childLevels;
         }
     }
 
