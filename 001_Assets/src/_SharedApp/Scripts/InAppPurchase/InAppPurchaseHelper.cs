@@ -136,14 +136,14 @@ public abstract class InAppPurcahseHelper
 	protected void OnRequestComplete(List<ProductInfo> productInfo)
 	{
 		DebugUtils.LogAlways("[IAP.OnRequestComplete] Callback with product info: " + productInfo);
-		string result = string.Empty;
+		string productsText = string.Empty;
 		for (int i = 0; i < productInfo.Count; i++)
 		{
-			result += string.Format("{0}##{1}##{2}##{3}^^", productInfo[i].productIdentifier, productInfo[i].title, productInfo[i].localizedDescription, productInfo[i].price);
+			productsText += string.Format("{0}##{1}##{2}##{3}^^", productInfo[i].productIdentifier, productInfo[i].title, productInfo[i].localizedDescription, productInfo[i].price);
 		}
 		
-		DebugUtils.Log("[IAP.OnRequestComplete] Parsing: " + result);
-		OnRequestComplete(result);
+		DebugUtils.Log("[IAP.OnRequestComplete] Parsing: " + productsText);
+		OnRequestComplete(productsText);
 	}
 	
 	protected void OnRequestComplete(string result)
@@ -207,20 +207,20 @@ public abstract class InAppPurcahseHelper
 
 		if(length > 0)
 		{
-			string[] result = new string[length];
+			string[] combined = new string[length];
 
 			int index = 0;
 			if (array1 != null)
 			{
-				array1.CopyTo(result, index);
+				array1.CopyTo(combined, index);
 				index += array1.Length;
 			}
 			if (array2 != null)
 			{
-				array2.CopyTo(result, index);
+				array2.CopyTo(combined, index);
 			}
 
-			return result;
+			return combined;
 		}
 
 		return null;
