@@ -33,11 +33,11 @@ namespace GalriVo.SkillFrameWork.Skills
 
             levelscene.GMApplyEffect(new string[] { "DazeSmoke", index.ToString() });
 
-            int abilityImage = parameters.Length > 4 ? DWMonsterManager.Instance.GetEnitybyEID<MonsterAbility>(id).GetImageByID(int.Parse(parameters[4])) : 0;
+            int abilityImage = parameters.Length > 4 ? DWMonsterManager.Instance.GetEnitybyEID<MonsterAbility>(id).GetImageByID(int.Parse(parameters[4])) : -1;
 
             ComboShieldState.Create(id, int.Parse(parameters[1]), int.Parse(parameters[2]), float.Parse(parameters[3]), "skill_temp_attack");
 
-            AbilityImageContent content = parameters.Length > 4 ? (AbilityImageContent)ContentManager.instance.findContent((uint)abilityImage, ContentType.AbilityImage) : null;
+            AbilityImageContent content=(AbilityImageContent)ContentManager.instance.findContent((uint)abilityImage, ContentType.AbilityImage);
             if (content != null)
             {
                 int imageIndex = ComboShieldState.entities[id].spriteIndex;

@@ -29,7 +29,7 @@ namespace GalriVo.SkillFrameWork.Skills
                 return false;
             }
 
-            int abilityImage = parameters.Length > 2 ? DWMonsterManager.Instance.GetEnitybyEID<MonsterAbility>(id).GetImageByID(int.Parse(parameters[2])) : 0;
+            int abilityImage = parameters.Length > 2 ? DWMonsterManager.Instance.GetEnitybyEID<MonsterAbility>(id).GetImageByID(int.Parse(parameters[2])) : -1;
 
             ImmuneState.Create(id, int.Parse(parameters[1]), "skill_temp_attack"); 
 
@@ -41,7 +41,7 @@ namespace GalriVo.SkillFrameWork.Skills
 
             if (imageIndex == -1)
             {
-                AbilityImageContent content = parameters.Length > 2 ? (AbilityImageContent)ContentManager.instance.findContent((uint)abilityImage, ContentType.AbilityImage) : null;
+                AbilityImageContent content = (AbilityImageContent)ContentManager.instance.findContent((uint)abilityImage, ContentType.AbilityImage);
                 if (content != null)
                 {
                     if (PoisonState.IsPoison(id)){
