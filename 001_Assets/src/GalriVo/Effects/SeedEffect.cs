@@ -98,7 +98,7 @@ namespace GalriVo.Effects
 		protected static float GetFloatAttribute(XmlNode node, string name, float defaultValue)
 		{
 			XmlAttribute attribute = node.Attributes[name];
-			return attribute != null ? float.Parse(attribute.Value, System.Globalization.CultureInfo.InvariantCulture) : defaultValue;
+			return attribute != null ? float.Parse(attribute.Value) : defaultValue;
 		}
 
 		protected static int GetIntAttribute(XmlNode node, string name, int defaultValue)

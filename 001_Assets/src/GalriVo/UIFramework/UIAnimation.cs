@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 
 using UnityEngine;
 using GalriVo.Utility.GoKitTween;
@@ -272,13 +271,13 @@ namespace GalriVo.UIFramework
                 // Delay time.
                 if (node.attributes.TryGetValue("delay_time", out str_value))
                 {
-                   m_Configuration.setDelay(Convert.ToSingle(str_value, CultureInfo.InvariantCulture));
+                   m_Configuration.setDelay(Convert.ToSingle(str_value));
                 }
 
                 // Duration.
                 if (node.attributes.TryGetValue("duration", out str_value))
                 {
-                    Duration = Convert.ToSingle(str_value, CultureInfo.InvariantCulture);
+                    Duration = Convert.ToSingle(str_value);
                 }
 
                 // Iterations.

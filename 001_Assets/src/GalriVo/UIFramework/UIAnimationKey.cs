@@ -60,7 +60,7 @@ namespace GalriVo.UIFramework
                              !String.IsNullOrEmpty(str_value_value) 
                            )
                         {
-                            m_Property = new FloatTweenProperty(str_property_value, Convert.ToSingle(str_value_value, System.Globalization.CultureInfo.InvariantCulture));
+                            m_Property = new FloatTweenProperty(str_property_value, Convert.ToSingle(str_value_value));
                         }
                     }
                     else if (str_value == "color")

@@ -1,6 +1,5 @@
 using System;
 using System.Xml;
-using System.Globalization;
 using System.Collections.Generic;
 using UnityEngine;
 using GalriVo.Utility.GoKitTween;
@@ -257,8 +256,8 @@ namespace GalriVo.Effects
 								FloatConfig conf = animConfig as FloatConfig;
 								if(conf != null)
 								{
-									conf.From = float.Parse(fromValueAttribute.Value, CultureInfo.InvariantCulture);
-									conf.To = float.Parse(toValueAttribute.Value, CultureInfo.InvariantCulture);
+									conf.From = float.Parse(fromValueAttribute.Value);
+									conf.To = float.Parse(toValueAttribute.Value);
 								}
 							}
 							else if(valueTypeAttribute.Value == "color")
@@ -289,7 +288,7 @@ namespace GalriVo.Effects
 							animConfig.VariableName = varibleNameAttribute.Value;
 							if(durationAttribute != null)
 							{
-								animConfig.Duration = float.Parse(durationAttribute.Value, CultureInfo.InvariantCulture);
+								animConfig.Duration = float.Parse(durationAttribute.Value);
 							}
 							
 							if (repeatCountAttribute != null)
@@ -313,7 +312,7 @@ namespace GalriVo.Effects
 							
 							if (delayAttribute != null)
 							{
-								animConfig.Delay = Mathf.Max(float.Parse(delayAttribute.Value, CultureInfo.InvariantCulture), 0.001f);
+								animConfig.Delay = Mathf.Max(float.Parse(delayAttribute.Value), 0.001f);
 							}
 							
 							GenerateTweenConfig(animConfig);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using GalriVo.PerkSkillFrameWork.Input;
 using GalriVo.PerkSkillFrameWork.Output;
 using GalriVo.Utility;
-using System.Globalization;
 
 namespace GalriVo.PerkSkillFrameWork
 {
@@ -24,7 +23,7 @@ namespace GalriVo.PerkSkillFrameWork
             DebugUtils.Assert(cmd_input != null, "input type should equal ADD_BASE_ATTR_IPT type");
             DebugUtils.Assert(cmd_input.parameters.Count >= 2 , "Not enough parameters");
 
-            float inputvalue = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
+            float inputvalue = float.Parse(cmd_input.parameters[1]);
             
             
             //return output
@@ -60,7 +59,7 @@ namespace GalriVo.PerkSkillFrameWork
 
             int inputcolor = int.Parse(cmd_input.parameters[0]);
             
-            float inputvalue = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
+            float inputvalue = float.Parse(cmd_input.parameters[1]);
             
             COLOR_DAMAGE_OPT cmd_output = new COLOR_DAMAGE_OPT();
             if (inputcolor == cmd_input.color)
@@ -80,7 +79,7 @@ namespace GalriVo.PerkSkillFrameWork
 
             int inputcolor = int.Parse(cmd_input.parameters[0]);
             
-            float inputvalue = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
+            float inputvalue = float.Parse(cmd_input.parameters[1]);
             
             COLOR_HURT_DAMAGE_OPT cmd_output = new COLOR_HURT_DAMAGE_OPT();
             if (inputcolor == cmd_input.color)
@@ -98,7 +97,7 @@ namespace GalriVo.PerkSkillFrameWork
             DebugUtils.Assert(cmd_input != null, "input type should equal POISON_RESISTANCE_IPT type");
             DebugUtils.Assert(cmd_input.parameters.Count >= 1 , "Not enough parameters");
 
-            float inputvalue = float.Parse(cmd_input.parameters[0], CultureInfo.InvariantCulture);
+            float inputvalue = float.Parse(cmd_input.parameters[0]);
             
             //return output
             POISON_RESISTANCE_OPT cmd_output = new POISON_RESISTANCE_OPT();
@@ -113,7 +112,7 @@ namespace GalriVo.PerkSkillFrameWork
             DebugUtils.Assert(cmd_input != null, "input type should equal TIME_BOMB_RESISTANCE_IPT type");
             DebugUtils.Assert(cmd_input.parameters.Count >= 1 , "Not enough parameters");
 
-            float inputvalue = float.Parse(cmd_input.parameters[0], CultureInfo.InvariantCulture);
+            float inputvalue = float.Parse(cmd_input.parameters[0]);
             //return output
             TIME_BOMB_RESISTANCE_OPT cmd_output = new TIME_BOMB_RESISTANCE_OPT();
             cmd_output.totalpercentage = inputvalue;
@@ -178,7 +177,7 @@ namespace GalriVo.PerkSkillFrameWork
 
             int incolor1 = int.Parse(cmd_input.parameters[0]);
             int incolor2 = int.Parse(cmd_input.parameters[1]);
-            float inputvalue = float.Parse(cmd_input.parameters[2], CultureInfo.InvariantCulture);
+            float inputvalue = float.Parse(cmd_input.parameters[2]);
             if (incolor1 != cmd_input.AttackColor)
             {
                 inputvalue = 0;
@@ -201,7 +200,7 @@ namespace GalriVo.PerkSkillFrameWork
             DebugUtils.Assert(cmd_input != null, "input type should equal ADD_DOCTOR_SKILL_CD_IPT type");
             DebugUtils.Assert(cmd_input.parameters.Count >= 1 , "Not enough parameters");
 
-            float inputvalue = float.Parse(cmd_input.parameters[0], CultureInfo.InvariantCulture);
+            float inputvalue = float.Parse(cmd_input.parameters[0]);
 
             ADD_DOCTOR_SKILL_CD_OPT cmd_output = new ADD_DOCTOR_SKILL_CD_OPT();
             cmd_output.ADD_SkillCD = (int)((float)cmd_input.SkillCD * inputvalue);
@@ -263,7 +262,7 @@ namespace GalriVo.PerkSkillFrameWork
 
 
             int incolor = int.Parse(cmd_input.parameters[0]);
-            float inputvalue = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
+            float inputvalue = float.Parse(cmd_input.parameters[1]);
 
                  
             DEFENCE_PENETRATION_OPT cmd_output = new DEFENCE_PENETRATION_OPT();
@@ -285,8 +284,8 @@ namespace GalriVo.PerkSkillFrameWork
             DebugUtils.Assert(cmd_input.parameters.Count >= 3 , "Not enough parameters");
 
             int incolor = int.Parse(cmd_input.parameters[0]);
-            float inputvalueforAtk =  float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
-            float inputvalueforHurt = float.Parse(cmd_input.parameters[2], CultureInfo.InvariantCulture); 
+            float inputvalueforAtk =  float.Parse(cmd_input.parameters[1]);
+            float inputvalueforHurt = float.Parse(cmd_input.parameters[2]); 
             
             STORE_SKILL_TO_STRONG_COMMAND_OPT cmd_output = new STORE_SKILL_TO_STRONG_COMMAND_OPT();
             float percentage = 0;
@@ -315,8 +314,8 @@ namespace GalriVo.PerkSkillFrameWork
             DebugUtils.Assert(cmd_input != null, "input type should equal AUTO_HEAL_HP_OR_LESS_IPT type");
             DebugUtils.Assert(cmd_input.parameters.Count >= 2 , "Not enough parameters");
 
-            float inputvalueForHpPercentage = float.Parse(cmd_input.parameters[0], CultureInfo.InvariantCulture);
-            float inputvalueForHealPercentage = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
+            float inputvalueForHpPercentage = float.Parse(cmd_input.parameters[0]);
+            float inputvalueForHealPercentage = float.Parse(cmd_input.parameters[1]);
                         
             
             AUTO_HEAL_HP_OR_LESS_OPT cmd_output = new AUTO_HEAL_HP_OR_LESS_OPT();
@@ -335,8 +334,8 @@ namespace GalriVo.PerkSkillFrameWork
         DebugUtils.Assert(cmd_input != null, "input type should equal ADD_DAMAGE_HP_OR_LESS_IPT type");
         DebugUtils.Assert(cmd_input.parameters.Count >= 2 , "Not enough parameters");
             
-        float inputvalueForHpPercentage = float.Parse(cmd_input.parameters[0], CultureInfo.InvariantCulture);
-        float inputvalueForDamagePercentage = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
+        float inputvalueForHpPercentage = float.Parse(cmd_input.parameters[0]);
+        float inputvalueForDamagePercentage = float.Parse(cmd_input.parameters[1]);
                         
             
         ADD_DAMAGE_HP_OR_LESS_OPT cmd_output = new ADD_DAMAGE_HP_OR_LESS_OPT();
@@ -355,8 +354,8 @@ namespace GalriVo.PerkSkillFrameWork
             DebugUtils.Assert(cmd_input != null, "input type should equal HURT_HP_OR_LESS_IPT type");
             DebugUtils.Assert(cmd_input.parameters.Count >= 2 , "Not enough parameters");
             
-            float inputvalueForHpPercentage = float.Parse(cmd_input.parameters[0], CultureInfo.InvariantCulture);
-            float inputvalueForDamagePercentage = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
+            float inputvalueForHpPercentage = float.Parse(cmd_input.parameters[0]);
+            float inputvalueForDamagePercentage = float.Parse(cmd_input.parameters[1]);
                         
             
             HURT_HP_OR_LESS_OPT cmd_output = new HURT_HP_OR_LESS_OPT();
@@ -377,7 +376,7 @@ namespace GalriVo.PerkSkillFrameWork
 
              
             int inputcolorForWave = int.Parse(cmd_input.parameters[0]);
-            float inputvalueForAdditionalPercetage = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
+            float inputvalueForAdditionalPercetage = float.Parse(cmd_input.parameters[1]);
                         
             
             
@@ -400,7 +399,7 @@ namespace GalriVo.PerkSkillFrameWork
 
 
             int inputcomboCount = int.Parse(cmd_input.parameters[0]);
-            float inputvalueFordamagePercent = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
+            float inputvalueFordamagePercent = float.Parse(cmd_input.parameters[1]);
                         
             
             COMBO_STRONG_OPT cmd_output = new COMBO_STRONG_OPT();
@@ -427,7 +426,7 @@ namespace GalriVo.PerkSkillFrameWork
             DebugUtils.Assert(cmd_input.parameters.Count >= 1 , "Not enough parameters");
             
             
-            float inputvalueForAddHpPrecent = float.Parse(cmd_input.parameters[0], CultureInfo.InvariantCulture);
+            float inputvalueForAddHpPrecent = float.Parse(cmd_input.parameters[0]);
             
             
             AUTO_HEAL_OPT cmd_output = new AUTO_HEAL_OPT();
@@ -447,7 +446,7 @@ namespace GalriVo.PerkSkillFrameWork
             DebugUtils.Assert(cmd_input.parameters.Count >= 1 , "Not enough parameters");
 
 
-            float inputvalueForAddHpPrecent = float.Parse(cmd_input.parameters[0], CultureInfo.InvariantCulture);
+            float inputvalueForAddHpPrecent = float.Parse(cmd_input.parameters[0]);
 
             HEAL_IN_CAST_SKILL_OPT cmd_output = new HEAL_IN_CAST_SKILL_OPT();
             cmd_output.addhp = (int)((float)cmd_input.playerMaxHp * inputvalueForAddHpPrecent); 
@@ -501,7 +500,7 @@ namespace GalriVo.PerkSkillFrameWork
 
             int incolor = int.Parse(cmd_input.parameters[0]);
             int incount = int.Parse(cmd_input.parameters[1]);
-            float inPercent = float.Parse(cmd_input.parameters[2], CultureInfo.InvariantCulture);
+            float inPercent = float.Parse(cmd_input.parameters[2]);
             
             MATCH_GEM_STRONG_OPT cmd_output = new MATCH_GEM_STRONG_OPT();
             if (incolor == cmd_input.color && cmd_input.matchgemcount >= incount)
@@ -526,7 +525,7 @@ namespace GalriVo.PerkSkillFrameWork
 
 
             int incolor = int.Parse(cmd_input.parameters[0]);
-            float addpercentage = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
+            float addpercentage = float.Parse(cmd_input.parameters[1]);
             
             MATCH_GEM_ADDITIONAL_OPT cmd_output = new MATCH_GEM_ADDITIONAL_OPT();
             if (incolor == cmd_input.color && cmd_input.gemcount > 3)
@@ -549,7 +548,7 @@ namespace GalriVo.PerkSkillFrameWork
             DebugUtils.Assert(cmd_input.parameters.Count >= 2 , "Not enough parameters");
             
             string inputshape = cmd_input.parameters[0];
-            float inputvalue = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
+            float inputvalue = float.Parse(cmd_input.parameters[1]);
             
             SHAPE_DAMAGE_OPT cmd_output = new SHAPE_DAMAGE_OPT();
             if(cmd_input.shapename.ContainsKey(inputshape.ToLower()) == true)
@@ -571,7 +570,7 @@ namespace GalriVo.PerkSkillFrameWork
 
             
             int inputcolor = int.Parse(cmd_input.parameters[0]);
-            float addreate = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
+            float addreate = float.Parse(cmd_input.parameters[1]);
             
             
             
@@ -593,7 +592,7 @@ namespace GalriVo.PerkSkillFrameWork
             DebugUtils.Assert(cmd_input.parameters.Count >= 2 , "Not enough parameters");
             
             string inputshape = cmd_input.parameters[0];
-            float inputvalue = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
+            float inputvalue = float.Parse(cmd_input.parameters[1]);
             
             SHAPE_CURE_RATE_OPT cmd_output = new SHAPE_CURE_RATE_OPT();
             if(cmd_input.shapename.ContainsKey(inputshape.ToLower()) == true)
@@ -617,10 +616,10 @@ namespace GalriVo.PerkSkillFrameWork
             switch (cmd_input.commandtype)
             {
             case LEECH_COMMAND_ID_IPT.CommandType.HP:
-                cmd_output.totoalrate = float.Parse(cmd_input.parameters[0], CultureInfo.InvariantCulture);
+                cmd_output.totoalrate = float.Parse(cmd_input.parameters[0]);
                 break;
             case LEECH_COMMAND_ID_IPT.CommandType.ATTACK:
-                cmd_output.totoalrate = float.Parse(cmd_input.parameters[1], CultureInfo.InvariantCulture);
+                cmd_output.totoalrate = float.Parse(cmd_input.parameters[1]);
                 break;
             } 
             
