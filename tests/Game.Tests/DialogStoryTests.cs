@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using GalriVo.DialogStoryComponents;
@@ -5,6 +6,7 @@ using GalriVo.DialogStoryFramework;
 using GalriVo.GameStateFramework;
 using GalriVo.MonsterFramework;
 using GalriVo.Utility.Tools;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 // The story of the tutorial level, named by its content (LevelContent.script), plays as the level starts: the
@@ -63,6 +65,25 @@ public class DialogStoryTests
 		Assert.False(Story.isLockGamePlayTouch);
 		run.Do(Guided);
 		Assert.Equal(LSGameStateMachine.StateID.GemMove, scene.lsFiniteStatMachine.CurrentStateID);
+	}
+
+	// An actor named with a dot but by no unit or enemy, or given a source type the story does not know, is the image
+	// of its name, as an actor with neither is; the story goes on.
+	[Fact]
+	public void AnActorOfAnotherDottedNameOrSourceTypeIsTheImageOfItsName()
+	{
+		using GameRun run = new GameRun();
+		JObject level = JObject.Parse(File.ReadAllText(ContentHelper.getSystemPathWithJson(18, (uint)ContentType.Level)));
+		level["script"] = level["script"].ToString().Replace("<gm command='ShowTeamLayer'/>",
+			"<actor name='note.lamp' xpos='300' ypos='600'/><actor name='lamp' src_type='prop' src_value='1' xpos='200' ypos='600'/><gm command='ShowTeamLayer'/>");
+		string path = ContentHelper.getDocumentPathWithJson(18, (uint)ContentType.Level);
+		Directory.CreateDirectory(Path.GetDirectoryName(path));
+		File.WriteAllText(path, ContentHelper.encodeText(level.ToString(), "T22N18"));
+		StartTutorial(run);
+		string screen = run.Screen();
+		Assert.Contains("FSprite element=note.lamp [288,588 64x64]", screen);
+		Assert.Contains("FSprite element=lamp [188,588 64x64]", screen);
+		Assert.Contains("text=\"Welcome, traveller!", screen);
 	}
 
 	// The story holds the board while it talks the player through the first move on its scripted board (testGemdata's

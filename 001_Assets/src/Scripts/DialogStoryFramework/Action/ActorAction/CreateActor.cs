@@ -131,11 +131,12 @@ namespace GalriVo.DialogStoryFramework.Action
                 string[] names = characterName.Split('.');
 
                 if ((!Parameters.ContainsKey(SourceType)) ||
-                    (!Parameters.ContainsKey(SourceValue)))
+                    (!Parameters.ContainsKey(SourceValue)) ||
+                    (!new[] { "suit", "enemy_image", "scene_image", "doctor", "companion", "enemy", "unit" }.Contains(Parameters[SourceType])))
                 //If source type is not a custom c# condition, just create a character with the given source image
                 {
                     //If we've got a "." in our character names we can make it show more cool stuff
-                    if (names.Length > 1)
+                    if (names.Length > 1 && (names[0] == "unit" || names[0] == "enemy"))
                     {
                         if (names[0] == "unit")
                         {
