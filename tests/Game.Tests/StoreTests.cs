@@ -110,6 +110,9 @@ public class StoreTests
 		Assert.Equal(2, Crystals());
 		Assert.True(Owns(16) ^ Owns(30));
 		Assert.Contains(Owns(16) ? "The Archivist" : "Jonah Reyes", result);
+		// Logged for the service server with the time of day it happened (UTC, on the 24-hour clock).
+		string logged = (string)Newtonsoft.Json.Linq.JArray.Parse(GalriVo.LogData.GetUnhandledCharacterData())[0]["GetTime"];
+		Assert.InRange(System.DateTime.UtcNow - System.DateTime.ParseExact(logged, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture), System.TimeSpan.Zero, System.TimeSpan.FromMinutes(1));
 
 		run.Do("tap 320 50", "wait 1");
 		Assert.DoesNotContain("roll_result_text", run.Screen());

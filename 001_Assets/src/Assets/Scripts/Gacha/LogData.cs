@@ -269,7 +269,7 @@ namespace GalriVo
             public CharacterGetData()
             {
                 UID = System.Guid.NewGuid().ToString();
-                GetTime = System.DateTime.UtcNow.ToString("yyyy-MM-dd hh:mm:ss");
+                GetTime = System.DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss");
             }
             
             public string UID;
@@ -316,7 +316,7 @@ namespace GalriVo
             public SuitGetData()
             {
                 UID = System.Guid.NewGuid().ToString();
-                GetTime = System.DateTime.UtcNow.ToString("yyyy-MM-dd hh:mm:ss");
+                GetTime = System.DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss");
             }
             
             public string UID;
@@ -363,7 +363,7 @@ namespace GalriVo
             public CrystalLogData()
             {
                 UID = System.Guid.NewGuid().ToString();
-                GetTime = System.DateTime.UtcNow.ToString("yyyy-MM-dd hh:mm:ss");
+                GetTime = System.DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss");
             }
             
             public string UID;
@@ -430,7 +430,7 @@ namespace GalriVo
             public MessageLogData()
             {
                 UID = System.Guid.NewGuid().ToString();
-                GetTime = System.DateTime.UtcNow.ToString("yyy-MM-dd hh:mm:ss");
+                GetTime = System.DateTime.UtcNow.ToString("yyy-MM-dd HH:mm:ss");
             }
             
             public string UID;
