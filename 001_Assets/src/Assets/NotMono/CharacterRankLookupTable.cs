@@ -2,6 +2,7 @@ using UnityEngine;
 
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 public class CharacterRankLookupTable : System.Object
 {
@@ -27,10 +28,14 @@ public class CharacterRankLookupTable : System.Object
         UnitContent unitResult = ContentManager.instance.findContent(rootID, ContentType.Unit) as UnitContent;
         if (unitResult != null)
         {
-            while (unitResult != null && unitResult.evo_target != 0)
+            while (unitResult != null)
             {
-                rootID = unitResult.evo_target;
-                unitResult = ContentManager.instance.findContent(rootID, ContentType.Unit) as UnitContent;
+                unitResult = ContentManager.instance.ingameList.Select(info => ContentManager.instance.findContent(info.id, ContentType.Unit) as UnitContent)
+                    .FirstOrDefault(unit => unit != null && unit.evo_target == rootID);
+                if (unitResult != null)
+                {
+                    rootID = unitResult.id;
+                }
             }
 
             return rootID;
