@@ -323,14 +323,14 @@ namespace GalriVo.UIFramework
         }
         public void SetBubleRange(Vector2 newRange)
         {
-            if (ModifyBubbleScreen)
-            {
-              ModifyBubbleInScreen();
-            }
             BubbleJigsaw.Range = newRange;
             UpdateBubbleRange();
             UpdateBubbleJigsaw();
             UpdateBubbleContain();
+            if (ModifyBubbleScreen)
+            {
+              ModifyBubbleInScreen();
+            }
         }
         /// <summary>
         /// Update Bubble Range.
